@@ -1,0 +1,11 @@
+using TORBENIX.Projects;
+
+namespace TORBENIX.Conversion
+{
+	/// <summary>
+	/// Detect and import Technisat
+	/// </summary> 
+	public class ImportTechnisat : ImportBase
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace TORBENIX.Conversion
+{
+	/// <summary>
+	/// Subclass of ImportBase that declares no members of its own.
+	/// </summary>
+	public class ImportChunk0: ImportBase
+	{
+	}
+}

@@ -1,0 +1,42 @@
+using TORBENIX.Conversion;
+using TORBENIX.Basics;
+
+using TORBENIX.Projects;
+using PvLogiciels.dotNetProtector.Runtime;
+
+namespace TORBENIX.Function
+{
+  class FunctionCutMpegPs: FunctionCutBase
+  {
+    protected override bool TracksSetup(VideoTrackList tracks)
+    {
+      WhiteBoxProtection.ExecutedMethod(0);
+      return true;
+    }
+
+    protected override bool TrackSetup(VideoTrack track)
+    {
+      WhiteBoxProtection.ExecutedMethod(1);
+
+      if (!base.TrackSetup(track))
+        return false;
+      
+      return true;
+    }
+
+    /// <summary>
+    /// Only resets progress and status. This step writes no output.
+    /// </summary>
+    protected override bool TrackRun(VideoTrack track)
+    {
+      WhiteBoxProtection.ExecutedMethod(0);
+
+      if (!base.TrackRun(track))
+        return false;
+
+      SetStatusMsg("");
+      
+      return true;
+    }
+  }
+}

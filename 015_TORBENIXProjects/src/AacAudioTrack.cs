@@ -1,0 +1,81 @@
+using System;
+using System.Xml.Serialization;
+
+namespace TORBENIX.Projects
+{
+    public class AacAudioTrack : AudioTrack
+    {
+        /// <summary>
+        /// The XmlEnum names match the member names, so XML holds the text and never the number.
+        /// </summary>
+        public enum AACProfiles
+        {
+            [XmlEnum(Name = "MAIN")]
+            MAIN = 0,
+            [XmlEnum(Name = "LC")]
+            LC,
+            [XmlEnum(Name = "SSR")]
+            SSR,
+            [XmlEnum(Name = "LTP")]
+            LTP,
+            /// <summary>
+            /// _None sits at 99, away from the real profiles, so appending a new profile never
+            /// collides with it.
+            /// </summary>
+            [XmlEnum(Name = "_None")]
+            _None = 99
+        }
+
+        /// <summary>
+        /// As with AACProfiles, _None = 99 stays clear of the real ids.
+        /// </summary>
+        public enum AACIds
+        {
+            [XmlEnum(Name = "MPEG4")]
+            MPEG4 = 0,
+            [XmlEnum(Name = "MPEG2")]
+            MPEG2,
+            [XmlEnum(Name = "_None")]
+            _None = 99
+        }
+
+        // This is an abstraction of how is stored the profile and Id into AudioTrack
+        private int _profileIdx;
+        private int _aacIdIdx;
+
+        [XmlElement]
+        public int AacIdIdx
+        {
+            get { throw new ApplicationException(); }
+            set { throw new ApplicationException(); }
+        }
+
+        [XmlElement]
+        public int ProfileIdx
+        {
+            get { throw new ApplicationException(); }
+            set { throw new ApplicationException(); }
+        }
+
+        /// <summary>
+        /// Flags LATM-wrapped AAC rather than raw AAC.
+        /// </summary>
+        [XmlElement]
+        public bool IsLATM { get; set; }
+
+        public AacAudioTrack()
+        {
+            throw new ApplicationException();
+        }
+
+        public override object Clone()
+        {
+            throw new ApplicationException();
+        }
+
+        public override string ToString()
+        {
+            throw new ApplicationException();
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using c;
+using TORBENIX.Basics;
+
+namespace TORBENIX.TS
+{
+	public class H265_SPS
+	{
+		/// <summary>
+		/// Aspect ratio index meaning an explicit width and height follow.
+		/// </summary>
+		public const long Extended_SAR = 255L;
+		private bool _isDependent;
+		public int sps_video_parameter_set_id;
+		public int sps_max_sub_layers_minus1;
+		public bool sps_temporal_id_nesting_flag;
+
+		public int sps_seq_parameter_set_id;
+
+		public int chroma_format_idc;
+		public bool separate_colour_plane_flag;
+
+		public long pic_width_in_luma_samples;
+		public long pic_height_in_luma_samples;
+
+		public bool conformance_window_flag;
+
+		public long conf_win_left_offset;
+		public long conf_win_right_offset;
+		public long conf_win_top_offset;
+		public long conf_win_bottom_offset;
+
+		public long bit_depth_luma_minus8;
+		public long bit_depth_chroma_minus8;
+
+		public long log2_max_pic_order_cnt_lsb_minus4;
+		public bool sps_sub_layer_ordering_info_present_flag;
+
+		public long log2_min_luma_coding_block_size_minus3;
+		public long log2_diff_max_min_luma_coding_block_size;
+
+		public bool vui_parameters_present_flag;
+		public bool vui_video_signal_type_present_flag;
+		public long vui_video_format;
+
+		public bool vui_timing_info_present_flag;
+		public long vui_num_units_in_tick;
+		public long vui_time_scale;
+
+		public Timestamp vui_frame_duration;
+
+		public int FPS;
+
+		public H265_SPS(BitStreamer streamer, bool throwEx)
+		{
+			ParseSps(streamer);
+		}
+
+		private void ParseSps(BitStreamer streamer)
+		{
+			sps_video_parameter_set_id = (int)streamer.ReadBits(4);
+			sps_max_sub_layers_minus1 = (int)streamer.ReadBits(3);
+			sps_temporal_id_nesting_flag = streamer.ReadFlag();
+
+			sps_seq_parameter_set_id = (int)streamer.ReadBits(4);
+			// Only one bit is read, so chroma_format_idc is 0 or 1 and the value-3 branch below
+			// never runs.
+			chroma_format_idc = (int)streamer.ReadBits(1);
+
+			if (chroma_format_idc == 3)
+			{
+				separate_colour_plane_flag = streamer.ReadFlag();
+			}
+			// Fields are read as fixed 32-bit values, so the bit position depends on this exact
+			// order; reordering any read shifts every later field.
+			pic_width_in_luma_samples = streamer.ReadBits(32);
+			pic_height_in_luma_samples = streamer.ReadBits(32);
+			conformance_window_flag = streamer.ReadFlag();
+
+			if (conformance_window_flag)
+			{
+				conf_win_left_offset = streamer.ReadBits(32);
+				conf_win_right_offset = streamer.ReadBits(32);
+				conf_win_top_offset = streamer.ReadBits(32);
+				conf_win_bottom_offset = streamer.ReadBits(32);
+			}
+
+			bit_depth_luma_minus8 = streamer.ReadBits(32);
+			bit_depth_chroma_minus8 = streamer.ReadBits(32);
+			log2_max_pic_order_cnt_lsb_minus4 = streamer.ReadBits(32);
+
+			sps_sub_layer_ordering_info_present_flag = streamer.ReadFlag();
+
+			// With the flag set only one entry (i = 0) is read; without it,
+			// sps_max_sub_layers_minus1 + 1 entries.
+			var num = sps_sub_layer_ordering_info_present_flag ? 0 : sps_max_sub_layers_minus1;
+
+			for (var i = 0; i <= num; i++)
+			{
+				streamer.ReadBits(32);
+				streamer.ReadBits(32);
+				streamer.ReadBits(32);
+			}
+			log2_min_luma_coding_block_size_minus3 = streamer.ReadBits(32);
+			log2_diff_max_min_luma_coding_block_size = streamer.ReadBits(32);
+
+			vui_parameters_present_flag = streamer.ReadFlag();
+
+			if (!vui_parameters_present_flag)
+			{
+				return;
+			}
+
+			// Only the video signal and flag fields are stored; everything after is read just to
+			// advance the position.
+			ParseVui(this, sps_max_sub_layers_minus1, pic_width_in_luma_samples, streamer);
+		}
+
+		private void ParseVui(H265_SPS sps, int maxSubLayersMinus1, long picWidth, BitStreamer streamer)
+		{
+			vui_video_signal_type_present_flag = streamer.ReadFlag();
+
+			if (vui_video_signal_type_present_flag)
+			{
+				// 27 bits are read into vui_video_format; the three reads that follow only skip
+				// bits.
+				vui_video_format = streamer.ReadBits(27);
+				streamer.ReadBits(3);
+				streamer.ReadBits(1);
+
+				if (streamer.ReadFlag())
+				{
+					streamer.ReadBits(32);
+				}
+
+				if (streamer.ReadFlag())
+				{
+					streamer.ReadBits(32);
+					streamer.ReadBit();
+					streamer.ReadBit();
+					streamer.ReadBit();
+				}
+			}
+
+			if (streamer.ReadFlag())
+			{
+				streamer.ReadBits(32);
+				streamer.ReadBits(32);
+				streamer.ReadBits(32);
+
+				if (streamer.ReadFlag())
+				{
+					streamer.ReadBits(32);
+				}
+
+				if (streamer.ReadFlag())
+				{
+					streamer.ReadBits(32);
+					streamer.ReadBits(32);
+					streamer.ReadBits(32);
+				}
+			}
+
+			if (streamer.ReadFlag())
+			{
+				BitReaderHelpers.ReadUInt32(streamer);
+				BitReaderHelpers.ReadUInt32(streamer);
+			}
+
+			if (streamer.ReadFlag())
+			{
+				streamer.ReadBit();
+				streamer.ReadBit();
+				streamer.ReadBit();
+				streamer.ReadBit();
+				streamer.ReadBit();
+
+				if (streamer.ReadFlag())
+				{
+					streamer.ReadBits(32);
+					BitReaderHelpers.ReadUInt32(streamer);
+					if (streamer.ReadFlag())
+					{
+						BitReaderHelpers.ReadUInt32(streamer);
+						BitReaderHelpers.ReadUInt32(streamer);
+					}
+				}
+
+				streamer.ReadFlag();
+			}
+
+			if (!streamer.ReadFlag())
+			{
+				if (streamer.ReadFlag())
+				{
+					BitReaderHelpers.ReadUInt32(streamer);
+					BitReaderHelpers.ReadUInt32(streamer);
+					BitReaderHelpers.ReadUInt32(streamer);
+					BitReaderHelpers.ReadUInt32(streamer);
+				}
+			}
+
+			// Always false after the VUI parse; nothing shown reads it.
+			_isDependent = false;
+		}
+	}
+}

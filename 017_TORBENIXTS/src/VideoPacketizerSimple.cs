@@ -1,0 +1,6 @@
+using TORBENIX.Basics;
+
+namespace TORBENIX.TS {
+	public class VideoPacketizerSimple {
+	}
+}

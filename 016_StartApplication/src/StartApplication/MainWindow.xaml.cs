@@ -39,15 +39,15 @@ namespace StartApplication
                     MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
             {
                 System.Diagnostics.Process.Start("www.software-vendor.example");
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
             }
-            // Close is requested from the constructor before InitializeComponent, so the rest of
-            // the constructor still runs on this instance.
+            // Close is queued until the window has been shown (a window closed inside its
+            // constructor cannot be shown by StartupUri), so the rest of the constructor still runs.
             if (!GetCheckState())
             {
                 StartMainProc();
                 // wenn keine Änderung, dann sofort starten
-                Close();
+                Dispatcher.BeginInvoke(new Action(Close));
             }
 
             InitializeComponent();

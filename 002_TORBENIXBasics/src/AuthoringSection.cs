@@ -6,8 +6,6 @@ namespace TORBENIX.Basics
     using System;
     using System.Reflection;
 
-    using QualaNo.Retail;
-    using QualaNo.Recording;
 
     using System.Configuration;
 
@@ -330,7 +328,6 @@ namespace TORBENIX.Basics
         /// <summary>
         /// Initializes a new instance of the AuthoringSection class.
         /// </summary>
-        [Obfuscation(Exclude = false, ApplyToMembers = false, Feature = "-stringencryption")]
         public AuthoringSection()
         {
             // A ConfigurationSection must have a public parameterless constructor so the

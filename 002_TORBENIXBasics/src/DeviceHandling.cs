@@ -7,7 +7,7 @@ namespace TORBENIX.Basics {
     /// Settings for one recording device. Enum-typed properties are stored as int and cast on every
     /// access, so values outside the enum round-trip unchanged.
     /// </summary>
-    public class DeviceHandling {
+    public partial class DeviceHandling {
         private int handlingsId;
         private int recordingType;
         private int tsPacketSize;

@@ -6,7 +6,6 @@ namespace TORBENIX.Basics
     using System.Collections.Generic;
     using System.Reflection;
 
-    using QualaNo.Preference;
 
     /// <summary>
     /// Preferences for direct show.
@@ -40,7 +39,6 @@ namespace TORBENIX.Basics
         /// <summary>
         /// Initializes a new instance of the DirectShowPreferences class.
         /// </summary>
-        [Obfuscation(Exclude = false, ApplyToMembers = false, Feature = "-stringencryption")]
         public DirectShowPreferences()
         {
             throw new ApplicationException();

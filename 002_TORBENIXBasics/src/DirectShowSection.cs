@@ -6,8 +6,6 @@ namespace TORBENIX.Basics
     using System;
     using System.Reflection;
 
-    using QualaNo.Player;
-    using QualaNo.Preference;
 
     using System.Configuration;
 
@@ -111,7 +109,6 @@ namespace TORBENIX.Basics
         /// <summary>
         /// Initializes a new instance of the DirectShowSection class.
         /// </summary>
-        [Obfuscation(Exclude = false, ApplyToMembers = false, Feature = "-stringencryption")]
         public DirectShowSection()
         {
             // A public parameterless constructor is required so the configuration system can

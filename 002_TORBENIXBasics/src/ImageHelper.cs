@@ -28,6 +28,16 @@ namespace TORBENIX.Basics {
       SaveImageData(GetEncodedImageData(image, ".jpg"), filename);
     }
 
+    /// <summary>
+    /// The bytes of a GDI image encoded in the given format.
+    /// </summary>
+    public static byte[] ConvertImage(System.Drawing.Image image, System.Drawing.Imaging.ImageFormat format) {
+      using (MemoryStream stream = new MemoryStream()) {
+        image.Save(stream, format);
+        return stream.ToArray();
+      }
+    }
+
     public static BitmapSource ConvertGdiBitmapToWpfBitmap(System.Drawing.Bitmap source) {
       // GetHbitmap creates a GDI handle that the garbage collector does not free. The finally
       // block releases it even when the conversion throws.

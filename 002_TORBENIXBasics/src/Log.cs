@@ -63,7 +63,15 @@ namespace TORBENIX.Basics
 			/// <summary>Will only write to dolby file.</summary>
 			Dolby,
 			/// <summary>Will only write to recode file.</summary>
-			Recode
+			Recode,
+			/// <summary>Will create a verbose debug entry.</summary>
+			Verbose,
+			/// <summary>Will create an entry of a long listing.</summary>
+			Endless,
+			/// <summary>Will create a chatty entry (network details).</summary>
+			Chatty,
+			/// <summary>Will create an entry of a step.</summary>
+			S1
 		}
 
 		#endregion
@@ -275,7 +283,7 @@ namespace TORBENIX.Basics
 				// Setup the new appender but do not change any other configuration.
 				_appender = value;
 				_appender.ActivateOptions();
-				((Hierarchy)LogManager.GetRepository()).Root.AddAppender(_appender);
+				((Hierarchy)_domain).Root.AddAppender(_appender);
 			}
 		}
 
@@ -422,7 +430,8 @@ namespace TORBENIX.Basics
 				((TorbenixRollingFileAppender)_appender).ApplyLimits(10 * 1024 * 1024, 10);
 
 				// Add the appender to our logger domain.
-				((Hierarchy)LogManager.GetRepository()).Root.AddAppender(_appender);
+				((Hierarchy)_domain).Root.AddAppender(_appender);
+				_domain.Configured = true;
 				_logger = ((Hierarchy)_domain).GetLogger("MceTorbenixActionLogger");
 				_currentType = typeof(Log);
 			}

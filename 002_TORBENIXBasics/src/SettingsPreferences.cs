@@ -11,6 +11,17 @@ namespace TORBENIX.Basics
 		private long _skipFooderByte;
 		private int _compressDiscTargetSizeOffset;
 
+		/// <summary>
+		/// Reads the settings from the section "Settings" of the program's configuration file; where it has
+		/// none, the section's defaults apply.
+		/// </summary>
+		public SettingsPreferences()
+		{
+			Section = (SettingsSection)System.Configuration.ConfigurationManager.GetSection("Settings") ?? new SettingsSection();
+			LastFolders = new LastUsedFolders { Section = Section };
+			Services = new ServiceUrls { Section = Section };
+		}
+
 		public bool IsOffline { get; set; }
 
 		public bool SkipTryToFindEndOfDeathAudioTracks { get; set; }
@@ -35,6 +46,12 @@ namespace TORBENIX.Basics
 			internal SettingsSection Section;
 			
 			private int _useBackUpWs;
+
+			/// <summary>Address of the vendor's web services; SupportUrl and MediaInfoUrl are relative to it.</summary>
+			public string BaseUrl => Section.BaseUrl;
+			public string SupportUrl => Section.SupportUrl;
+			public string MediaInfoUrl => Section.MediaInfoUrl;
+			public int InternetTimeout => Section.InternetTimeout;
         }
 
 		public enum SKINS

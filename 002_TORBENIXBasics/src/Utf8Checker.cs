@@ -93,7 +93,7 @@ namespace TORBENIX.Basics {
 
                     // Rejects overlong two-byte forms: the decoded value must be at least 0x80.
                     // For example, C0 80 decodes to 0 and is refused.
-                    if ((num & 0xFFFFF880) == 0) {
+                    if (num < 0x80) {
                         result = false;
                     } else {
                         bytes = 2;
@@ -114,7 +114,7 @@ namespace TORBENIX.Basics {
 
                     // Rejects overlong three-byte forms below 0x800 and the surrogate range D800
                     // to DFFF.
-                    if ((num & 0xFFFF0800) == 0 || ((Int32)(num & 0xFFFFF800) == 0xD800)) {
+                    if (num < 0x800 || ((Int32)(num & 0xFFFFF800) == 0xD800)) {
                         result = false;
                     } else {
                         bytes = 3;
@@ -133,9 +133,8 @@ namespace TORBENIX.Basics {
                     // ReSharper disable RedundantCast
                     UInt32 num = ((UInt32)(buffer[position] & (Byte)0x7) << 18) | ((UInt32)(buffer[position + 1] & (Byte)0x3F) << 12) | ((UInt32)(buffer[position + 2] & (Byte)0x3F) << 6) | (UInt32)(buffer[position + 3] & (Byte)0x3F);
 
-                    // Rejects four-byte values whose relevant high bits are all zero, which treats
-                    // overlong forms as invalid.
-                    if ((num & 0xFFE70000) == 0) {
+                    // Rejects overlong four-byte forms below 0x10000 and values beyond 0x10FFFF.
+                    if (num < 0x10000 || num > 0x10FFFF) {
                         result = false;
                     } else {
                         bytes = 4;

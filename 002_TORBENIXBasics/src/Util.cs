@@ -350,8 +350,8 @@ namespace TORBENIX.Basics
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsServerVersionNewer(string localVersion, string serverVersion)
         {
-            int[] localVersionNumbers = localVersion.Split(new char[] { '.' }).Select(n => int.Parse(n)).Where(n => n > 0 && n < 100).ToArray();
-            int[] serverVersionNumbers = serverVersion.Split(new char[] { '.' }).Select(n => int.Parse(n)).Where(n => n > 0 && n < 100).ToArray();
+            int[] localVersionNumbers = localVersion.Split(new char[] { '.' }).Select(n => int.Parse(n)).Where(n => n >= 0 && n < 100).ToArray();
+            int[] serverVersionNumbers = serverVersion.Split(new char[] { '.' }).Select(n => int.Parse(n)).Where(n => n >= 0 && n < 100).ToArray();
 
             var local = String.Join("",
                                     localVersionNumbers.Take(4).Select(

@@ -3,6 +3,7 @@ using System.Text;
 using System.Net;
 using Newtonsoft.Json.Linq;
 using MDPush.Extension;
+using MDPush.Utility;
 
 namespace MDPush
 {

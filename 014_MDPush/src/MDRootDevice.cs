@@ -143,15 +143,26 @@ namespace MDPush
                 {
                     Thread.Sleep(30000);
                     retryTimes--;
-                    this.BuildPushListener(retryTimes);
+                    return this.BuildPushListener(retryTimes);
                 }
             }
 
             return false;
         }
 
+        /// <summary>
+        /// 发布局域网设备：Push 动作与文件服务
+        /// </summary>
         public void PublishUPnPDevice()
         {
+            if (upnpRootDevice != null)
+            {
+                return;
+            }
+
+            upnpRootDevice = new UPnPRootDevice(Dns.GetHostName(), DeviceId);
+            upnpRootDevice.ReceiveMessage += new EventHandler<UPnPReceiveMessageEventArgs>(upnpRootDevice_ReceiveMessage);
+            upnpRootDevice.StartDevice();
         }
 
         /// <summary>
@@ -271,9 +282,68 @@ namespace MDPush
             return false;
         }
 
+        /// <summary>
+        /// 局域网文件地址：文件服务上以 MD5 命名的路径
+        /// </summary>
         public string GetFileUrl(string md5)
         {
-            return string.Empty;
+            if (upnpRootDevice == null)
+            {
+                return string.Empty;
+            }
+
+            return string.Format("http://{0}:{1}/{2}", new Uri(upnpRootDevice.RootDeviceUrl).Host, UPnPFileServer.PORT, md5);
+        }
+
+        /// <summary>
+        /// 推送消息：服务端以本设备为发送方封装后，经推送连接发给目标设备
+        /// </summary>
+        public bool Push(string userId, int deviceId, string title, JArray contents, bool hasDisplayContent)
+        {
+            JObject json = new JObject();
+            json.Add("method", "PUSH");
+            JObject arg = new JObject();
+            arg.Add("session_id", SessionId);
+            arg.Add("user_id", userId);
+            arg.Add("device_id", deviceId);
+            arg.Add("title", title);
+            arg.Add("has_display_content", hasDisplayContent);
+            arg.Add("contents", contents);
+            json.Add("arg", arg);
+
+            return Request(json).GetBooleanValue("result");
+        }
+
+        /// <summary>
+        /// 当前用户的设备列表
+        /// </summary>
+        public MDDevice[] GetDevices()
+        {
+            JObject json = new JObject();
+            json.Add("method", "DEVICELIST");
+            JObject arg = new JObject();
+            arg.Add("session_id", SessionId);
+            json.Add("arg", arg);
+
+            return Request(json)["devices"].OfType<JObject>().Select(MDDevice.Parse).ToArray();
+        }
+
+        JObject Request(JObject json)
+        {
+            try
+            {
+                WebClient webClient = new WebClient();
+                webClient.Encoding = Encoding.UTF8;
+
+                string encryptionData = CryptogramHelper.DES3Encrypt(json.ToString());
+                string sessionData = webClient.UploadString(MDContract.ServerUri, encryptionData);
+                return JObject.Parse(CryptogramHelper.DES3Decrypt(sessionData));
+            }
+            catch (WebException ex)
+            {
+                ExceptionHelper.ThrowWebException(ex);
+                return null;
+            }
         }
 
         ~MDRootDevice()

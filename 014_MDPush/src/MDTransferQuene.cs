@@ -90,15 +90,19 @@ namespace MDPush
         }
 
         /// <summary>
-        /// For the current context with a live client, CancelAsync is called and the Canceled
-        /// result arrives through the completed handler. Any other context is told Canceled at
-        /// once; it stays queued and is skipped when dequeued if it reports IsCanceled.
+        /// For the current context, CancelAsync is called on the running client, and the Canceled
+        /// result arrives through the completed handler, or through the IsCanceled check before
+        /// the next file. Any other context is told Canceled at once; it stays queued and is
+        /// skipped when dequeued if it reports IsCanceled.
         /// </summary>
         public void CancelTransfer(IMDAsyncTransferContext context)
         {
-            if (context.Equals(currentContext) && webClient != null)
+            if (context.Equals(currentContext))
             {
-                webClient.CancelAsync();
+                if (webClient != null)
+                {
+                    webClient.CancelAsync();
+                }
             }
             else
             {
@@ -215,10 +219,14 @@ namespace MDPush
         {
             System.Threading.ThreadPool.QueueUserWorkItem(obj =>
                 {
-                    // Returns without calling completedCallback, so the chain for this context
-                    // ends here with no result.
+                    // A cancel between files ends the chain here with Canceled.
                     if (context.IsCanceled)
                     {
+                        if (completedCallback != null)
+                        {
+                            completedCallback(MDTransferResult.Canceled);
+                        }
+
                         return;
                     }
 
@@ -337,6 +345,11 @@ namespace MDPush
             {
                 if (context.IsCanceled)
                 {
+                    if (completedCallback != null)
+                    {
+                        completedCallback(MDTransferResult.Canceled);
+                    }
+
                     return;
                 }
 

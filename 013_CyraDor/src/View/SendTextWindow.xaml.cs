@@ -1,5 +1,4 @@
 using CyraDor.ViewModel;
-using MDPush.Core.Model.Device;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -283,9 +283,9 @@ namespace CyraDor.ViewModel
                         contents.Add(MDPush.MDContent.Parse(contentObject));
                     }
                     Record record = null;
-                    // Records with no contents are skipped. Only File and Text types are rebuilt
-                    // here; other types leave record null, and the next line throws, which ends
-                    // loading at that record.
+                    // Records with no contents are skipped. File, Text and Mirror types are
+                    // rebuilt here; any other type leaves record null, and the next line throws,
+                    // which ends loading at that record.
                     if (contents.Count > 0)
                     {
                         if (contents[0].MessagetType == MDPush.MDMessageType.File)
@@ -295,6 +295,10 @@ namespace CyraDor.ViewModel
                         else if (contents[0].MessagetType == MDPush.MDMessageType.Text)
                         {
                             record = new TextRecord();
+                        }
+                        else if (contents[0].MessagetType == MDPush.MDMessageType.Mirror)
+                        {
+                            record = new MirrorRecord();
                         }
 
                         record.From = MDPush.MDDevice.Parse(recordObject["from"] as JObject);

@@ -31,7 +31,7 @@ namespace CyraDor.ViewModel
 
         public string DownLoadPath
         {
-            set { downLoadPath = value; }
+            set { downLoadPath = value; this.SetValue("DownLoadPath", value); }
             // The getter creates the folder on each read; errors are ignored and the path is
             // returned unchanged.
             get 

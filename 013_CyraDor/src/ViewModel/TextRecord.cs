@@ -45,7 +45,7 @@ namespace CyraDor.ViewModel
             TransferState = CyraDor.ViewModel.TransferState.Transfering;
             Task.Factory.StartNew(() =>
             {
-                if (Direction == RecordDirection.send)
+                if (Direction == Direction.Send)
                 {
                     try
                     {

@@ -20,6 +20,14 @@ namespace CyraDor.ViewModel
         /// <summary>
         /// 传输失败
         /// </summary>
-        Fail = 3
+        Fail = 3,
+        /// <summary>
+        /// 传输成功
+        /// </summary>
+        Success = 4,
+        /// <summary>
+        /// 传输完成 (the same state as Success, under the name the file records use)
+        /// </summary>
+        Complete = Success
     }
 }

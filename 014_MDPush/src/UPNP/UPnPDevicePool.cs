@@ -17,12 +17,39 @@ namespace MDPush.UPNP
             scp.OnRemovedDevice += new UPnPSmartControlPoint.DeviceHandler(scp_OnRemovedDevice);
         }
 
+        /// <summary>
+        /// A device of the user seen on the LAN (its ModelNumber is the device id in hex) is reached there
+        /// from now on.
+        /// </summary>
         private void scp_OnAddedDevice(UPnPSmartControlPoint sender, UPnPDevice device)
         {
+            var mdDevice = FindDevice(device);
+            if (mdDevice != null)
+            {
+                mdDevice.UPnPDevice = device;
+                this.OnUPnPDeviceCollectionChanged();
+            }
         }
 
         private void scp_OnRemovedDevice(UPnPSmartControlPoint sender, UPnPDevice device)
         {
+            var mdDevice = FindDevice(device);
+            if (mdDevice != null && mdDevice.UPnPDevice == device)
+            {
+                mdDevice.UPnPDevice = null;
+                this.OnUPnPDeviceCollectionChanged();
+            }
+        }
+
+        private static MDDevice FindDevice(UPnPDevice device)
+        {
+            int deviceId;
+            if (int.TryParse(device.ModelNumber, System.Globalization.NumberStyles.HexNumber, null, out deviceId))
+            {
+                return MDPushClient.InternalClient.DevicePool.Find(deviceId);
+            }
+
+            return null;
         }
 
         /// <summary>

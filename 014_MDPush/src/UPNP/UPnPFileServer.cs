@@ -60,19 +60,20 @@ namespace MDPush.UPNP
 
                         fileStream.Position = start;
 
-                        // Only range requests write a status line here; full-file responses write
-                        // headers only.
-                        p.outputStream.WriteLine("HTTP/1.0 206 OK");
+                        p.outputStream.WriteLine("HTTP/1.0 206 Partial Content");
                         p.outputStream.WriteLine("Content-Range:" + string.Format("bytes {0}-{1}/{2}", start, end, fileStream.Length));
                     }
                     else
                     {
                         length = fileStream.Length;
+                        p.outputStream.WriteLine("HTTP/1.0 200 OK");
                     }
 
                     p.outputStream.WriteLine("Content-Length:" + length.ToString());
                     p.outputStream.WriteLine("Content-Type:audio/mpeg");
                     p.outputStream.WriteLine("Accept-Ranges:bytes");
+                    // An empty line ends the headers.
+                    p.outputStream.WriteLine();
      
                     // Methods other than GET get the headers without a body.
                     if (p.http_method == "GET")

@@ -90,11 +90,16 @@ namespace MDPush.UPNP
         }
 
         /// <summary>
-        /// Stops only the UPnP device; the file server keeps running.
+        /// Stops the UPnP device and the file server.
         /// </summary>
         public void StopDevice()
         {
             device.StopDevice();
+            if (server != null)
+            {
+                server.Stop();
+                server = null;
+            }
         }
     }
 }

@@ -26,7 +26,7 @@ namespace CyraDor.View.Converters
                 case TransferState.Ready:
                     // For Ready, sent and received records get different colours. Success and any
                     // unlisted state take the default, which is the same colour as received Ready.
-                    if (record.Direction == RecordDirection.send)
+                    if (record.Direction == Direction.Send)
                     { 
                         return (System.Windows.Media.Brush)converter.ConvertFrom("#81b256");
                     }

@@ -121,6 +121,7 @@ namespace TORBENIX.Services {
           switch (array[i]) {
           case "str":
             DeviceHandling.ClearHandlings();
+            num = 0;
             break;
           case "rec":
             num = 1;
@@ -139,6 +140,15 @@ namespace TORBENIX.Services {
             });
             if (array2[0] != null && array2[0] == "v") {
               CurrentDeviceVersion = Convert.ToInt32(array2[1]);
+              break;
+            }
+            if (num == 0 && array2.Length >= 4) {
+              // str section: ID|Name|ManufacturerID|ManufacturerName of a handling
+              DeviceHandling.Handlings[Convert.ToInt32(array2[0])] = new DeviceHandling {
+                ID = Convert.ToInt32(array2[0]),
+                Name = array2[1],
+                Manufacturer = new DeviceManufacturer { ID = Convert.ToInt32(array2[2]), Name = array2[3] }
+              };
               break;
             }
             if (num > 0 && (array2[0] == null || array2[0] != "g")) {
@@ -171,6 +181,8 @@ namespace TORBENIX.Services {
               if (device.Category == Device.eCategory.Receiver) {
                 if (!DeviceHandling.Handlings.ContainsKey(device.HandlingId)) {
                   device.HandlingId = 0;
+                } else {
+                  device.DeviceHandling = DeviceHandling.Handlings[device.HandlingId];
                 }
               }
               devices.Add(num2, device);
@@ -261,16 +273,25 @@ namespace TORBENIX.Services {
           return;
         }
         if (list != null && num > 0) {
-          string text3 = "";
+          // written as ParseDeviceData reads it: the known handlings, then the devices under their category's section
+          string text3 = "str" + Environment.NewLine;
           string xml = "";
+          foreach (DeviceHandling handling in DeviceHandling.Handlings.Values) {
+            text3 += string.Format("{0}|{1}|{2}|{3}{4}", handling.ID, handling.Name, handling.Manufacturer.ID, handling.Manufacturer.Name, Environment.NewLine);
+          }
+          int category = -1;
           foreach (Support.DeviceInfo current in list) {
+            if ((int)current.Category != category) {
+              category = (int)current.Category;
+              text3 += (category == (int)Device.eCategory.Cam ? "cam" : category == (int)Device.eCategory.Player ? "player" : "rec") + Environment.NewLine;
+            }
             text3 += string.Format("{0}|{1}|{2}|{3}|{4}|{5}|{6}{7}", new object[] {
             current.ID,
             current.Name,
-            (int)current.Category,
             (int)current.Resolution,
             current.FileExtension,
             current.InstructionLink,
+            current.HandlingId,
             current.Options,
             Environment.NewLine
           });

@@ -21,10 +21,7 @@ namespace TORBENIX.Services
     {
       try
       {
-        UserResponse response = new UserResponse();
-
-        MediaInfoWs.GetUserResponse(guid, product_ID, pc_ID, -1);
-        return response;
+        return MediaInfoWs.GetUserResponse(guid, product_ID, pc_ID, -1);
       }
       catch (Exception e)
       {
@@ -75,8 +72,18 @@ namespace TORBENIX.Services
     {
       try
       {
-        UserResponse response = new UserResponse();
-        return response;
+        // the service answers the user only for a customer logon it accepts
+        Response response;
+        StaticService.GetUserResponseRequest(new GetUserResponseRequest
+        {
+          guid = guid,
+          product_ID = product_ID,
+          UserResponse = new UserResponse { pc_ID = pc_ID, user_ID = user_ID, customer_ID = customer_ID, password = password }
+        }, out response);
+        if (response != null && response.Items != null && response.Items.Count > 0)
+        {
+          return (UserResponse)response.Items[0];
+        }
       }
       catch (Exception e)
       {

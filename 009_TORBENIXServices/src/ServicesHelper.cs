@@ -200,7 +200,8 @@ namespace TORBENIX.Services
           return false;
         }
       }
-      return true;
+      // an error already shown is not shown again, but it is still an error
+      return string.IsNullOrEmpty(message);
     }
 
     ///<summary>

@@ -221,7 +221,7 @@ namespace TORBENIX.Conversion
 
 		#region Constructor
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public Mp4Muxer(TrackType trackType, List<string> filenames, string outputPath, IProgress progress, int curTitle, int maxTitle)
+		public Mp4Muxer(Track trackType, List<string> filenames, string outputPath, IProgress progress, int curTitle, int maxTitle)
 		{
 			uint? bitrate = null;
 
@@ -266,11 +266,11 @@ namespace TORBENIX.Conversion
 			List<string> parameters = new List<string>();
 
 			parameters.Add("-v=2");
-			parameters.Add("-pro=" + trackType.Owner.ProfileType.ToString("d"));
+			parameters.Add("-pro=" + trackType.Owner.Type.ToString("d"));
 			parameters.Add("-type=" + trackType.TrackType.ToString("d"));
 
 			// n counts distinct names only. The first becomes -v and the next four become -a1 to
-			// -a4. The PM values index this list, so the order of the Add calls is fixed.
+			// -a4. DoMux gets the bare names: the PM values index filenames in the same order.
 			int n = 0;
 
 			foreach (string filename in filenames)
@@ -329,18 +329,18 @@ namespace TORBENIX.Conversion
 
 			if (trackType is VideoTrack videoTrack)
 			{
-				Resolution res = videoTrack.ResolutionGet();
+				Resolution res = videoTrack.Resolution;
 
 				// File with wrong Resolution go crash DynamicMux
-				if ((res.Width == 0) && (res.Height == 0))
+				if ((res.X == 0) && (res.Y == 0))
 				{
 					if (filenames[0].Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameHDTV : Lists.MarkerListHumaxHEVC.FileNameHDTV, StringComparison.InvariantCultureIgnoreCase))
-						res = new Resolution(160, 90);
+						res = new Resolution { X = 160, Y = 90 };
 					else if (filenames[0].Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase) : Lists.MarkerListHumaxHEVC.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase))
-						res = new Resolution(104, 58);
+						res = new Resolution { X = 104, Y = 58 };
 				}
 
-				videoTrack.ResolutionSet(res); // Adjust
+				videoTrack.Resolution = res; // Adjust
 			}
 
 			_progress = progress;
@@ -371,7 +371,7 @@ namespace TORBENIX.Conversion
 						n3++;
 				}
 
-				avgVBitRate = (long)(avgVBitRate * 8000.0 * 30 / videoTrack2.Duration.TotalSeconds);
+				avgVBitRate = (long)(avgVBitRate * 8000.0 * 30 / videoTrack2.Duration);
 
 				// This is long division. For example, 300,000,000 net bytes over 600 s give
 				// 120,000,000,000, and with fCount 15,000 the quotient 3,600,000,000 /
@@ -380,60 +380,60 @@ namespace TORBENIX.Conversion
 				_limitTime = (fCount * 8000 * 30 / avgVBitRate) * Timestamp.TicksPerSecond / 30; // Approx to: 40000 ≐ 8000 * 30 / 240000 // Approx to: 62208 ≐ 8000 * 30 / 154638.27
 			}
 
-			// exitCode stays -1 when parameters.Count matches no case. Both branches use
+			// exitCode stays -1 when the number of inputs matches no case. Both branches use
 			// MCPROFILE_DVD.
 			int exitCode = -1;
 			if (_limitTime > 0)
 			{
-				switch (parameters.Count)
+				switch (n + 4) // n input files: 5 = the video alone .. 9 = video and four audio files
 				{
 					case 5:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
 												 mctMPEG2V, 0, null, 0, null, 0, null, 0, null, 0);
 						break;
 					case 6:
 						// Each audio type comes from the matching filenames entry cast to
 						// AudioTrack. Any other profile type throws InvalidCastException.
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 1, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 1, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
 						break;
 					case 7:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 2, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 2, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
 						break;
 					case 8:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 3, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 3, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
 						break;
 					case 9:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 4, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 4, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), filenames[(int)PM.A4], Util.ConvType(((AudioTrack)filenames[4].TryGetProfileType()).TrackType));
 						break;
 				}
 			}
 			else  // mp4
 			{
-				switch (parameters.Count)
+				switch (n + 4) // n input files: 5 = the video alone .. 9 = video and four audio files
 				{
 					case 5:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
 												 mctAAC_RAW, 0, null, 0, null, 0, null, 0, null, 0);
 						break;
 					case 6:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctAAC_RAW, 1, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctAAC_RAW, 1, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
 						break;
 					case 7:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctAAC_RAW, 2, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctAAC_RAW, 2, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
 						break;
 					case 8:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctAAC_RAW, 3, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctAAC_RAW, 3, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
 						break;
 					case 9:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctAAC_RAW, 4, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctAAC_RAW, 4, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), filenames[(int)PM.A4], Util.ConvType(((AudioTrack)filenames[4].TryGetProfileType()).TrackType));
 						break;
 				}
 			}

@@ -220,7 +220,7 @@ namespace TORBENIX.Conversion
 
 		#region Constructor
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public MuxMpeg_MC(TrackType trackType, List<string> filenames, string outputPath, IProgress progress, int curTitle, int maxTitle)
+		public MuxMpeg_MC(Track trackType, List<string> filenames, string outputPath, IProgress progress, int curTitle, int maxTitle)
 		{
 			uint? bitrate = null;
 
@@ -247,9 +247,9 @@ namespace TORBENIX.Conversion
 					ext.Equals(".nal", StringComparison.InvariantCultureIgnoreCase)) && // h264/dgavcindex
 					!trackType.Duration.Equals(TimeSpan.Zero)) // 20.04.18
 				{
-					// The size comes from filenames[0] for whichever entry matched. For example,
-					// 45,000,000 bytes over 30 s give 45,000,000 * 8000 / 30 / 1000 = 12,000,000.
-					bitrate = (uint)(new FileInfo(filenames[0]).Length * 8000.0 / (int)(trackType.Duration.TotalSeconds + 0.5) / 1000);
+					// The size comes from the entry that matched. For example, 45,000,000 bytes
+					// over 30 s give 45,000,000 * 8000 / 30 / 1000 = 12,000,000.
+					bitrate = (uint)(new FileInfo(filenames[i]).Length * 8000.0 / (int)(trackType.Duration.TotalSeconds + 0.5) / 1000);
 					if (bitrate > 16 * 1024 * 1024)
 						bitrate = 16 * 1024 * 1024;
 				}
@@ -266,11 +266,11 @@ namespace TORBENIX.Conversion
 			List<string> parameters = new List<string>();
 
 			parameters.Add("-v=2");
-			parameters.Add("-pro=" + trackType.Owner.ProfileType.ToString("d"));
+			parameters.Add("-pro=" + trackType.Owner.Type.ToString("d"));
 			parameters.Add("-type=" + trackType.TrackType.ToString("d"));
 			
 			// Only distinct names count. The first becomes -v and the next four become -a1 to -a4.
-			// PM indexes this list, so the order of the Add calls matters.
+			// DoMux gets the bare names: PM indexes filenames in the same order.
 			int n = 0;
 
 			foreach (string filename in filenames)
@@ -329,20 +329,20 @@ namespace TORBENIX.Conversion
 
 			if (trackType is VideoTrack videoTrack2)
 			{
-				Resolution res = videoTrack2.ResolutionGet();
+				Resolution res = videoTrack2.Resolution;
 
 				// File with wrong Resolution go crash DynamicMux
-				if ((res.Width == 0) && (res.Height == 0))
+				if ((res.X == 0) && (res.Y == 0))
 				{
 					// Only the Humax marker names get a fallback: 160x90 for HDTV and 104x58 for
 					// the SD PR00000.MP4 path. Other 0x0 values are written back unchanged.
 					if (filenames[0].Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameHDTV : Lists.MarkerListHumaxHEVC.FileNameHDTV, StringComparison.InvariantCultureIgnoreCase))
-						res = new Resolution(160, 90);
+						res = new Resolution { X = 160, Y = 90 };
 					else if (filenames[0].Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase) : Lists.MarkerListHumaxHEVC.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase))
-						res = new Resolution(104, 58);
+						res = new Resolution { X = 104, Y = 58 };
 				}
 				
-				videoTrack2.ResolutionSet(res); // Adjust
+				videoTrack2.Resolution = res; // Adjust
 			}
 
 			_progress = progress;
@@ -372,7 +372,7 @@ namespace TORBENIX.Conversion
 						n3++;
 				}
 
-				avgVBitRate = (long)(avgVBitRate * 8000.0 * 30 / videoTrack3.Duration.TotalSeconds);
+				avgVBitRate = (long)(avgVBitRate * 8000.0 * 30 / videoTrack3.Duration);
 
 				// This is integer division. With fCount 15,000 and avgVBitRate 120,000,000,000,
 				// 3,600,000,000 / 120,000,000,000 gives 0. A zero avgVBitRate throws
@@ -380,59 +380,59 @@ namespace TORBENIX.Conversion
 				_limitTime = (fCount * 8000 * 30 / avgVBitRate) * Timestamp.TicksPerSecond / 30; // Approx to: 40000 ≐ 8000 * 30 / 240000 // Approx to: 62208 ≐ 8000 * 30 / 154638.27
 			}
 
-			// If no case matches parameters.Count, exitCode stays -1 and an error is logged.
+			// If no case matches the number of inputs, exitCode stays -1 and an error is logged.
 			int exitCode = -1;
 			if (_limitTime > 0)
 			{
-				switch (parameters.Count)
+				switch (n + 4) // n input files: 5 = the video alone .. 9 = video and four audio files
 				{
 					case 5:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
 												 mctMPEG2V, 0, null, 0, null, 0, null, 0, null, 0);
 						break;
 					case 6:
 						// Audio types come from casting each filenames entry's profile type to
 						// AudioTrack. Anything else throws InvalidCastException.
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 1, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 1, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
 						break;
 					case 7:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 2, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 2, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
 						break;
 					case 8:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 3, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 3, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
 						break;
 					case 9:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 4, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 4, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), filenames[(int)PM.A4], Util.ConvType(((AudioTrack)filenames[4].TryGetProfileType()).TrackType));
 						break;
 				}
 			}
 			else  // mpeg
 			{
-				switch (parameters.Count)
+				switch (n + 4) // n input files: 5 = the video alone .. 9 = video and four audio files
 				{
 					case 5:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(),
 												 mctMPEG2V, 0, null, 0, null, 0, null, 0, null, 0);
 						break;
 					case 6:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 1, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 1, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), null, 0, null, 0, null, 0);
 						break;
 					case 7:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 2, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 2, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), null, 0, null, 0);
 						break;
 					case 8:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 3, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 3, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
 						break;
 					case 9:
-						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, parameters[(int)PM.Output], parameters[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
-												 mctMPEG2V, 4, parameters[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), parameters[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), parameters[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), null, 0);
+						exitCode = DoMux(@"logfile.not", MCPROFILE_DVD, outputPath, filenames[(int)PM.Video], (int)bitrate.GetValueOrDefault(), 
+												 mctMPEG2V, 4, filenames[(int)PM.A1], Util.ConvType(((AudioTrack)filenames[1].TryGetProfileType()).TrackType), filenames[(int)PM.A2], Util.ConvType(((AudioTrack)filenames[2].TryGetProfileType()).TrackType), filenames[(int)PM.A3], Util.ConvType(((AudioTrack)filenames[3].TryGetProfileType()).TrackType), filenames[(int)PM.A4], Util.ConvType(((AudioTrack)filenames[4].TryGetProfileType()).TrackType));
 						break;
 				}
 			}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using TORBENIX.Basics;
 using TORBENIX.TS;
@@ -32,6 +33,7 @@ namespace TORBENIX.Conversion
 		public PesErrorCheck(long readerPos, TransportPacket tpPes)
 		{
 			ReaderStartPos = readerPos;
+			_bufferStreamPos = readerPos;
 			// Taken from the header of the first packet, which is also added below so its payload
 			// counts.
 			_size = tpPes.PesHeader.GetPacketSize();
@@ -68,8 +70,9 @@ namespace TORBENIX.Conversion
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddTp(TransportPacket tp)
 		{
-			_bufferStream.AddRange(tp.Data);
-			_bufferStreamPos += tp.Data.Length;
+			// Only the payload of a packet belongs to the PES.
+			_bufferStream.AddRange(tp.Data.Skip(tp.PayloadOffset).Take(tp.PayloadLength));
+			_bufferStreamPos += tp.PayloadLength;
 			_timestampEnd = tp.Timestamp;
 		}
 		#endregion

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using TORBENIX.Basics;
+using Tools=TORBENIX.TS.Tools;
 
 namespace TORBENIX.Conversion
 {

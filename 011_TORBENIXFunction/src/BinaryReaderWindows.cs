@@ -7,6 +7,7 @@ using System.Threading;
 using System.IO;
 using TORBENIX.Conversion;
 using TORBENIX.Basics;
+using TORBENIX.Projects; // Settings
 using PvLogiciels.dotNetProtector.Runtime;
 
 namespace TORBENIX.Function

@@ -55,7 +55,13 @@ namespace TORBENIX.Function
         // Get progress interface if Device handling is valid
         _progessInterface = _handling.ProgessInterface();
 
-        TracksRun(_progessInterface.Tracks);
+        // A track loop that stops early ends the job as Canceled (after Cancel) or Failed, not Done.
+        if (!TracksRun((VideoTrackList)_progessInterface.Tracks))
+        {
+          if (_canceled)
+            throw new UserCancelException();
+          throw new InvalidOperationException("TracksRun");
+        }
 
         SetStatusMsg(Settings.Language().Translate("Export_done"));
         _process = 1.0;

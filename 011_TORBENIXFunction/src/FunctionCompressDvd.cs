@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using TORBENIX.Conversion;
 using TORBENIX.Basics;
 
@@ -43,14 +45,41 @@ namespace TORBENIX.Function
       _destFolder = track.IncludePath.EndsWith("\\") ? track.IncludePath : track.IncludePath + "/";
       DoCompressDvd();
 
-      return true;
+      return _compressResult;
     }
 
+    /// <summary>
+    /// Runs Compress32.exe (in the program folder) as child process: source folder, destination folder,
+    /// size in MiB and log file. Cancel kills the child (its id is the job's child process id).
+    /// </summary>
     private void DoCompressDvd()
     {
 #if PROTECT
       WhiteBoxProtection.ExecutedMethod(15754202);
 #endif
+      string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Compress32.exe");
+      Directory.CreateDirectory(Settings.DebugSaveFolder);
+      string log = Path.Combine(Settings.DebugSaveFolder, "Compress32.log");
+      ProcessStartInfo info = new ProcessStartInfo(exe,
+        Quote(_srcFolder) + " " + Quote(_destFolder) + " " + _compressSize + " " + Quote(log));
+      info.UseShellExecute = false;
+      info.CreateNoWindow = true;
+      Logger.Instance.Info("Compress DVD: " + info.FileName + " " + info.Arguments);
+      using (Process child = Process.Start(info))
+      {
+        _curChildProcessId = child.Id;
+        child.WaitForExit();
+        _curChildProcessId = 0;
+        _compressResult = child.ExitCode == 0;
+      }
+      if (_canceled)
+        throw new UserCancelException();
+    }
+
+    private static string Quote(string arg)
+    {
+      // A trailing backslash would escape the closing quote.
+      return "\"" + (arg.EndsWith("\\") ? arg + "\\" : arg) + "\"";
     }
   }
 }

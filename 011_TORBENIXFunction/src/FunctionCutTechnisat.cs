@@ -287,7 +287,7 @@ namespace TORBENIX.Function
       WhiteBoxProtection.ExecutedMethod(-2147483629);
       TechnisatMediaExportSelector selector = new TechnisatMediaExportSelector();
       var selDialog = new PromtWindows(selector, BaseFunctions.ManagedByTD(), "Ok");
-      if ((bool)selDialog.ShowDialog())
+      if (selDialog.ShowDialog() == PromtWindows.Result.First)
       {
         int selectedDeviceId = selector.SelectedDeviceId;
 

@@ -47,6 +47,7 @@ namespace TORBENIX.Function
       {
         ErrorHintList errorHints = new ErrorHintList();
         var br = track.CreateReader();
+        br.Hints = errorHints; // the reader notes the errors it passes
 
         long percentStart = 0;
         bool endTimeFound = false;
@@ -164,7 +165,8 @@ namespace TORBENIX.Function
           errSearchLastSec = localErrSearchLastSec;
 
         track.ErrorHints = errorHints;
-        track.ErrorAreaList = lastChanceErrors;
+        // A copy, so that a later pass adding to lastChanceErrors does not double the stored areas.
+        track.ErrorAreaList = new List<ErrorArea>(lastChanceErrors);
 
 
         // relocate scheduler

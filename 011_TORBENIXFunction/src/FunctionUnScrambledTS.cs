@@ -1,3 +1,9 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TORBENIX.Basics;
+using TORBENIX.Conversion;
+using TORBENIX.Projects;
 using TORBENIX.TS;
 
 namespace TORBENIX.Function {
@@ -12,6 +18,44 @@ namespace TORBENIX.Function {
 
         private string _outputFilename;
         private TSreader _reader;
+
+        /// <summary>
+        /// Copies the recording into &lt;name&gt;_unscrambled.ts in the export folder without its scrambled
+        /// packets. The first ScanSize bytes give the packet statistic that is logged.
+        /// </summary>
+        protected override bool TrackRun(VideoTrack track) {
+            if (!base.TrackRun(track))
+                return false;
+            _outputFilename = Path.Combine(track.IncludePath,
+                Path.GetFileNameWithoutExtension(track.FilenameBase) + "_unscrambled.ts");
+            var statistic = new List<TpStatistic>();
+            long kept = 0, dropped = 0;
+            using (_reader = new TSreader(track.CutFilenameBase))
+            using (FileStream output = new FileStream(_outputFilename, FileMode.Create)) {
+                long position = _reader.Position;
+                byte[] tp;
+                while ((tp = _reader.ReadTp()) != null) {
+                    if (_canceled)
+                        throw new UserCancelException();
+                    TsPacket packet = TsPacket.Parse(tp, 0, position);
+                    position = _reader.Position;
+                    if (packet.Position < ScanSize)
+                        statistic.Add(new TpStatistic { Position = packet.Position, IsScrambled = packet.Scrambled,
+                            HasPayloadStart = packet.PayloadStart, HasPes = packet.PesStreamId >= 0 });
+                    if (packet.Scrambled) {
+                        ++dropped;
+                        continue;
+                    }
+                    output.Write(tp, 0, tp.Length);
+                    ++kept;
+                }
+            }
+            Logger.Instance.Info(string.Format("Unscrambled copy {0}: {1} packets kept, {2} scrambled left out " +
+                "({3} of the first {4} scanned packets scrambled)", _outputFilename, kept, dropped,
+                statistic.Count(s => s.IsScrambled), statistic.Count));
+            track.OutputDecoratedFilenames = new Dictionary<string, string> { { _outputFilename, "" } };
+            return true;
+        }
 
         #region TS paket statistic class
 

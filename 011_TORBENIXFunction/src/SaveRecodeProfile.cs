@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Xml.Serialization;
 using TORBENIX.Basics;
+using TORBENIX.Projects;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
@@ -14,6 +17,41 @@ namespace TORBENIX.Function
         /// </summary>
         private static RecodeProfileSettingList _list;
         private static object thisLock = new object();
+
+        /// <summary>
+        /// The recode profiles of the user, read from RecodeProfiles.xml in the studio's data folder on first use.
+        /// </summary>
+        public static RecodeProfileSettingList Load()
+        {
+            lock (thisLock)
+            {
+                if (_list == null)
+                {
+                    if (File.Exists(FileName))
+                        using (FileStream stream = File.OpenRead(FileName))
+                            _list = (RecodeProfileSettingList)new XmlSerializer(typeof(RecodeProfileSettingList)).Deserialize(stream);
+                    else
+                        _list = new RecodeProfileSettingList { List = new List<RecodeProfileSetting>() };
+                }
+                return _list;
+            }
+        }
+
+        public static void Save(RecodeProfileSettingList list)
+        {
+            lock (thisLock)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                using (FileStream stream = File.Create(FileName))
+                    new XmlSerializer(typeof(RecodeProfileSettingList)).Serialize(stream, list);
+                _list = list;
+            }
+        }
+
+        private static string FileName
+        {
+            get { return Path.Combine(Settings.DataFolder, "RecodeProfiles.xml"); }
+        }
         #endregion
     }
 }

@@ -8,7 +8,7 @@ namespace TORBENIX.Function
     /// Debug form listing scheduler processes; timer1 refreshes listBox1, and the buttons end
     /// either the current process or all processes.
     /// </summary>
-    public class SchedulerDebug : Form
+    public partial class SchedulerDebug : Form
     {
         private IContainer components;
         private Timer timer1;

@@ -46,15 +46,15 @@ namespace TORBENIX.Projects
         [XmlElement]
         public int AacIdIdx
         {
-            get { throw new ApplicationException(); }
-            set { throw new ApplicationException(); }
+            get { return _aacIdIdx; }
+            set { _aacIdIdx = value; }
         }
 
         [XmlElement]
         public int ProfileIdx
         {
-            get { throw new ApplicationException(); }
-            set { throw new ApplicationException(); }
+            get { return _profileIdx; }
+            set { _profileIdx = value; }
         }
 
         /// <summary>
@@ -65,17 +65,23 @@ namespace TORBENIX.Projects
 
         public AacAudioTrack()
         {
-            throw new ApplicationException();
+            TrackType = Projects.TrackType.AacAudio;
+            _profileIdx = (int)AACProfiles._None;
+            _aacIdIdx = (int)AACIds._None;
         }
 
         public override object Clone()
         {
-            throw new ApplicationException();
+            AacAudioTrack result = (AacAudioTrack)base.Clone();
+            result._profileIdx = _profileIdx;
+            result._aacIdIdx = _aacIdIdx;
+            result.IsLATM = IsLATM;
+            return result;
         }
 
         public override string ToString()
         {
-            throw new ApplicationException();
+            return string.Format("AAC{0} {1} {2} {3}Hz", IsLATM ? " LATM" : "", (AACProfiles)_profileIdx, (AACIds)_aacIdIdx, Samplingrate);
         }
     }
 }

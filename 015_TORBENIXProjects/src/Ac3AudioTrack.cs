@@ -138,7 +138,7 @@ DD32                               On    2    DD32              spdif output of 
     /// </summary>
     [XmlElement]
     public Ac3Mode Ac3ChannelMode
-    { get { throw new ApplicationException(); } }
+    { get { return (Ac3Mode)Mode; } }
 
     [XmlElement]
     public LfMode Ac3LfMode { get; set; }
@@ -151,12 +151,15 @@ DD32                               On    2    DD32              spdif output of 
 
     public Ac3AudioTrack()
     {
-      throw new ApplicationException();
+      TrackType = Projects.TrackType.Ac3Audio;
     }
 
     public override object Clone()
     {
-      throw new ApplicationException();
+      Ac3AudioTrack result = (Ac3AudioTrack)base.Clone();
+      result.Ac3LfMode = Ac3LfMode;
+      result.EAC3 = EAC3;
+      return result;
     }
 
     /// <summary>
@@ -164,12 +167,14 @@ DD32                               On    2    DD32              spdif output of 
     /// </summary>
     public override int CompareTo(object obj)
     {
-      throw new ApplicationException();
+      // By language, then by PID.
+      int result = string.Compare(LanguageCode, ((Ac3AudioTrack)obj).LanguageCode, StringComparison.Ordinal);
+      return result != 0 ? result : base.CompareTo(obj);
     }
 
     public override string ToString()
     {
-      throw new ApplicationException();
+      return string.Format("{0} {1} {2} {3}bps {4}Hz", EAC3 ? "E-AC3" : "AC3", Ac3ChannelMode, Ac3LfMode == LfMode.On ? "LFE" : "", Bitrate, Samplingrate);
     }
   }
 

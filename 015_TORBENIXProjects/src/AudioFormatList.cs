@@ -17,7 +17,14 @@ namespace TORBENIX.Projects
 
     public static float ConvertAspectRatio(AspectRatio ar)
     {
-      throw new ApplicationException();
+      switch (ar)
+      {
+        case AspectRatio.AR_Square: return AR_Square;
+        case AspectRatio.AR_4_3: return AR_4_3;
+        case AspectRatio.AR_16_9: return AR_16_9;
+        case AspectRatio.AR_221_1: return AR_221_1;
+        default: return 0f;
+      }
     }
   }
 
@@ -53,43 +60,43 @@ namespace TORBENIX.Projects
     [XmlElement]
     public TrackType AudioType
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _audioType; }
+      set { _audioType = value; }
     }
 
     [XmlElement]
     public int Mode
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _mode; }
+      set { _mode = value; }
     }
 
     [XmlElement]
     public int Bitrate
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _bitrate; }
+      set { _bitrate = value; }
     }
 
     [XmlElement]
     public int Samplingrate
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _samplingrate; }
+      set { _samplingrate = value; }
     }
 
     [XmlElement]
     public Ac3AudioTrack.Ac3Mode Ac3ChannelMode
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _ac3ChannelMode; }
+      set { _ac3ChannelMode = value; }
     }
 
     [XmlElement]
     public Ac3AudioTrack.LfMode Ac3LfMode
     {
-      get { throw new ApplicationException(); }
-      set { throw new ApplicationException(); }
+      get { return _ac3LfMode; }
+      set { _ac3LfMode = value; }
     }
 
     [XmlElement]
@@ -104,23 +111,33 @@ namespace TORBENIX.Projects
     // Constructors
     public AudioFormatArea()
     {
-      throw new ApplicationException();
+      _audioType = TrackType.Unknown;
     }
 
     // fot legacy MakeMKV
     public AudioFormatArea(int mode, int bitrate, int samplingrate)
     {
-      throw new ApplicationException();
+      _audioType = TrackType.MpegAudio;
+      _mode = mode;
+      _bitrate = bitrate;
+      _samplingrate = samplingrate;
     }
 
     public AudioFormatArea(int mode, int aacProfileIndex, int aacIndex, int samplerate, bool isLatm)
     {
-      throw new ApplicationException();
+      _audioType = TrackType.AacAudio;
+      _mode = mode;
+      ProfileIdx = aacProfileIndex;
+      AacIdIdx = aacIndex;
+      _samplingrate = samplerate;
+      AacIsLATM = isLatm;
     }
 
     public AudioFormatArea(TrackType type, int bitrate, int samplingrate)
     {
-      throw new ApplicationException();
+      _audioType = type;
+      _bitrate = bitrate;
+      _samplingrate = samplingrate;
     }
 
     /// <summary>
@@ -128,17 +145,33 @@ namespace TORBENIX.Projects
     /// </summary>
     public AudioFormatArea(Ac3AudioTrack.Ac3Mode channelMode, Ac3AudioTrack.LfMode lfMode, int bitrate, int samplingrate)
     {
-      throw new ApplicationException();
+      _audioType = TrackType.Ac3Audio;
+      _ac3ChannelMode = channelMode;
+      _ac3LfMode = lfMode;
+      _bitrate = bitrate;
+      _samplingrate = samplingrate;
     }
 
     public override object Clone()
     {
-      throw new ApplicationException();
+      AudioFormatArea copy = (AudioFormatArea)base.Clone();
+      copy._audioType = _audioType;
+      copy._mode = _mode;
+      copy._bitrate = _bitrate;
+      copy._samplingrate = _samplingrate;
+      copy._ac3ChannelMode = _ac3ChannelMode;
+      copy._ac3LfMode = _ac3LfMode;
+      copy.AacIdIdx = AacIdIdx;
+      copy.AacIsLATM = AacIsLATM;
+      copy.ProfileIdx = ProfileIdx;
+      return copy;
     }
 
     public override string ToString()
     {
-      throw new ApplicationException();
+      string mode = _audioType == TrackType.Ac3Audio && (int)_ac3ChannelMode >= 0 && (int)_ac3ChannelMode < channelModeMatrix.Length
+        ? channelModeMatrix[(int)_ac3ChannelMode] : _mode.ToString();
+      return string.Format("{0} {1} {2}bps {3}Hz", _audioType, mode, _bitrate, _samplingrate);
     }
 
     /// <summary>
@@ -147,11 +180,19 @@ namespace TORBENIX.Projects
     /// </summary>
     public static bool operator != (AudioFormatArea ts1, AudioFormatArea ts2)
     {
-      throw new ApplicationException();
+      return !(ts1 == ts2);
     }
     public static bool operator ==(AudioFormatArea ts1, AudioFormatArea ts2)
     {
-      throw new ApplicationException();
+      // Equal formats: same type, mode, rates and AC3/AAC details (positions don't count).
+      if (ReferenceEquals(ts1, ts2))
+        return true;
+      if (ReferenceEquals(ts1, null) || ReferenceEquals(ts2, null))
+        return false;
+      return ts1._audioType == ts2._audioType && ts1._mode == ts2._mode && ts1._bitrate == ts2._bitrate &&
+             ts1._samplingrate == ts2._samplingrate && ts1._ac3ChannelMode == ts2._ac3ChannelMode &&
+             ts1._ac3LfMode == ts2._ac3LfMode && ts1.AacIdIdx == ts2.AacIdIdx && ts1.ProfileIdx == ts2.ProfileIdx &&
+             ts1.AacIsLATM == ts2.AacIsLATM;
     }
   }
 
@@ -162,7 +203,13 @@ namespace TORBENIX.Projects
     /// </summary>
     public AudioFormatArea GetAudioFormatArea(Timestamp timestamp)
     {
-      throw new ApplicationException();
+      // The area that holds the time (start included, end excluded), or null.
+      foreach (AudioFormatArea area in this)
+      {
+        if (area.StartTime != null && area.EndTime != null && timestamp >= area.StartTime && timestamp < area.EndTime)
+          return area;
+      }
+      return null;
     }
   }
 

@@ -22,27 +22,32 @@ namespace TORBENIX.Projects
         /// </summary>
         public void Add(AudioSilence item)
         {
-            throw new ApplicationException();
+            base.Add(item);
+            RaiseItemsChanged(item);
         }
 
         public void Insert(int index, AudioSilence item)
         {
-            throw new ApplicationException();
+            base.Insert(index, item);
+            RaiseItemsChanged(item);
         }
 
         public void Clear()
         {
-            throw new ApplicationException();
+            base.Clear();
+            RaiseItemsChanged();
         }
 
         public void RemoveAt(int index)
         {
-            throw new ApplicationException();
+            base.RemoveAt(index);
+            RaiseItemsChanged();
         }
 
         public void Remove(AudioSilence item)
         {
-            throw new ApplicationException();
+            base.Remove(item);
+            RaiseItemsChanged(item);
         }
 
         /// <summary>
@@ -51,17 +56,22 @@ namespace TORBENIX.Projects
         /// </summary>
         public void RaiseItemsChanged()
         {
-            throw new ApplicationException();
+            if (ItemsChanged != null)
+                ItemsChanged(this, new GenericEventArgs<AudioSilence>(null));
         }
 
         public void RaiseItemsChanged(AudioSilence item)
         {
-            throw new ApplicationException();
+            if (ItemsChanged != null)
+                ItemsChanged(this, new GenericEventArgs<AudioSilence>(item));
         }
 
         public object Clone()
         {
-            throw new ApplicationException();
+            AudioSilenceList newObject = new AudioSilenceList();
+            foreach (AudioSilence entry in this)
+                newObject.Add((AudioSilence)entry.Clone());
+            return newObject;
         }
 
         /// <summary>
@@ -69,7 +79,10 @@ namespace TORBENIX.Projects
         /// </summary>
         public List<object> GetObjectList()
         {
-            throw new ApplicationException();
+            List<object> result = new List<object>();
+            foreach (AudioSilence entry in this)
+                result.Add(entry);
+            return result;
         }
 
         /// <summary>
@@ -77,12 +90,16 @@ namespace TORBENIX.Projects
         /// </summary>
         public static AudioSilenceList GetAudioSilenceList(NeutralAreaList list)
         {
-          throw new ApplicationException();
+          // Each neutral area becomes a silence of the same span.
+          AudioSilenceList result = new AudioSilenceList();
+          foreach (BaseArea entry in list)
+            result.Add(new AudioSilence { Start = entry.Start, End = entry.End, StartTime = entry.StartTime, EndTime = entry.EndTime });
+          return result;
         }
 
         public AudioSilenceList()
         {
-            throw new ApplicationException();
+            
         }
     }
 
@@ -99,7 +116,7 @@ namespace TORBENIX.Projects
 
         public AudioSilence()
         {
-            throw new ApplicationException();
+            _name = string.Empty;
         }
 
         /// <summary>
@@ -107,36 +124,52 @@ namespace TORBENIX.Projects
         /// </summary>
         public AudioSilence(long position, TORBENIX.Basics.Timestamp time)
         {
-            throw new ApplicationException();
+            Start = position;
+            End = position;
+            StartTime = time;
+            EndTime = (TORBENIX.Basics.Timestamp)time.Clone();
+            _name = string.Empty;
         }
 
         [XmlAttribute]
         public string Name
         {
-            get { throw new ApplicationException(); }
-            set { throw new ApplicationException(); }
+            get { return _name; }
+            set { _name = value; }
         }
+
+        /// <summary>Play times (ms) of the silence on the cut-down time line.</summary>
+        [XmlIgnore]
+        public double PlayTimeFrom { get; set; }
+
+        [XmlIgnore]
+        public double PlayTimeTo { get; set; }
 
         [XmlAttribute]
         public string ImageFilename
         {
-            get { throw new ApplicationException(); }
-            set { throw new ApplicationException(); }
+            get { return _imageFilename; }
+            set { _imageFilename = value; }
         }
 
         public override string ToString()
         {
-            throw new ApplicationException();
+            return ToString(Message.StandardFormat);
         }
 
         public override string ToString(string format)
         {
-            throw new ApplicationException();
+            return (string.IsNullOrEmpty(_name) ? "" : _name + ": ") + StartTime.ToString(format) + " - " + EndTime.ToString(format);
         }
 
         public override object Clone()
         {
-            throw new ApplicationException();
+            AudioSilence newObject = (AudioSilence)base.Clone();
+            newObject._name = _name;
+            newObject._imageFilename = _imageFilename;
+            newObject.PlayTimeFrom = PlayTimeFrom;
+            newObject.PlayTimeTo = PlayTimeTo;
+            return newObject;
         }
 
         /// <summary>
@@ -145,7 +178,7 @@ namespace TORBENIX.Projects
         /// </summary>
         public int CompareTo(object obj)
         {
-            throw new ApplicationException();
+            return base.CompareTo(obj);
         }
     }
 }

@@ -71,6 +71,24 @@ namespace TORBENIX.Projects
     /// <summary>
     /// Deep copy: each track is cloned, so changes to the copy do not reach this list's tracks.
     /// </summary>
+    /// <summary>The list has tracks to make a key of.</summary>
+    public bool HasKey
+    {
+      get { return Count > 0; }
+    }
+
+    /// <summary>Key of the audio set: type and language of each track.</summary>
+    public string Key
+    {
+      get
+      {
+        List<string> parts = new List<string>();
+        foreach (AudioTrack track in this)
+          parts.Add(track.AudioType + ":" + track.LanguageCode);
+        return string.Join(";", parts);
+      }
+    }
+
     public object Clone()
     {
       AudioTrackList newTrackList = new AudioTrackList();

@@ -23,7 +23,11 @@ namespace TORBENIX.Projects
     #endregion
 
     #region Constructor
-    
+
+    public BaseAreaList()
+    {
+    }
+
     public BaseAreaList(VideoTrack parentVideo)
     {
       _parentVideoTrack = parentVideo;

@@ -29,7 +29,7 @@ namespace TORBENIX.Projects
 
         public CamcorderInfo()
         {
-            throw new ApplicationException();
+            WraparoundInfo = new CutList();
         }
     }
 }

@@ -83,6 +83,23 @@ namespace TORBENIX.Projects
 		/// appearance. Areas [0,10], [20,30] and [40,50] give Chapter 01 at 20 and Chapter 02 at
 		/// 40.
 		/// </summary>
+    /// <summary>A chapter starts at this time.</summary>
+    public bool ContainsTime(Timestamp time)
+    {
+      return Exists(c => c.StartTime != null && c.StartTime.Ticks == time.Ticks);
+    }
+
+    /// <summary>Adds a chapter at the time, before the first chapter that starts later.</summary>
+    public void AddSortedByTime(Timestamp time, string title)
+    {
+      Chapter chapter = new Chapter(time.TotalMSeconds, time) { Name = title, NameChapter = title };
+      int index = FindIndex(c => c.StartTime != null && c.StartTime.Ticks > time.Ticks);
+      if (index < 0)
+        Add(chapter);
+      else
+        Insert(index, chapter);
+    }
+
 		public static ChapterList GetChapterList(NeutralAreaList list)
 		{
 			ChapterList result = new ChapterList();

@@ -76,7 +76,7 @@ namespace TORBENIX.Projects
         }
 
         private static object lockSnapshot = new object();
-        private static BitmapSource _currentPositionSnapshot;
+        private static object _currentPositionSnapshot;
 
         public static BitmapSource CurrentPositionSnapshot
         {
@@ -87,7 +87,7 @@ namespace TORBENIX.Projects
                 Monitor.Enter(syncRoot = Context.lockSnapshot);
                 try
                 {
-                    currentPositionSnapshot = Context._currentPositionSnapshot;
+                    currentPositionSnapshot = (BitmapSource)Context._currentPositionSnapshot;
                 }
                 finally
                 {

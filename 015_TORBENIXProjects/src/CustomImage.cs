@@ -12,8 +12,31 @@ namespace TORBENIX.Projects
     {
         private Image _image;
 
+        private readonly Action _onChange;
+        private readonly CustomDictionary<string, byte[]> _images;
+        private readonly Func<bool> _isValid;
+
         public CustomImage()
         {
+        }
+
+        /// <summary>An image that reports each change of it.</summary>
+        public CustomImage(Action onChange)
+        {
+            this._onChange = onChange;
+        }
+
+        /// <summary>An image made of named data blocks, valid while isValid says so.</summary>
+        public CustomImage(CustomDictionary<string, byte[]> images, Func<bool> isValid)
+        {
+            this._images = images;
+            this._isValid = isValid;
+        }
+
+        /// <summary>The named data blocks of the image (null for a plain image).</summary>
+        public CustomDictionary<string, byte[]> Images
+        {
+            get { return (this._isValid == null || this._isValid()) ? this._images : null; }
         }
 
         /// <summary>
@@ -73,6 +96,8 @@ namespace TORBENIX.Projects
             set
             {
                 this._image = value;
+                if (this._onChange != null)
+                    this._onChange();
             }
         }
 

@@ -8,7 +8,7 @@ using TORBENIX.Basics;
 
 namespace TORBENIX.Projects
 {
-	public class ErrorArea : BaseArea
+	public partial class ErrorArea : BaseArea
 	{
 		/// <summary>
 		/// ID is a fresh GUID per instance and is not serialized, so it changes after every reload.

@@ -1,5 +1,6 @@
 using System.Runtime.Remoting.Lifetime;
 using System.Windows;
+using System.Xml.Serialization;
 using TORBENIX.Gui;
 using TORBENIX.Resources;
 
@@ -16,6 +17,7 @@ namespace TORBENIX.Projects
         /// These numbers do not match those of the encoder products, so map explicitly.
         /// </summary>
         AR_Square = 1,
+        [XmlIgnore] AspectRatio_1_1 = AR_Square,
         AR_4_3 = 2,
         AR_16_9 = 3,
         AR_221_1 = 4,
@@ -35,6 +37,8 @@ namespace TORBENIX.Projects
         /// be used as an exact rate.
         /// </summary>
         FPS_23_97 = 2300,		// 24 * 1000 / 1001
+        [XmlIgnore] FPS_23_976 = FPS_23_97,
+        [XmlIgnore] Unknown = FPS_NA,
         FPS_25 = 2500,
         FPS_24 = 2400,
         FPS_29_97 = 2900,		// 30 * 1000 / 1001
@@ -55,6 +59,7 @@ namespace TORBENIX.Projects
         /// M2TS, which adds 4 bytes to each packet.
         /// </summary>
         TS = 188,
-        M2TS = 192
+        M2TS = 192,
+        [XmlIgnore] DefaultSize = TS
     };
 }

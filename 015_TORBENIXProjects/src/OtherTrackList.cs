@@ -32,6 +32,21 @@ namespace TORBENIX.Projects
     /// <summary>
     /// Deep copy, with each track cloned.
     /// </summary>
+    public bool HasTeletext
+    {
+      get { return Exists(t => t is TeletextTrack); }
+    }
+
+    public bool HasSubtitles
+    {
+      get { return Exists(t => t is SubtitleTrack); }
+    }
+
+    public bool HasBdSubtitles
+    {
+      get { return Exists(t => t is BdSubtitleTrack); }
+    }
+
     public object Clone()
     {
       OtherTrackList newTrackList = new OtherTrackList();

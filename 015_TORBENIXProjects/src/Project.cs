@@ -12,7 +12,7 @@ namespace TORBENIX.Projects
 {
 	[XmlRoot]
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
-	public class Project : ICloneable
+	public partial class Project : ICloneable
 	{
 		private object lockRecording = new object();
 		private VideoTrack _recording;

@@ -49,6 +49,8 @@ namespace TORBENIX.Projects
             // Set the list before anything touches the tracks, because the VideoTracks setter
             // dereferences the new list.
             Projects.ProjectManager.Current.VideoTracks = new VideoTrackList();
+            Projects.ProjectManager.Current.Menu = new DiskMenu();
+            Projects.ProjectManager.Current.DiskMenus = new MenuList();
             Projects.ProjectManager.Current.Name = projectName;
             Projects.ProjectManager.Current.Type = type;
 
@@ -202,10 +204,11 @@ namespace TORBENIX.Projects
         }
 
         /// <summary>
-        /// Shows the loading dialog, then loads the project only when a different one is current.
-        /// Track and menu names are resolved first in the project folder and then in MEDIA.
+        /// Opens the loading window (when the host program creates windows), closed again once the
+        /// load is done.
         /// </summary>
-        public static void Load(string projectName)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object OpenLoadingWindow()
         {
             GuiWorkerInterface.Status = GuiWorkerInterface.StatusEnum.Request;
             GuiWorkerInterface.MsgButtons = MessageBoxButton.OK;
@@ -213,7 +216,24 @@ namespace TORBENIX.Projects
             GuiWorkerInterface.WaitingText = "Loading projects...";
             LoadingWindow loadingWindow = (LoadingWindow)AppResource.AppHandler.IWindow.CreateWindow(AppResource.AppHandler.HWindow, typeof(LoadingWindow), null, "Loading project");
             loadingWindow.SetOwnerWindow(Application.Current.MainWindow);
-            loadingWindow.ShowDialog();
+            loadingWindow.Show();
+            return loadingWindow;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void CloseLoadingWindow(object loadingWindow)
+        {
+            GuiWorkerInterface.Status = GuiWorkerInterface.StatusEnum.Response;
+            ((LoadingWindow)loadingWindow).Close();
+        }
+
+        /// <summary>
+        /// Shows the loading window while it loads the project, only when a different one is
+        /// current. Track and menu names are resolved first in the project folder and then in MEDIA.
+        /// </summary>
+        public static void Load(string projectName)
+        {
+            object loadingWindow = AppResource.AppHandler.IWindow != null ? ProjectManager.OpenLoadingWindow() : null;
             // Reloading the project that is already current does nothing except reset the
             // selection at the end.
             if (Projects.ProjectManager.Current == null || Projects.ProjectManager.Current.Name != projectName)
@@ -353,6 +373,10 @@ namespace TORBENIX.Projects
             // Runs whether or not a load happened, so the selection always resets to index 0.
             Context.SelectedRecordings.Clear();
             Context.SelectedRecordings.SelectIndex(0);
+            if (loadingWindow != null)
+            {
+                ProjectManager.CloseLoadingWindow(loadingWindow);
+            }
         }
 
         public static void DeleteAutosave()
@@ -485,7 +509,10 @@ namespace TORBENIX.Projects
                             // are created from the name with spaces kept, so the two can differ.
                             if (Directory.Exists(Path.Combine(ProjectManager.PROJECTS, projectName.Replace(" ", ""))))
                             {
+                                // Delete closes the open project; it is the one being saved, so it stays current.
+                                Project saving = ProjectManager.Current;
                                 ProjectManager.Delete(projectName.Replace(" ", ""));
+                                ProjectManager.Current = saving;
                             }
                         }
                         ProjectManager.Current.Name = projectName;
@@ -559,7 +586,7 @@ namespace TORBENIX.Projects
                             if (Directory.EnumerateFiles(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower())).Count<string>() == 0)
                             {
                                 Directory.Delete(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower()));
-                                MessageBox.Show(ResourceUtil.GetGuiText("CommonWarningNotSaved"), "", MessageBoxButton.OK, MessageBoxImage.Hand);
+                                ProjectManager.ShowNotSavedWarning();
                                 return;
                             }
                         }
@@ -574,9 +601,18 @@ namespace TORBENIX.Projects
             Logger.Log("SaveAs ===== Project saved in " + stopwatch.ElapsedMilliseconds + "ms =====");
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ShowNotSavedWarning()
+        {
+            MessageBox.Show(ResourceUtil.GetGuiText("CommonWarningNotSaved"), "", MessageBoxButton.OK, MessageBoxImage.Hand);
+        }
+
+        /// <summary>
+        /// Saves the current project under its own name.
+        /// </summary>
         public static void Save()
         {
-            ProjectManager.SaveAs("");
+            ProjectManager.SaveAs(ProjectManager.Current != null ? ProjectManager.Current.Name : "");
         }
 
         public static void AutoSave()
@@ -758,7 +794,7 @@ namespace TORBENIX.Projects
                     }
                 }
             }
-            else if (Directory.Exists(Path.Combine(fileName, "ProjectManager.InfoFileName")))
+            else if (Directory.Exists(Path.Combine(fileName, ProjectManager.InfoFileName)))
             {
                 videoTrackList.Add(ProjectManager.CreateVideoTrack(fileName));
                 if (Projects.ProjectManager.Current.Name == null)
@@ -825,7 +861,7 @@ namespace TORBENIX.Projects
                     else
                     {
                         DirectoryInfo directoryInfo = new DirectoryInfo(text);
-                        if (directoryInfo.Exists && Directory.Exists(Path.Combine(text, "ProjectManager.InfoFileName")))
+                        if (directoryInfo.Exists && Directory.Exists(Path.Combine(text, ProjectManager.InfoFileName)))
                         {
                             videoTrackList.Add(ProjectManager.CreateVideoTrack(text));
                         }
@@ -1356,7 +1392,7 @@ namespace TORBENIX.Projects
         /// </summary>
         private static string[] FindCorrespondingRecordingFiles(string file)
         {
-            if (Directory.Exists(file) && Directory.Exists(Path.Combine(file, "ProjectManager.InfoFileName")))
+            if (Directory.Exists(file) && Directory.Exists(Path.Combine(file, ProjectManager.InfoFileName)))
             {
                 foreach (VideoTrack current in ProjectManager.Current.VideoTracks)
                 {

@@ -362,7 +362,7 @@ namespace TORBENIX.Projects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Test(VideoTrack video)
         {
-            var teletextTrackList = TeletextTrack.ReadFromPRG(Path.Combine(Settings.PreviewsLocation, video.FingerPrint + ".prg"));
+            var teletextTrackList = TeletextTrack.ReadFromPRG(System.IO.Path.Combine(Settings.PreviewsLocation, video.FingerPrint + ".prg"));
             
             CustomDictionary<String, byte[]> customDictionary = new CustomDictionary<string, byte[]>();
             customDictionary.Add(Mpg.ToString(), teletextTrackList.ToBytes);
@@ -669,6 +669,45 @@ namespace TORBENIX.Projects
         public bool IsInterlaced;
 
         #endregion 
+
+        public Resolution(int width, int height)
+        {
+            X = width;
+            Y = height;
+            IsInterlaced = false;
+        }
+
+        [XmlIgnore]
+        public int Width { get { return X; } }
+
+        [XmlIgnore]
+        public int Height { get { return Y; } }
+
+        /// <summary>No size known.</summary>
+        public bool IsNull()
+        {
+            return X == 0 && Y == 0;
+        }
+
+        public static bool operator ==(Resolution a, Resolution b)
+        {
+            return a.X == b.X && a.Y == b.Y && a.IsInterlaced == b.IsInterlaced;
+        }
+
+        public static bool operator !=(Resolution a, Resolution b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Resolution && this == (Resolution)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X * 10000 + Y;
+        }
     }
 
     #endregion Other classes/structs
@@ -728,6 +767,18 @@ namespace TORBENIX.Projects
         }
 
         #endregion Properties
+
+        /// <summary>The teletext data of a recording, as the .prg file holds it.</summary>
+        public class PrgData
+        {
+            public byte[] ToBytes { get; set; }
+        }
+
+        /// <summary>Reads a .prg file; a missing file gives no bytes.</summary>
+        public static PrgData ReadFromPRG(string path)
+        {
+            return new PrgData { ToBytes = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0] };
+        }
     }
 
     /// <summary>
@@ -988,6 +1039,48 @@ namespace TORBENIX.Projects
 
         [XmlElement]
         public bool ContainsUnsupportedVideo { get; set; }
+
+        /// <summary>Seconds the format lasts.</summary>
+        [XmlIgnore]
+        public double DurationSec
+        {
+            get { return (StartTime == null || EndTime == null) ? 0.0 : EndTime.ToDouble() - StartTime.ToDouble(); }
+        }
+
+        [XmlIgnore]
+        public FramesPerSecond FramesPerSecond
+        {
+            get { return _fps; }
+            set { _fps = value; }
+        }
+
+        [XmlIgnore]
+        public int Width { get { return _resolution.X; } }
+
+        [XmlIgnore]
+        public int Height { get { return _resolution.Y; } }
+
+        [XmlIgnore]
+        public bool IsProgressive { get { return !_resolution.IsInterlaced; } }
+
+        /// <summary>Same picture format (size, rate, aspect ratio).</summary>
+        public bool SameFormat(VideoFormatArea other)
+        {
+            return other != null && _resolution == other._resolution && _fps == other._fps && _ar == other._ar;
+        }
+
+        public override object Clone()
+        {
+            VideoFormatArea copy = (VideoFormatArea)base.Clone();
+            copy._ar = _ar;
+            copy._fps = _fps;
+            copy._resolution = _resolution;
+            copy._pid = _pid;
+            copy.PreviewAR = PreviewAR;
+            copy.IsRadio = IsRadio;
+            copy.ContainsUnsupportedVideo = ContainsUnsupportedVideo;
+            return copy;
+        }
         #endregion
     }
 
@@ -997,6 +1090,77 @@ namespace TORBENIX.Projects
     /// </summary>
     public class VideoFormatList : BaseAreaList<VideoFormatArea, VideoFormatList> 
     {
+        /// <summary>Text of the formats for the GUI.</summary>
+        [XmlIgnore]
+        public string Description { get; set; }
+
+        /// <summary>The format changes within the recording.</summary>
+        public bool HasFormatChange
+        {
+            get
+            {
+                for (int i = 1; i < Count; i++)
+                    if (!this[i].SameFormat(this[i - 1]))
+                        return true;
+                return false;
+            }
+        }
+
+        /// <summary>Some part has no picture format.</summary>
+        public bool HasMissingOrIntransigentFormat
+        {
+            get { return Exists(a => a.Resolution.IsNull() || a.FPS == FramesPerSecond.FPS_NA); }
+        }
+
+        /// <summary>Error when no part has a format, Warning when some have none.</summary>
+        public SeriousErrorEnum MissingOrIntransigentPicgture
+        {
+            get
+            {
+                int missing = FindAll(a => a.Resolution.IsNull() || a.FPS == FramesPerSecond.FPS_NA).Count;
+                if (missing == 0)
+                    return SeriousErrorEnum.None;
+                return missing == Count ? SeriousErrorEnum.Error : SeriousErrorEnum.Warning;
+            }
+        }
+
+        /// <summary>Start times of the parts whose format differs from the part before.</summary>
+        public bool GetQualityChanges(out List<TimeSpan> changes)
+        {
+            changes = new List<TimeSpan>();
+            for (int i = 1; i < Count; i++)
+                if (!this[i].SameFormat(this[i - 1]) && this[i].StartTime != null)
+                    changes.Add(this[i].StartTime.ToTimeSpan());
+            return changes.Count > 0;
+        }
+
+        /// <summary>
+        /// The formats of the kept parts of the cut list, moved onto the cut-down time line.
+        /// </summary>
+        public static VideoFormatList OfCutList(VideoFormatList formats, CutList cuts)
+        {
+            VideoFormatList result = new VideoFormatList();
+            if (formats == null)
+                return result;
+            result._parentVideoTrack = formats._parentVideoTrack;
+            result.Description = formats.Description;
+            long offset = 0;
+            foreach (CutArea cut in cuts)
+            {
+                foreach (VideoFormatArea format in formats)
+                {
+                    if (format.End > cut.Start && format.Start < cut.End)
+                    {
+                        VideoFormatArea moved = (VideoFormatArea)format.Clone();
+                        moved.Start = Math.Max(format.Start, cut.Start) - cut.Start + offset;
+                        moved.End = Math.Min(format.End, cut.End) - cut.Start + offset;
+                        result.Add(moved);
+                    }
+                }
+                offset += cut.Length;
+            }
+            return result;
+        }
     }
     #endregion Classes
 }

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Xml.Serialization;
 
 namespace TORBENIX.Projects
 {
@@ -39,6 +40,19 @@ namespace TORBENIX.Projects
 		/// XML.
 		/// </summary>
 		Helper_AacLATMAudio=1000,		// Wird nicht im Projekt gespeichert
+
+		// Names the callers use, on the numbers above (stored values stay the same; XML keeps the names above).
+		[XmlIgnore] None=Unknown,
+		[XmlIgnore] Other=Unknown,
+		[XmlIgnore] Mp2=MpegAudio,
+		[XmlIgnore] AC3=Ac3Audio,
+		[XmlIgnore] Dts=DtsAudio,
+		[XmlIgnore] EAc3=EAc3Audio,
+		[XmlIgnore] H265=H265Video,
+		[XmlIgnore] Subtitle=DvbSubtitle,
+		[XmlIgnore] GraphicSubtitle=DvbSubtitle,
+		[XmlIgnore] BdSubtitle=BluRaySubtitle,
+		[XmlIgnore] Cat=Encrypted,	// conditional access table: the stream is encrypted
 	};
 
 }

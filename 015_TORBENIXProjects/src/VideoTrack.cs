@@ -18,13 +18,13 @@ using TORBENIX.Converter;
 namespace TORBENIX.Projects
 {
     [XmlRoot]
-    public class VideoTrack : Track, IComparable
+    public partial class VideoTrack : Track, IComparable
     {
         private List<object> _definitionList;
-        private BitmapSource _firstImageAsBitmap;
-        private BitmapSource _previewImageAsBitmap;
+        private object _firstImageAsBitmap;
+        private object _previewImageAsBitmap;
         [XmlIgnore]
-        private static List<BitmapSource> FormatIcons;
+        private static List<object> FormatIcons;
         [XmlElement]
         public string UpnpUrl;
         [XmlElement]
@@ -284,7 +284,7 @@ namespace TORBENIX.Projects
                     bmp.EndInit();
                     this._firstImageAsBitmap = bmp;
                 }
-                return this._firstImageAsBitmap;
+                return (BitmapSource)this._firstImageAsBitmap;
             }
         }
         #endregion
@@ -304,7 +304,7 @@ namespace TORBENIX.Projects
                     bmp.EndInit();   
                     this._previewImageAsBitmap = bmp;   
                 }
-                return this._previewImageAsBitmap;
+                return (BitmapSource)this._previewImageAsBitmap;
             }
         }
         #endregion
@@ -352,7 +352,7 @@ namespace TORBENIX.Projects
         {
             if (VideoTrack.FormatIcons == null)
             {
-                VideoTrack.FormatIcons = new List<BitmapSource>();
+                VideoTrack.FormatIcons = new List<object>();
 
                 string folder = Basics.ApplicationContext.ResourcesFolderPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar + "missingFormat";
                 if (Directory.Exists(folder))
@@ -372,7 +372,7 @@ namespace TORBENIX.Projects
                         }
                         catch (Exception exc)
                         {
-                            new Log("Cant open icon from file '" + file + "', " + exc.Message + ", " + FormatException.GetDetailedReason(exc));
+                            Logger.Log("Cant open icon from file '" + file + "', " + exc.Message + ", " + FormatException.GetDetailedReason(exc));
                         }
                     }
                 }
@@ -388,7 +388,7 @@ namespace TORBENIX.Projects
                 VideoTrack.LoadIcons();
 
                 if (this.FormatList == null)
-                    return VideoTrack.FormatIcons[0];
+                    return (BitmapSource)VideoTrack.FormatIcons[0];
 
                 if (this.FormatList.HasMissingOrIntransigentFormat)
                 {
@@ -396,16 +396,16 @@ namespace TORBENIX.Projects
                     switch (this.FormatList.MissingOrIntransigentPicgture)
                     {
                         case SeriousErrorEnum.Warning:
-                            return VideoTrack.FormatIcons[3];
+                            return (BitmapSource)VideoTrack.FormatIcons[3];
 
                         case SeriousErrorEnum.Error:
-                            return VideoTrack.FormatIcons[2];
+                            return (BitmapSource)VideoTrack.FormatIcons[2];
                     }
                 }
                 if (this.FormatList.HasFormatChange)
-                    return VideoTrack.FormatIcons[1];
+                    return (BitmapSource)VideoTrack.FormatIcons[1];
 
-                return VideoTrack.FormatIcons[0];
+                return (BitmapSource)VideoTrack.FormatIcons[0];
             }
         }
         #endregion
@@ -477,7 +477,7 @@ namespace TORBENIX.Projects
         {
             if (File.Exists(fileName) == false)
             {
-                new Log("VideoTrack loaded - Class calls Initialize() because file '" + fileName + "' doesn't exist and should be created.");
+                Logger.Log("VideoTrack loaded - Class calls Initialize() because file '" + fileName + "' doesn't exist and should be created.");
                 return VideoTrack.Initialize();
             }
 
@@ -488,7 +488,7 @@ namespace TORBENIX.Projects
                 #region set FolderPath
                 videoTrack.FolderPath = FolderHelper.GetParentFolderBySplittingPath(fileName);
 
-                new Log("set FolderPath: " + videoTrack.FolderPath);
+                Logger.Log("set FolderPath: " + videoTrack.FolderPath);
                 #endregion
                 return videoTrack;
             }
@@ -499,7 +499,7 @@ namespace TORBENIX.Projects
                 #region set FolderPath
                 videoTrack.FolderPath = FolderHelper.GetParentFolderBySplittingPath(fileName);
 
-                new Log("set FolderPath: " + videoTrack.FolderPath);
+                Logger.Log("set FolderPath: " + videoTrack.FolderPath);
                 #endregion
                 return videoTrack;
             }
@@ -515,11 +515,11 @@ namespace TORBENIX.Projects
         {
             if (this.RecordingMetadata == null)
             {
-                new Log("ERROR: can't SaveRecodingInfoInRecordingMetadata because there is no RecordingMetadata in this VideoTrack");
+                Logger.Log("ERROR: can't SaveRecodingInfoInRecordingMetadata because there is no RecordingMetadata in this VideoTrack");
                 return;
             }
 
-            new Log("Update Recoding-Infos for '" + this.FolderPath + "'");
+            Logger.Log("Update Recoding-Infos for '" + this.FolderPath + "'");
 
             //Music-Key
             if (this.AudioTracks.HasKey && this.RecordingMetadata.MusicKey != this.AudioTracks.Key)
@@ -576,13 +576,12 @@ namespace TORBENIX.Projects
             }
 
             //Duration
-            if (this.RecordingMetadata.Duration != null)
             {
                 Timestamp tmp = (Timestamp)this.Duration;
-                // The stored duration is only ever raised, never lowered.
-                if (this.RecordingMetadata.Duration.Value.Length < tmp.Length)
+                // The stored duration (whole seconds) is only ever raised, never lowered.
+                if (this.RecordingMetadata.Duration < (int)tmp.ToDouble())
                 {
-                    this.RecordingMetadata.Duration.Value = tmp;
+                    this.RecordingMetadata.Duration = (int)tmp.ToDouble();
                     this.recalcDefinitionList(); // bluerayName etc musst updated
                 }
             }
@@ -607,7 +606,7 @@ namespace TORBENIX.Projects
                 List<TimeSpan> values = new List<TimeSpan>();
 
                 for (int j = 0; j < this.CutList.Count; j++)
-                    values.Add(this.CutList[j].Start.ToTimeSpan());
+                    values.Add(this.CutList[j].StartTime.ToTimeSpan());
 
                 this.RecordingMetadata.CutList = values;
             }
@@ -624,7 +623,7 @@ namespace TORBENIX.Projects
                 List<TimeSpan> values = new List<TimeSpan>();
 
                 for (int j = 0; j < this.ErrorList.Count; j++)
-                    values.Add(this.ErrorList[j].Start.ToTimeSpan());
+                    values.Add(this.ErrorList[j].StartTime.ToTimeSpan());
 
                 this.RecordingMetadata.ErrorList = values;
             }
@@ -639,7 +638,7 @@ namespace TORBENIX.Projects
                 List<TimeSpan> values = new List<TimeSpan>();
 
                 for (int j = 0; j < this.AudioSilenceList.Count; j++)
-                    values.Add(this.AudioSilenceList[j].Start.ToTimeSpan());
+                    values.Add(this.AudioSilenceList[j].StartTime.ToTimeSpan());
 
                 this.RecordingMetadata.AudioSilenceList = values;
             }
@@ -654,7 +653,7 @@ namespace TORBENIX.Projects
                 List<TimeSpan> values = new List<TimeSpan>();
 
                 for (int j = 0; j < this.CutByAudioSilenceList.Count; j++)
-                    values.Add(this.CutByAudioSilenceList[j].Start.ToTimeSpan());
+                    values.Add(this.CutByAudioSilenceList[j].StartTime.ToTimeSpan());
 
                 this.RecordingMetadata.CutByAudioSilenceList = values;
             }
@@ -691,19 +690,19 @@ namespace TORBENIX.Projects
                     {
                         long currFilePos = Convert.ToInt64(this.FileSegments[i]);
 
-                        if (currFilePos == endPos + PacketSize.DefaultSize)
+                        if (currFilePos == endPos + (int)PacketSize.DefaultSize)
                         {
                             endPos = currFilePos; //merge chunks when the are one after another
                         }
                         else
                         {
-                            length += (endPos - startPos + PacketSize.DefaultSize);
+                            length += (endPos - startPos + (int)PacketSize.DefaultSize);
 
                             startPos = currFilePos;
                             endPos = currFilePos;
                         }
                     }
-                    length += (endPos - startPos + PacketSize.DefaultSize);
+                    length += (endPos - startPos + (int)PacketSize.DefaultSize);
                 }
                 else
                 {
@@ -1040,7 +1039,7 @@ namespace TORBENIX.Projects
                     CutArea currCutArea = this.CutList[i];
                     CutArea prevCutArea = this.CutList[i - 1];
 
-                    if (currCutArea.Start.Ticks < prevCutArea.End.Ticks)
+                    if (currCutArea.StartTime.Ticks < prevCutArea.EndTime.Ticks)
                     {
                         prevCutArea.PlayTimeTo = prevCutArea.PlayTimeFrom;
 
@@ -1048,28 +1047,29 @@ namespace TORBENIX.Projects
                         // timeDiff is negative and the subtraction moves PlayTimeFrom later.
                         // Example: a previous end of 50,000 ticks and a current start of 30,000
                         // ticks give -2.0, so PlayTimeFrom grows by 2.0.
-                        double timeDiff = (this.CutList[i].Start.Ticks - this.CutList[i - 1].End.Ticks) / 10000.0;
+                        double timeDiff = (this.CutList[i].StartTime.Ticks - this.CutList[i - 1].EndTime.Ticks) / 10000.0;
                         currCutArea.PlayTimeFrom -= timeDiff;
                     }
                     // A cut that lies wholly inside the previous one is folded into it: the
                     // previous cut takes this cut's End and PlayTimeTo, and this cut is dropped.
-                    if (currCutArea.End.Ticks < prevCutArea.End.Ticks)
+                    if (currCutArea.EndTime.Ticks < prevCutArea.EndTime.Ticks)
                     {
                         prevCutArea.End = currCutArea.End;
+                        prevCutArea.EndTime = currCutArea.EndTime;
                         prevCutArea.PlayTimeTo = currCutArea.PlayTimeTo;
                         this.CutList.RemoveAt(i);
                         continue;
                     }
                     // When two cuts share a start, the earlier entry is removed and the current
                     // one stays in its place.
-                    if (currCutArea.Start.Ticks == prevCutArea.Start.Ticks)
+                    if (currCutArea.StartTime.Ticks == prevCutArea.StartTime.Ticks)
                     {
                         this.CutList.RemoveAt(i - 1);
                     }
                 }
 
                 //skip last CutArea with zero length
-                if (this.CutList[this.CutList.Count - 1].End.Ticks - this.CutList[this.CutList.Count - 1].Start.Ticks <= 2 * Timestamp.TICKS_PER.GOP_IN_SECONDS)
+                if (this.CutList[this.CutList.Count - 1].EndTime.Ticks - this.CutList[this.CutList.Count - 1].StartTime.Ticks <= 2 * Timestamp.TICKS_PER.GOP_IN_SECONDS)
                 {
                     this.Separator = this.CutList[this.CutList.Count - 1].Title;
                     this.CutList.RemoveAt(this.CutList.Count - 1);
@@ -1081,31 +1081,32 @@ namespace TORBENIX.Projects
                 //renew Playtime
                 for (int i = this.AudioSilenceList.Count - 1; i > 0; i--)
                 {
-                    SilenceArea currSilenceArea = this.AudioSilenceList[i];
-                    SilenceArea prevSilenceArea = this.AudioSilenceList[i - 1];
+                    AudioSilence currSilenceArea = this.AudioSilenceList[i];
+                    AudioSilence prevSilenceArea = this.AudioSilenceList[i - 1];
 
-                    if (currSilenceArea.Start.Ticks < prevSilenceArea.End.Ticks)
+                    if (currSilenceArea.StartTime.Ticks < prevSilenceArea.EndTime.Ticks)
                     {
                         prevSilenceArea.PlayTimeTo = prevSilenceArea.PlayTimeFrom;
 
-                        double timeDiff = (this.AudioSilenceList[i].Start.Ticks - this.AudioSilenceList[i - 1].End.Ticks) / 10000.0;
+                        double timeDiff = (this.AudioSilenceList[i].StartTime.Ticks - this.AudioSilenceList[i - 1].EndTime.Ticks) / 10000.0;
                         currSilenceArea.PlayTimeFrom -= timeDiff;
                     }
-                    if (currSilenceArea.End.Ticks < prevSilenceArea.End.Ticks)
+                    if (currSilenceArea.EndTime.Ticks < prevSilenceArea.EndTime.Ticks)
                     {
                         prevSilenceArea.End = currSilenceArea.End;
+                        prevSilenceArea.EndTime = currSilenceArea.EndTime;
                         prevSilenceArea.PlayTimeTo = currSilenceArea.PlayTimeTo;
                         this.AudioSilenceList.RemoveAt(i);
                         continue;
                     }
-                    if (currSilenceArea.Start.Ticks == prevSilenceArea.Start.Ticks)
+                    if (currSilenceArea.StartTime.Ticks == prevSilenceArea.StartTime.Ticks)
                     {
                         this.AudioSilenceList.RemoveAt(i - 1);
                     }
                 }
 
                 //skip last SilenceArea with zero length
-                if (this.AudioSilenceList[this.AudioSilenceList.Count - 1].End.Ticks - this.AudioSilenceList[this.AudioSilenceList.Count - 1].Start.Ticks <= 2 * Timestamp.TICKS_PER.GOP_IN_SECONDS)
+                if (this.AudioSilenceList[this.AudioSilenceList.Count - 1].EndTime.Ticks - this.AudioSilenceList[this.AudioSilenceList.Count - 1].StartTime.Ticks <= 2 * Timestamp.TICKS_PER.GOP_IN_SECONDS)
                 {
                     this.AudioSilenceList.RemoveAt(this.AudioSilenceList.Count - 1);
                 }
@@ -1129,32 +1130,31 @@ namespace TORBENIX.Projects
                 if (this.FirstPts.Seconds == 0.0) // if chapterDiff is FirstPts, Timestamp is likely to negativ
                     chapterDiff = this.FirstPts;
 
-                Log log = new Log("CleanUpCutPoints Chapters", true);
                 // The loop re-reads Count on every pass and steps i back after a removal, so no
                 // chapter is skipped.
                 for (int i = 0; i < this.ChapterList.Count; i++)
                 {
-                    Timestamp time = this.ChapterList[i];
+                    Timestamp time = this.ChapterList[i].StartTime;
                     Timestamp newTime = this.CalcToNettoTimes(time);
 
-                    log.Add("chapter " + i.ToString().PadLeft(3) + " (in) : " + time.ToString());
-                    log.Add("chapter " + i.ToString().PadLeft(3) + " (out): " + newTime.ToString());
+                    Logger.DebugLog("chapter " + i.ToString().PadLeft(3) + " (in) : " + time.ToString());
+                    Logger.DebugLog("chapter " + i.ToString().PadLeft(3) + " (out): " + newTime.ToString());
 
-                    if (this.ChapterList[i].Ticks != newTime.Ticks)
+                    if (this.ChapterList[i].StartTime.Ticks != newTime.Ticks)
                     {
                         // Index 0 is never dropped. A later chapter is dropped when it lands on
                         // the marker or does not come after the chapter before it, which keeps the
                         // list strictly rising.
-                        if (i > 0 && (newTime.Ticks == chapterDiff.Ticks || newTime.Ticks <= this.ChapterList[i - 1].Ticks)) // if chapterDiff is FirstPts newTime is likely to equal chapterDiff
+                        if (i > 0 && (newTime.Ticks == chapterDiff.Ticks || newTime.Ticks <= this.ChapterList[i - 1].StartTime.Ticks)) // if chapterDiff is FirstPts newTime is likely to equal chapterDiff
                         {
                             this.ChapterList.RemoveAt(i);
                             i--;
                         }
                         else
                         {
-                            this.ChapterList[i] = newTime;
+                            this.ChapterList[i].StartTime = newTime;
                             // Keeps the chapter's title on the converted timestamp.
-                            this.ChapterList[i].Title = time.Title;
+                            this.ChapterList[i].StartTime.Title = time.Title;
                         }
                     }
                 }
@@ -1181,7 +1181,6 @@ namespace TORBENIX.Projects
                     }
                 }
 
-                log.Cleanup();
             }
         }
         #endregion
@@ -1211,10 +1210,10 @@ namespace TORBENIX.Projects
                     bool found = false;
                     foreach (CutArea currCutArea in this.CutList)
                     {
-                        if (this.ErrorList[i].Start >= currCutArea.StartClean && this.ErrorList[i].Start <= currCutArea.EndClean)
+                        if (this.ErrorList[i].StartTime >= currCutArea.StartClean && this.ErrorList[i].StartTime <= currCutArea.EndClean)
                         {
                             found = true;
-                            this.ErrorList[i].Start = this.CalcToNettoTimes(this.ErrorList[i].Start);
+                            this.ErrorList[i].StartTime = this.CalcToNettoTimes(this.ErrorList[i].StartTime);
                             break;
                         }
                     }
@@ -1242,13 +1241,13 @@ namespace TORBENIX.Projects
                 double tmpSecCut = 0;
                 for (int i = 0; i < this.CutList.Count; i++)
                 {
-                    tmpTicksCut += this.CutList[i].End.Ticks - this.CutList[i].Start.Ticks;
-                    tmpSecCut += this.CutList[i].End.Seconds - this.CutList[i].Start.Seconds;
+                    tmpTicksCut += this.CutList[i].EndTime.Ticks - this.CutList[i].StartTime.Ticks;
+                    tmpSecCut += this.CutList[i].EndTime.Seconds - this.CutList[i].StartTime.Seconds;
 
                     if (time.Ticks < tmpTicksCut)
                     {
-                        time.Ticks += this.CutList[i].Start.Ticks;
-                        time.Seconds += this.CutList[i].Start.Seconds;
+                        time.Ticks += this.CutList[i].StartTime.Ticks;
+                        time.Seconds += this.CutList[i].StartTime.Seconds;
                         return time;
                     }
                 }
@@ -1275,15 +1274,15 @@ namespace TORBENIX.Projects
                 double tmpSecCut = 0;
                 for (int i = 0; i < this.CutList.Count; i++)
                 {
-                    if (time.Ticks < this.CutList[i].End.Ticks)
+                    if (time.Ticks < this.CutList[i].EndTime.Ticks)
                     {
                         time.Ticks -= tmpTicksCut;
                         time.Seconds -= tmpSecCut;
                         return time;
                     }
 
-                    tmpTicksCut += this.CutList[i].End.Ticks - this.CutList[i].Start.Ticks;
-                    tmpSecCut += this.CutList[i].End.Seconds - this.CutList[i].Start.Seconds;
+                    tmpTicksCut += this.CutList[i].EndTime.Ticks - this.CutList[i].StartTime.Ticks;
+                    tmpSecCut += this.CutList[i].EndTime.Seconds - this.CutList[i].StartTime.Seconds;
                 }
 
                 time.Ticks -= tmpTicksCut;
@@ -1777,6 +1776,24 @@ namespace TORBENIX.Projects
                 this._duration = value;
             }
         }
+        /// <summary>
+        /// Frames of the recording: Duration (seconds) times the frame rate; 0 without a rate.
+        /// </summary>
+        [XmlIgnore]
+        public long FrameCount
+        {
+            get
+            {
+                return ((int)this.FPS > 0) ? (long)(this._duration * (int)this.FPS / 100.0) : 0;
+            }
+        }
+        /// <summary>
+        /// Bit rate (bit/s) estimated from the size and the duration of the recording; 0 without a duration.
+        /// </summary>
+        public uint BitRateEstimated()
+        {
+            return (this._duration > 0) ? (uint)Math.Min(uint.MaxValue, this._size * 8 / this._duration) : 0;
+        }
         [XmlElement]
         public bool IsSourceMissing
         {
@@ -2204,7 +2221,7 @@ namespace TORBENIX.Projects
         /// <summary>
         /// Sorts by DurationSec from largest to smallest, so index 0 has the largest and the last
         /// entry the smallest. When the two differ by under 5s, the AR moves from the last entry to
-        /// the first and the last entry's AR is set to null.
+        /// the first and the last entry's AR is set to AR_NA (not known).
         /// </summary>
         public void UpdateFormatList()
         {
@@ -2219,7 +2236,7 @@ namespace TORBENIX.Projects
                 if ((totalDurationSec - maxDurationSec) < 5)
                 {
                     this.FormatList[0].AR = this.FormatList[this.FormatList.Count - 1].AR;
-                    this.FormatList[this.FormatList.Count - 1].AR = null;
+                    this.FormatList[this.FormatList.Count - 1].AR = AspectRatio.AR_NA;
                 }
             }
         }

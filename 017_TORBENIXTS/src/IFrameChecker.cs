@@ -34,5 +34,17 @@ namespace TORBENIX.TS
 
         /// <returns> number of gerated frames so far</returns>
         int GetFrameCount();
+
+        /// <returns>true if a PES header with a PTS and a sequence header (SPS) start in the packet</returns>
+        bool CheckFullHeader(TransportPacket tp);
+
+        /// <returns>true if a PES header with a PTS and a key frame start in the packet</returns>
+        bool CheckKeyFrame(TransportPacket tp);
+
+        /// <returns>PTS of the packet the last successful check found</returns>
+        TORBENIX.Basics.Timestamp PtsFound();
+
+        /// <summary>PTS of the last PES header checked</summary>
+        TORBENIX.Basics.Timestamp PTS { get; }
     }
 }

@@ -99,6 +99,11 @@ namespace TORBENIX.TS
             Height = Vertical_size_value;
             Width = Horizontal_size_value;
 
+            // frame_rate_code (low nibble of byte 7) indexes frame_rates; n/d is the rate
+            int frame_rate_code = pes[payloadOffset + 4 + 3] & 0x0f;
+            framerate_ext_n = (int) (frame_rates[frame_rate_code < frame_rates.Length ? frame_rate_code : 0] * 1001 + 0.5f);
+            framerate_ext_d = 1001;
+
             if (video_format == 0xb5)
             {
                 int a7 = pes[payloadOffset + 4 + 7];
@@ -157,6 +162,11 @@ namespace TORBENIX.TS
 
             Height = Vertical_size_value;
             Width = Horizontal_size_value;
+
+            // frame_rate_code (low nibble of byte 7) indexes frame_rates; n/d is the rate
+            int frame_rate_code = pes[payloadOffset + 4 + 3] & 0x0f;
+            framerate_ext_n = (int) (frame_rates[frame_rate_code < frame_rates.Length ? frame_rate_code : 0] * 1001 + 0.5f);
+            framerate_ext_d = 1001;
 
             if (video_format == 0xb5)
             {

@@ -22,18 +22,21 @@ namespace TORBENIX.TS
             byte b4 = field[offset + 4];
             byte b5 = field[offset + 5];
 
-            return (b0 << 23 & 0xC0000000L) | (b1 << 15 & 0x3FC0000) | (b2 << 7 & 0x3F800) | (b3 << 1 & 0x7F8) |
-                   ((b4 & 0x80) >> 7);
+            // 33-bit base (90 kHz) times 300 plus the 9-bit extension gives 27 MHz.
+            long pcrBase = ((long) b0 << 25) | ((long) b1 << 17) | ((long) b2 << 9) | ((long) b3 << 1) | ((b4 & 0x80) >> 7);
+            return pcrBase * 300 + (((b4 & 0x01) << 8) | b5);
         }
 
         public static void SetPCR(byte[] field, int offset, long timecode)
         {
-            field[offset + 0] = (byte) ((timecode >> 23 & 0xC0) | 0x3C);
-            field[offset + 1] = (byte) ((timecode >> 15 & 0xFC0000) >> 16);
-            field[offset + 2] = (byte) ((timecode >> 7 & 0x3F800) >> 8);
-            field[offset + 3] = (byte) ((timecode >> 1 & 0x7F8) >> 1);
-            field[offset + 4] = (byte) ((timecode << 7 & 0x80) | 0x7E);
-            field[offset + 5] = 0x00;
+            long pcrBase = timecode / 300;
+            long extension = timecode % 300;
+            field[offset + 0] = (byte) (pcrBase >> 25);
+            field[offset + 1] = (byte) (pcrBase >> 17);
+            field[offset + 2] = (byte) (pcrBase >> 9);
+            field[offset + 3] = (byte) (pcrBase >> 1);
+            field[offset + 4] = (byte) ((pcrBase << 7 & 0x80) | 0x7E | (extension >> 8));
+            field[offset + 5] = (byte) extension;
         }
 
         public static long GetPTS_DTS(byte[] field, int offset)
@@ -49,11 +52,11 @@ namespace TORBENIX.TS
 
         public static void SetPTS_DTS(byte[] field, int offset, long timecode)
         {
-            field[offset + 0] = (byte) ((timecode >> 29 & 0x0E) | 0x30);
+            field[offset + 0] = (byte) ((timecode >> 29 & 0x0E) | 0x31);
             field[offset + 1] = (byte) (timecode >> 22 & 0xFF);
-            field[offset + 2] = (byte) ((timecode >> 14 & 0xFE) | 0x0000);
+            field[offset + 2] = (byte) ((timecode >> 14 & 0xFE) | 0x01);
             field[offset + 3] = (byte) (timecode >> 7 & 0xFF);
-            field[offset + 4] = (byte) ((timecode << 1 & 0xFE) | 0x0000);
+            field[offset + 4] = (byte) ((timecode << 1 & 0xFE) | 0x01);
         }
 
         public static DateTime Convert27HzToDateTime(long timecode)
@@ -119,11 +122,9 @@ namespace TORBENIX.TS
         public static TransportPacket FindLastPtsTimecodeTP(IFrameChecker _frameChecker, TSreader reader,
                                                             VideoTrack videoTrack)
         {
-            reader.GoToFileEnd();
-
             long oldPosition = reader.FilePointer;
 
-            reader.FilePointer = oldPosition;
+            reader.GoToFileEnd();
 
             reader.VideoRange = true;
 
@@ -151,9 +152,9 @@ namespace TORBENIX.TS
         public static Timestamp FindLastPtsTimecode(IFrameChecker _frameChecker, TSreader reader,
                                                     VideoTrack videoTrack, bool noPtsCorrection, bool onlyKeyFrame)
         {
-            reader.GoToFileEnd();
-
             long oldPosition = reader.FilePointer;
+
+            reader.GoToFileEnd();
 
             bool old_VideoRange = reader.VideoRange;
             reader.VideoRange = true;
@@ -219,7 +220,7 @@ namespace TORBENIX.TS
 
                 if ((tp.AF != null) && (tp.AF.PCR != -1))
                 {
-                    result = noPcrCorrection ? reader.PcrFound() : tp.AF.PCR;
+                    result = noPcrCorrection ? reader.PcrFound() : TimestampHelper.FromPcr(tp.AF.PCR);
                     break;
                 }
             }
@@ -237,9 +238,9 @@ namespace TORBENIX.TS
 
         public static Timestamp FindLastPcrTimecode(TSreader reader, VideoTrack videoTrack, bool noPcrCorrection)
         {
-            reader.GoToFileEnd();
-
             long oldPosition = reader.FilePointer;
+
+            reader.GoToFileEnd();
 
             TransportPacket tp;
 
@@ -257,7 +258,7 @@ namespace TORBENIX.TS
 
                 if ((tp.AF != null) && (tp.AF.PCR != -1))
                 {
-                    result = noPcrCorrection ? reader.PcrFound() : tp.AF.PCR;
+                    result = noPcrCorrection ? reader.PcrFound() : TimestampHelper.FromPcr(tp.AF.PCR);
                     break;
                 }
             }

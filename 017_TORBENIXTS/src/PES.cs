@@ -138,6 +138,8 @@ namespace TORBENIX.TS
                     )
                 {
                     pts_InHaus = PCR_PTS.GetPTS_DTS(m_feld, 9 + offset);
+                    if (PTS_DTS_Flags == PTS_DTS_flag.PTS_and_DTS)
+                        dts_InHaus = PCR_PTS.GetPTS_DTS(m_feld, 14 + offset);
                 }
                 else if (PESHeaderLength >= 14)
                 {
@@ -161,9 +163,20 @@ namespace TORBENIX.TS
                 }
 
                 videoStarts = PES_header_data_length + 9 + offset;
+
+                if (PTS_DTS_Flags != PTS_DTS_flag.no_PTS_or_DTS && pts_InHaus >= 0)
+                    PTS = PtsNoCorrection = TimestampHelper.FromPts(pts_InHaus);
+                if (dts_InHaus >= 0)
+                    DTS = DtsNoCorrection = TimestampHelper.FromPts(dts_InHaus);
             }
 
             #endregion
+        }
+
+        /// <summary>Size of the whole PES packet (6 bytes up to the length field plus PES_packet_length); 0 if unbounded.</summary>
+        public long GetPacketSize()
+        {
+            return PES_packet_length == 0 ? 0 : PES_packet_length + 6;
         }
 
         #endregion

@@ -20,10 +20,10 @@ namespace TORBENIX.TS
         public static long GetNextExpGolomb(BitStreamer bitStreamer)
         {
             int k = 0;
-            while ((bitStreamer.getBits(1) == 0) && (k < 32))
+            while ((bitStreamer.ReadBits(1) == 0) && (k < 32))
                 k++;
 
-            long Value = bitStreamer.getBits(k);
+            long Value = bitStreamer.ReadBits(k);
 
             return ((1 << k) - 1) + Value;
         }
@@ -31,10 +31,10 @@ namespace TORBENIX.TS
         public static long GetNextSignedExpGolomb(BitStreamer bitStreamer)
         {
             int k = 0;
-            while ((bitStreamer.getBits(1) == 0) && (k < 32))
+            while ((bitStreamer.ReadBits(1) == 0) && (k < 32))
                 k++;
 
-            long Value = bitStreamer.getBits(k);
+            long Value = bitStreamer.ReadBits(k);
 
             Value = ((1 << k) - 1) + Value;
 
@@ -48,7 +48,7 @@ namespace TORBENIX.TS
 
         public static bool byte_aligned(BitStreamer bitStreamer)
         {
-            return (bitStreamer.getInt32()&7) == 0;
+            return (bitStreamer.Position&7) == 0;
         }
 
         #endregion
@@ -75,8 +75,8 @@ namespace TORBENIX.TS
             {
                 // cpb_cnt_minus1: 0..31
                 cpb_cnt_minus1 = CheckedRange(GetNextExpGolomb(bitStreamer), 31);
-                bit_rate_scale = bitStreamer.getBits(4);
-                cpb_size_scale = bitStreamer.getBits(4);
+                bit_rate_scale = bitStreamer.ReadBits(4);
+                cpb_size_scale = bitStreamer.ReadBits(4);
 
                 var c = (int) cpb_cnt_minus1;
 
@@ -90,23 +90,23 @@ namespace TORBENIX.TS
                 {
                     bit_rate_value_minus1[i] = GetNextExpGolomb(bitStreamer);
                     cpb_size_value_minus1[i] = GetNextExpGolomb(bitStreamer);
-                    cbr_flag[i] = (short) bitStreamer.getBits(1);
+                    cbr_flag[i] = (short) bitStreamer.ReadBits(1);
                 }
 
-                initial_cpb_removal_delay_length_minus1 = bitStreamer.getBits(5) + 1;
-                cpb_removal_delay_length_minus1 = bitStreamer.getBits(5) + 1;
-                dpb_output_delay_length_minus1 = bitStreamer.getBits(5) + 1;
-                time_offset_length = bitStreamer.getBits(5);
+                initial_cpb_removal_delay_length_minus1 = bitStreamer.ReadBits(5) + 1;
+                cpb_removal_delay_length_minus1 = bitStreamer.ReadBits(5) + 1;
+                dpb_output_delay_length_minus1 = bitStreamer.ReadBits(5) + 1;
+                time_offset_length = bitStreamer.ReadBits(5);
             }
 
             public void Ausgabe()
             {
-                Logging.Info(
+                Log.Write(
                     @"cpb_cnt_minus1:" + cpb_cnt_minus1 + "\r\n" + @"bit_rate_scale:" + bit_rate_scale + "\r\n" +
                     @"cpb_size_scale:" + cpb_size_scale
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"initial_cpb_removal_delay_length_minus1:" + initial_cpb_removal_delay_length_minus1 + "\r\n" +
                     @"cpb_removal_delay_length_minus1:" + cpb_removal_delay_length_minus1 + "\r\n" +
                     @"dpb_output_delay_length_minus1:" + dpb_output_delay_length_minus1 + "\r\n" +
@@ -150,16 +150,16 @@ namespace TORBENIX.TS
 
             public Seq_parameter_set_rbsp(BitStreamer bitStreamer)
             {
-                profile_idc = bitStreamer.getBits(8);
-                constraint_set0_flag = bitStreamer.getBits(1);
-                constraint_set1_flag = bitStreamer.getBits(1);
-                constraint_set2_flag = bitStreamer.getBits(1);
-                constraint_set3_flag = bitStreamer.getBits(1);
-                constraint_set4_flag = bitStreamer.getBits(1);
-                constraint_set5_flag = bitStreamer.getBits(1);
-                reserved_zero_2bits = bitStreamer.getBits(2);
+                profile_idc = bitStreamer.ReadBits(8);
+                constraint_set0_flag = bitStreamer.ReadBits(1);
+                constraint_set1_flag = bitStreamer.ReadBits(1);
+                constraint_set2_flag = bitStreamer.ReadBits(1);
+                constraint_set3_flag = bitStreamer.ReadBits(1);
+                constraint_set4_flag = bitStreamer.ReadBits(1);
+                constraint_set5_flag = bitStreamer.ReadBits(1);
+                reserved_zero_2bits = bitStreamer.ReadBits(2);
 
-                level_idc = bitStreamer.getBits(8);
+                level_idc = bitStreamer.ReadBits(8);
 
                 seq_parameter_set_id = GetNextExpGolomb(bitStreamer);
                 if ((profile_idc == 100) || (profile_idc == 110) || (profile_idc == 122) || (profile_idc == 244) ||
@@ -168,14 +168,14 @@ namespace TORBENIX.TS
                 {
                     chroma_format_idc = GetNextExpGolomb(bitStreamer);
                     if (chroma_format_idc == 3)
-                        separate_colour_plane_flag = bitStreamer.getBits(1);
+                        separate_colour_plane_flag = bitStreamer.ReadBits(1);
 
                     bit_depth_luma_minus8 = GetNextExpGolomb(bitStreamer);
                     bit_depth_chroma_minus8 = GetNextExpGolomb(bitStreamer);
 
-                    qpprime_y_zero_transform_bypass_flag = bitStreamer.getBits(1);
+                    qpprime_y_zero_transform_bypass_flag = bitStreamer.ReadBits(1);
 
-                    seq_scaling_matrix_present_flag = bitStreamer.getBits(1);
+                    seq_scaling_matrix_present_flag = bitStreamer.ReadBits(1);
 
                     if (seq_scaling_matrix_present_flag != 0)
                     {
@@ -185,7 +185,7 @@ namespace TORBENIX.TS
 
                         for (int i = 0; i < 8; i++)
                         {
-                            seq_scaling_list_present_flag[i] = bitStreamer.getOneBit();
+                            seq_scaling_list_present_flag[i] = bitStreamer.ReadBit();
                             if (seq_scaling_list_present_flag[i] != 0)
                             {
                                 // 4x4
@@ -201,13 +201,13 @@ namespace TORBENIX.TS
                 }
                 log2_max_frame_num_minus4 = sLog2_max_frame_num_minus4 = GetNextExpGolomb(bitStreamer);
 
-                MaxFrameNum = 2 << (int) (sLog2_max_frame_num_minus4 + 4);
+                MaxFrameNum = 1 << (int) (sLog2_max_frame_num_minus4 + 4);
 
                 pic_order_cnt_type = sPic_order_cnt_type = GetNextExpGolomb(bitStreamer);
 
                 if (sPic_order_cnt_type == 2)
                 {
-                    delta_pic_order_always_zero_flag = sDelta_pic_order_always_zero_flag = (short) bitStreamer.getBits(1);
+                    delta_pic_order_always_zero_flag = sDelta_pic_order_always_zero_flag = (short) bitStreamer.ReadBits(1);
 
                     offset_for_non_ref_pic = GetNextSignedExpGolomb(bitStreamer);
                     offset_for_top_to_bottom_field = GetNextSignedExpGolomb(bitStreamer);
@@ -225,22 +225,22 @@ namespace TORBENIX.TS
                     log2_max_pic_order_cnt_lsb_minus4 = sLog2_max_pic_order_cnt_lsb_minus4 =
                                                         GetNextExpGolomb(bitStreamer);
 
-                    Max_pic_order_cnt = 2 << (int) (log2_max_pic_order_cnt_lsb_minus4 + 4);
+                    Max_pic_order_cnt = 1 << (int) (log2_max_pic_order_cnt_lsb_minus4 + 4);
                 }
 
                 Num_ref_frames = GetNextExpGolomb(bitStreamer);
-                gaps_in_frame_num_value_allowed_flag = bitStreamer.getBits(1);
+                gaps_in_frame_num_value_allowed_flag = bitStreamer.ReadBits(1);
                 Pic_width_in_mbs_minus1 = GetNextExpGolomb(bitStreamer);
                 Pic_height_in_map_units_minus1 = GetNextExpGolomb(bitStreamer);
 
-                Frame_mbs_only_flag = sFrame_mbs_only_flag = (short) bitStreamer.getBits(1);
+                Frame_mbs_only_flag = sFrame_mbs_only_flag = (short) bitStreamer.ReadBits(1);
 
                 if (sFrame_mbs_only_flag == 0)
-                    mb_adaptive_frame_field_flag = (short) bitStreamer.getBits(1);
+                    mb_adaptive_frame_field_flag = (short) bitStreamer.ReadBits(1);
 
-                direct_8x8_inference_flag = bitStreamer.getBits(1);
+                direct_8x8_inference_flag = bitStreamer.ReadBits(1);
 
-                frame_cropping_flag = bitStreamer.getBits(1);
+                frame_cropping_flag = bitStreamer.ReadBits(1);
 
                 if (frame_cropping_flag != 0)
                 {
@@ -250,7 +250,7 @@ namespace TORBENIX.TS
                     Frame_crop_bottom_offset = GetNextExpGolomb(bitStreamer);
                 }
 
-                vui_parameters_present_flag = (short) bitStreamer.getBits(1);
+                vui_parameters_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (vui_parameters_present_flag == 0) return;
 
@@ -307,21 +307,21 @@ namespace TORBENIX.TS
                     chroma_format_idc == 3 ? "3 (4:4:4 YCbCr)" : "???";
 
 
-                Logging.Info(
+                Log.Write(
                     @"profile_idc:" + profile_idc + " (" + h264_profil_idc + ")\r\n" +
                     @"constraint_set_flags:" + constraint_flag + "\r\n" +
                     @"level_idc:" + level_idc + " (" + h264_level_idc + ")\r\n" +
                     @"seq_parameter_set_id:" + seq_parameter_set_id + "\r\n"
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"chroma_format_idc:" + chroma_format_idc + " (" + h264_chroma_format_idc + ")" + "\r\n" +
                     @"luma_bit_depth:" + (bit_depth_luma_minus8 + 8) + " Bit (" + bit_depth_luma_minus8 + ")\r\n" +
                     @"chroma_bit_depth:" + (bit_depth_chroma_minus8 + 8) + " Bit (" + bit_depth_chroma_minus8 + ")"
                     );
 
 
-                Logging.Info(@"ScalingList4x4:");
+                Log.Write(@"ScalingList4x4:");
 
                 if (ScalingList4x4 != null)
                     for (int i = 0; i < 6; i++)
@@ -329,10 +329,10 @@ namespace TORBENIX.TS
                         if (ScalingList4x4[i] == null) continue;
 
                         for (int j = 0; j < 16; j++)
-                            Logging.Info(@"" + ScalingList4x4[i][j] + ", ");
+                            Log.Write(@"" + ScalingList4x4[i][j] + ", ");
                     }
 
-                Logging.Info("\r\nScalingList8x8:");
+                Log.Write("\r\nScalingList8x8:");
 
                 if (ScalingList8x8 != null)
                     for (int i = 0; i < 6; i++)
@@ -340,11 +340,11 @@ namespace TORBENIX.TS
                         if (ScalingList8x8[i] == null) continue;
 
                         for (int j = 0; j < 64; j++)
-                            Logging.Info(@"" + ScalingList8x8[i][j] + ", ");
+                            Log.Write(@"" + ScalingList8x8[i][j] + ", ");
                     }
 
 
-                Logging.Info(
+                Log.Write(
                     "\r\nlog2_max_frame_num_minus4:" + sLog2_max_frame_num_minus4 + @"(" +
                     Math.Log(MaxFrameNum, 2) + ")\r\n" +
                     @"pic_order_cnt_type:" + sPic_order_cnt_type + "\r\n" +
@@ -359,7 +359,7 @@ namespace TORBENIX.TS
                     @"direct_8x8_inference_flag:" + direct_8x8_inference_flag
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"frame_cropping_flag:" + frame_cropping_flag + "\r\n" +
                     @"frame_crop_left_offset:" + Frame_crop_left_offset + "\r\n" +
                     @"frame_crop_right_offset:" + Frame_crop_right_offset + "\r\n" +
@@ -513,10 +513,10 @@ namespace TORBENIX.TS
 
                 if (Seq_parameter_set_rbsp.sFrame_mbs_only_flag == 0)
                 {
-                    field_pic_flag = bitStreamer.getBits(1);
+                    field_pic_flag = bitStreamer.ReadBits(1);
 
                     if (field_pic_flag == 1)
-                        bottom_field_flag = bitStreamer.getBits(1);
+                        bottom_field_flag = bitStreamer.ReadBits(1);
                 }
 
 
@@ -536,7 +536,7 @@ namespace TORBENIX.TS
                 if (Seq_parameter_set_rbsp.sPic_order_cnt_type == 0)
                 {
                     pic_order_cnt_lsb =
-                        bitStreamer.getBits((int) (Seq_parameter_set_rbsp.sLog2_max_pic_order_cnt_lsb_minus4 + 4));
+                        bitStreamer.ReadBits((int) (Seq_parameter_set_rbsp.sLog2_max_pic_order_cnt_lsb_minus4 + 4));
 
                     Next_pic_order_cnt_lsb = pic_order_cnt_lsb + 1;
 
@@ -588,7 +588,7 @@ namespace TORBENIX.TS
                 if (temp == 0)
                 {
                     pic_order_cnt_lsb =
-                        bitStreamer.getBits((int) (Seq_parameter_set_rbsp.sLog2_max_pic_order_cnt_lsb_minus4 + 4));
+                        bitStreamer.ReadBits((int) (Seq_parameter_set_rbsp.sLog2_max_pic_order_cnt_lsb_minus4 + 4));
                     Pic_order_cnt_lsb_offset = (int) pic_order_cnt_lsb;
                 }
 
@@ -689,11 +689,11 @@ namespace TORBENIX.TS
                 pic_parameter_set_id = GetNextExpGolomb(bitStreamer);
                 seq_parameter_set_id = GetNextExpGolomb(bitStreamer);
 
-                entropy_coding_mode_flag = bitStreamer.getBits(1) == 1;
+                entropy_coding_mode_flag = bitStreamer.ReadBits(1) == 1;
 
                 sPic_order_present_flag =
                     pic_order_present_flag =
-                    (short) bitStreamer.getBits(1);
+                    (short) bitStreamer.ReadBits(1);
 
                 // num_slice_groups_minus1: 0..7
                 num_slice_groups_minus1 = CheckedRange(GetNextExpGolomb(bitStreamer), 7);
@@ -727,7 +727,7 @@ namespace TORBENIX.TS
                         case 3:
                         case 4:
                         case 5:
-                            slice_group_change_direction_flag = bitStreamer.getBits(1) == 1;
+                            slice_group_change_direction_flag = bitStreamer.ReadBits(1) == 1;
                             slice_group_change_rate_minus1 = GetNextExpGolomb(bitStreamer);
                             break;
 
@@ -738,7 +738,7 @@ namespace TORBENIX.TS
                             slice_group_id = new long[pic_size_in_map_units_minus1 + 10];
 
                             for (int i = 0; i <= pic_size_in_map_units_minus1; i++)
-                                slice_group_id[i] = bitStreamer.getBits((int)
+                                slice_group_id[i] = bitStreamer.ReadBits((int)
                                                                         Math.Ceiling(Math.Log(num_slice_groups_minus1 + 1,
                                                                                      2)));
                             break;
@@ -748,18 +748,18 @@ namespace TORBENIX.TS
                 num_ref_idx_l0_default_active_minus1 = GetNextExpGolomb(bitStreamer);
                 num_ref_idx_l1_default_active_minus1 = GetNextExpGolomb(bitStreamer);
 
-                weighted_pred_flag = bitStreamer.getBits(1) == 1;
-                weighted_bipred_idc = bitStreamer.getBits(2);
+                weighted_pred_flag = bitStreamer.ReadBits(1) == 1;
+                weighted_bipred_idc = bitStreamer.ReadBits(2);
 
                 pic_init_qp_minus26 = GetNextExpGolomb(bitStreamer);
                 pic_init_qs_minus26 = GetNextExpGolomb(bitStreamer);
 
                 chroma_qp_index_offset = GetNextExpGolomb(bitStreamer);
 
-                deblocking_filter_control_present_flag = bitStreamer.getBits(1) == 1;
-                constrained_intrapred_flag = bitStreamer.getBits(1) == 1;
+                deblocking_filter_control_present_flag = bitStreamer.ReadBits(1) == 1;
+                constrained_intrapred_flag = bitStreamer.ReadBits(1) == 1;
 
-                redundant_pic_cnt_present_flag = sRedundant_pic_cnt_present_flag = (short) bitStreamer.getBits(1);
+                redundant_pic_cnt_present_flag = sRedundant_pic_cnt_present_flag = (short) bitStreamer.ReadBits(1);
             }
 
             #endregion
@@ -815,44 +815,44 @@ namespace TORBENIX.TS
 
             public Vui_parameters(BitStreamer bitStreamer)
             {
-                aspect_ratio_info_present_flag = (short) bitStreamer.getBits(1);
+                aspect_ratio_info_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (aspect_ratio_info_present_flag != 0)
                 {
-                    Aspect_ratio_idc = bitStreamer.getBits(8);
+                    Aspect_ratio_idc = bitStreamer.ReadBits(8);
 
                     if (Aspect_ratio_idc == 255)
                     {
-                        sar_width = bitStreamer.getBits(16);
-                        sar_height = bitStreamer.getBits(16);
+                        sar_width = bitStreamer.ReadBits(16);
+                        sar_height = bitStreamer.ReadBits(16);
                     }
                 }
 
-                overscan_info_present_flag = (short) bitStreamer.getBits(1);
+                overscan_info_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (overscan_info_present_flag != 0)
                 {
-                    overscan_appropriate_flag = (short) bitStreamer.getBits(1);
+                    overscan_appropriate_flag = (short) bitStreamer.ReadBits(1);
                 }
 
-                video_signal_type_present_flag = (short) bitStreamer.getBits(1);
+                video_signal_type_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (video_signal_type_present_flag != 0)
                 {
-                    video_format = GetNextExpGolomb(bitStreamer);
-                    video_full_range_flag = (short) bitStreamer.getBits(1);
+                    video_format = bitStreamer.ReadBits(3);
+                    video_full_range_flag = (short) bitStreamer.ReadBits(1);
 
-                    colour_description_present_flag = (short) bitStreamer.getBits(1);
+                    colour_description_present_flag = (short) bitStreamer.ReadBits(1);
 
                     if (colour_description_present_flag == 1)
                     {
-                        colour_primaries = bitStreamer.getBits(8);
-                        transfer_characteristics = bitStreamer.getBits(8);
-                        matrix_coefficients = bitStreamer.getBits(8);
+                        colour_primaries = bitStreamer.ReadBits(8);
+                        transfer_characteristics = bitStreamer.ReadBits(8);
+                        matrix_coefficients = bitStreamer.ReadBits(8);
                     }
                 }
 
-                chroma_loc_info_present_flag = (short) bitStreamer.getBits(1);
+                chroma_loc_info_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (chroma_loc_info_present_flag != 0)
                 {
@@ -861,17 +861,17 @@ namespace TORBENIX.TS
                     chroma_sample_loc_type_bottom_field = GetNextExpGolomb(bitStreamer);
                 }
 
-                Timing_info_present_flag = (short) bitStreamer.getBits(1);
+                Timing_info_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (Timing_info_present_flag != 0)
                 {
-                    Num_units_in_tick = bitStreamer.getBits(32);
-                    Time_scale = bitStreamer.getBits(32);
+                    Num_units_in_tick = bitStreamer.ReadBits(32);
+                    Time_scale = bitStreamer.ReadBits(32);
 
-                    Fixed_frame_rate_flag = (short) bitStreamer.getBits(1);
+                    Fixed_frame_rate_flag = (short) bitStreamer.ReadBits(1);
                 }
 
-                nal_hrd_parameters_present_flag = (short) bitStreamer.getBits(1);
+                nal_hrd_parameters_present_flag = (short) bitStreamer.ReadBits(1);
 
                 Old_Video_full_range_flag = video_full_range_flag;
 
@@ -884,7 +884,7 @@ namespace TORBENIX.TS
                     nal_hrd_parameters = new Hrd_parameters(bitStreamer);
                 }
 
-                vcl_hrd_parameters_present_flag = (short) bitStreamer.getBits(1);
+                vcl_hrd_parameters_present_flag = (short) bitStreamer.ReadBits(1);
 
                 if (vcl_hrd_parameters_present_flag == 1)
                 {
@@ -894,18 +894,18 @@ namespace TORBENIX.TS
 
             public void Ausgabe()
             {
-                Logging.Info(
+                Log.Write(
                     @"aspect_ratio_info_present_flag:" + aspect_ratio_info_present_flag + "\r\n" + @"aspect_ratio_idc:" +
                     Aspect_ratio_idc + "\r\n" +
                     @"sar_width:" + sar_width + "\r\n" + @"sar_height:" + sar_height
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"overscan_info_present_flag:" + overscan_info_present_flag + "\r\n" +
                     @"overscan_appropriate_flag:" + overscan_appropriate_flag
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"video_signal_type_present_flag:" + video_signal_type_present_flag + "\r\n" +
                     @"video_format:" + video_format + "\r\n" + @"video_full_range_flag:" + video_full_range_flag + "\r\n" +
                     @"colour_description_present_flag:" + colour_description_present_flag + "\r\n" +
@@ -913,19 +913,19 @@ namespace TORBENIX.TS
                     transfer_characteristics + "\r\n" + @"matrix_coefficients:" + matrix_coefficients
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"chroma_loc_info_present_flag:" + chroma_loc_info_present_flag + "\r\n" +
                     @"chroma_sample_loc_type_top_field:" + chroma_sample_loc_type_top_field + "\r\n" +
                     @"chroma_sample_loc_type_bottom_field:" + chroma_sample_loc_type_bottom_field
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"timing_info_present_flag:" + Timing_info_present_flag + "\r\n" +
                     @"num_units_in_tick:" + Num_units_in_tick + "\r\n" + @"time_scale:" + Time_scale + "\r\n" +
                     @"fixed_frame_rate_flag:" + Fixed_frame_rate_flag
                     );
 
-                Logging.Info(
+                Log.Write(
                     @"nal_hrd_parameters_present_flag:" + nal_hrd_parameters_present_flag
                     );
 
@@ -934,7 +934,7 @@ namespace TORBENIX.TS
                     nal_hrd_parameters.Ausgabe();
                 }
 
-                Logging.Info(
+                Log.Write(
                     @"vcl_hrd_parameters_present_flag:" + vcl_hrd_parameters_present_flag
                     );
 
@@ -974,7 +974,7 @@ namespace TORBENIX.TS
             // u(1)
             private short video_signal_type_present_flag;
 
-            // ue(v)
+            // u(3)
             private long video_format;
 
             // u(1)

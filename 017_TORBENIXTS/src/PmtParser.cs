@@ -39,9 +39,9 @@ namespace TORBENIX.TS
             {
                 var pmt_stream = new PMT_Stream(tp, offset + i);
 
-                PMT_Streams.Add(pmt_stream.Elementary_pid, pmt_stream);
+                PMT_Streams.Add(pmt_stream.elementary_PID, pmt_stream);
 
-                Stream_descriptor_length = pmt_stream.Stream_descriptor_length;
+                Stream_descriptor_length = pmt_stream.ES_info_length;
             }
         }
 

@@ -145,8 +145,8 @@ namespace TORBENIX.TS
 			var list = new List<long>(2);
 
 			var block = packet.Block;
-			// Table id 0 at this offset marks a PAT; other packets give an empty list.
-			if (block[1 + block[5]] == 0)
+			// Table id 0 after the pointer field marks a PAT; other packets give an empty list.
+			if (block[5 + block[4]] == 0)
 			{
 				foreach (var keyValuePair in packet.PatLineup)
 				{

@@ -9,7 +9,7 @@ namespace TORBENIX.TS
     /// <summary>
     /// Für Auslesen, bzw Streamen
     /// </summary>
-    public class TSreader
+    public class TSreader : IDisposable
     {
         #region Private Fields
         private bool byteIsPicture;
@@ -81,6 +81,240 @@ namespace TORBENIX.TS
 
         #region Public Properties
         public bool ForceExcatFileSize { get; set; }
+        #endregion
+
+        #region Reading
+        private long _position;
+        private long _lastTpPosition;
+        private int _bufferFill;
+        private long _lastPcr = -1;
+        private long _lastPcrPosition = -1;
+
+        public TSreader(string fileName) : this(fileName, null)
+        {
+        }
+
+        /// <param name="tracks">tracks by PID; SeekProgramPacket/PeekProgramPacket find packets by their type</param>
+        public TSreader(string fileName, TrackDictionary tracks)
+        {
+            this.fileName = fileName;
+            filePath = Path.GetDirectoryName(fileName);
+            this.tracks = tracks;
+            BufferSize = 1024 * 188;
+            tpBuffer = new byte[BufferSize];
+            brList = new List<BinaryReader>
+                     {
+                         new BinaryReader(new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                     };
+            FileSizes = new List<long> {brList[0].BaseStream.Length};
+            m_fileSize = FileSizes[0];
+            _thelper = new TimestampHelper();
+            tpBufferAdr = -1;
+
+            // The first packet starts at the first sync byte followed by another one 188 bytes on.
+            m_firstSyncByte = 0;
+            for (long i = 0; i < Math.Min(m_fileSize, 188 * 2); i++)
+            {
+                _position = i;
+                var first = ReadTp();
+                if (first == null) break;
+                if (first[0] == 0x47 && (i + 376 > m_fileSize || ReadTp()[0] == 0x47))
+                {
+                    m_firstSyncByte = i;
+                    break;
+                }
+            }
+            _position = m_firstSyncByte;
+            _lastPcr = -1;
+            _lastPcrPosition = -1;
+        }
+
+        public long FileSize
+        {
+            get { return m_fileSize; }
+        }
+
+        /// <summary>Position of the first packet.</summary>
+        public long BeginPosition
+        {
+            get { return m_firstSyncByte; }
+        }
+
+        /// <summary>File position of the next packet read.</summary>
+        public long Position
+        {
+            get { return _position; }
+            set { _position = value; }
+        }
+
+        public long FilePointer
+        {
+            get { return _position; }
+            set { _position = value; }
+        }
+
+        /// <summary>File position up to which the data block in memory reaches.</summary>
+        public long FilePosition
+        {
+            get { return tpBufferAdr + _bufferFill; }
+        }
+
+        public long DataBlockSize
+        {
+            get { return BufferSize; }
+        }
+
+        /// <summary>Number of the data block in memory; setting another number reads that block.</summary>
+        public int DataBlockPosition
+        {
+            get { return (int) (Math.Max(0L, tpBufferAdr) / BufferSize); }
+            set
+            {
+                if (value == DataBlockPosition) return;
+                _position = (long) value * BufferSize;
+                ReadFile();
+            }
+        }
+
+        /// <summary>Set by the video searches while they read video packets.</summary>
+        public bool VideoRange { get; set; }
+
+        /// <summary>Reads the data block that starts at Position.</summary>
+        public void ReadFile()
+        {
+            Fill(_position);
+        }
+
+        private void Fill(long start)
+        {
+            var stream = brList[0].BaseStream;
+            stream.Seek(start, SeekOrigin.Begin);
+            _bufferFill = 0;
+            int read;
+            while (_bufferFill < BufferSize && (read = stream.Read(tpBuffer, _bufferFill, BufferSize - _bufferFill)) > 0)
+                _bufferFill += read;
+            tpBufferAdr = start;
+            tpBufferEOF = start + _bufferFill >= m_fileSize;
+        }
+
+        /// <summary>Reads the packet at Position and moves on by one packet; null at the file end.</summary>
+        public byte[] ReadTp()
+        {
+            if (_position < 0 || _position + 188 > m_fileSize) return null;
+            if (_position < tpBufferAdr || _position + 188 > tpBufferAdr + _bufferFill) ReadFile();
+            var tp = new byte[188];
+            Buffer.BlockCopy(tpBuffer, (int) (_position - tpBufferAdr), tp, 0, 188);
+            _lastTpPosition = _position;
+            _position += 188;
+            tpsRead++;
+
+            // PCR of the packet; a value far below the one before it, further on in the file, is a
+            // wraparound of the clock.
+            if ((tp[3] & 0x20) != 0 && tp[4] >= 7 && (tp[5] & 0x10) != 0)
+            {
+                var pcr = PCR_PTS.GetPCR(tp, 6);
+                if (_lastPcr >= 0 && _lastTpPosition > _lastPcrPosition && pcr < _lastPcr - PCR_PTS.MaxPcrValue / 2)
+                    _thelper.AddWraparound(_lastTpPosition);
+                _lastPcr = pcr;
+                _lastPcrPosition = _lastTpPosition;
+            }
+            return tp;
+        }
+
+        /// <summary>Packet index of the packet read last.</summary>
+        public long GetTpPosition()
+        {
+            return _lastTpPosition / 188;
+        }
+
+        /// <summary>The PCR of the packet read last that carried one, null if none was read.</summary>
+        public Timestamp PcrFound()
+        {
+            return _lastPcr < 0 ? null : TimestampHelper.FromPcr(_lastPcr);
+        }
+
+        /// <summary>Moves behind the last whole packet.</summary>
+        public void GoToFileEnd()
+        {
+            _position = m_firstSyncByte + (m_fileSize - m_firstSyncByte) / 188 * 188;
+        }
+
+        /// <summary>Reads on to the next packet of the video track; null at the file end.</summary>
+        public TransportPacket ReadVideo(VideoTrack videoTrack)
+        {
+            for (var tp = ReadTp(); tp != null; tp = ReadTp())
+            {
+                if ((((tp[1] & 0x1F) << 8) | tp[2]) == videoTrack.PID)
+                    return new TransportPacket(tp, GetTpPosition()) {TrackType = videoTrack.TrackType};
+            }
+            return null;
+        }
+
+        /// <summary>Reads back to the previous packet of the video track and stays before it; null at the file begin.</summary>
+        public TransportPacket ReadBackVideo(VideoTrack videoTrack)
+        {
+            while (_position - 188 >= m_firstSyncByte)
+            {
+                _position -= 188;
+                if (_position < tpBufferAdr) Fill(Math.Max(0L, _position + 188 - BufferSize));
+                var tp = ReadTp();
+                _position -= 188;
+                if ((((tp[1] & 0x1F) << 8) | tp[2]) == videoTrack.PID)
+                    return new TransportPacket(tp, GetTpPosition()) {TrackType = videoTrack.TrackType};
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Goes to position and on to the next packet whose track has the type (tracks of this
+        /// reader's service); false if none comes within maxCount packets.
+        /// </summary>
+        public bool SeekProgramPacket(long position, long service, TrackType trackType, int maxCount)
+        {
+            _position = position;
+            for (var i = 0; i < maxCount; i++)
+            {
+                var tp = ReadTp();
+                if (tp == null) return false;
+                Track track;
+                if (tracks != null && tracks.TryGetValue(((tp[1] & 0x1F) << 8) | tp[2], out track) && track.TrackType == trackType)
+                {
+                    _position = _lastTpPosition;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The next packet of the type, without moving the reader; null if none.</summary>
+        public TransportPacket PeekProgramPacket(long service, TrackType trackType, int maxCount)
+        {
+            var old = _position;
+            TransportPacket result = null;
+            if (SeekProgramPacket(_position, service, trackType, maxCount))
+                result = new TransportPacket(ReadTp(), GetTpPosition()) {Service = service, TrackType = trackType};
+            _position = old;
+            return result;
+        }
+
+        /// <summary>A second reader on the same file, with its own position.</summary>
+        public TSreader OpenFileInstance()
+        {
+            return new TSreader(fileName, tracks) {ForceExcatFileSize = ForceExcatFileSize, readerFor = readerFor};
+        }
+
+        /// <summary>Closes the file; may be called more than once.</summary>
+        public void CloseThreadInstance()
+        {
+            if (brList == null) return;
+            foreach (var reader in brList) reader.Close();
+            brList = null;
+        }
+
+        public void Dispose()
+        {
+            CloseThreadInstance();
+        }
         #endregion
     }
 }

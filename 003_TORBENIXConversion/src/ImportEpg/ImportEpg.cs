@@ -1,4 +1,3 @@
-using TORBENIX.Basics.Data;
 using TORBENIX.Projects;
 
 namespace TORBENIX.Conversion.ImportEpg

@@ -17,6 +17,7 @@ using Point = System.Windows.Point;
 
 namespace TORBENIX.Projects.DiskMenus
 {
+    using Color = System.Windows.Media.Color; // TORBENIX.Projects.Color would hide the alias above
     [DefaultProperty("Text")]
     public class TextElement : Element
     {

@@ -41,7 +41,7 @@ namespace c
 		public HevcNalParser(byte[] data, int dataLen, int start, bool throwEx = true)
 		{
 			Ar = AspectRatio.AspectRatio_1_1;
-			CurrentFrameType = TORBENIX.TS.FrameType.Start;
+			CurrentFrameType = TORBENIX.TS.FrameType.NoFrame;
 			_description = "";
 			Parse(data, start, dataLen, throwEx);
 		}

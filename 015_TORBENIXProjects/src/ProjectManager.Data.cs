@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TORBENIX.Basics;
+
+namespace TORBENIX.Projects
+{
+  /// <summary>
+  /// The other half of ProjectManager: where projects and media live, and how tracks join the
+  /// current project.
+  /// </summary>
+  public static partial class ProjectManager
+  {
+    /// <summary>Folder inside a recording folder that marks it as one recording (its analysis data).</summary>
+    public const string InfoFileName = "info";
+
+    private static readonly string[] TranscodingExtensions =
+    {
+      ".wav", ".mtd", ".osh", ".osh2", ".vfpv", ".lrv", ".mp4", ".264", ".avi", ".flv", ".mov", ".wmv",
+      ".mpg", ".mpeg", ".mkv", ".web", ".ogg", ".ogv"
+    };
+
+    /// <summary>Folder of the projects, one sub folder each.</summary>
+    public static string PROJECTS
+    {
+      get { return Path.Combine(Settings.DataFolder, "Projects"); }
+    }
+
+    /// <summary>Folder of imported media (tracks and audio files), beside the projects.</summary>
+    public static string MEDIA
+    {
+      get { return EnsureFolder(Path.Combine(PROJECTS, "media")); }
+    }
+
+    /// <summary>Folder of the projects' screenshots (&lt;name&gt;[_*].png|jpg).</summary>
+    public static string BIN_PROJECT
+    {
+      get { return EnsureFolder(Path.Combine(Settings.DataFolder, "bin")); }
+    }
+
+    private static string EnsureFolder(string folder)
+    {
+      if (!Directory.Exists(folder))
+        Directory.CreateDirectory(folder);
+      return folder;
+    }
+
+    /// <summary>
+    /// Clears what belongs to the project being closed: the selection, the position and the undo
+    /// state.
+    /// </summary>
+    public static void Cleanup()
+    {
+      Context.SelectedRecordings.Clear();
+      Context.CurrentPosition = null;
+      UndoController.Dirty = false;
+    }
+
+    /// <summary>
+    /// Adds the tracks to the current project, numbered after the tracks it has; the first one
+    /// becomes the recording when there is none.
+    /// </summary>
+    public static void AddVideoTracksToCurrent(VideoTrackList tracks, string projectName)
+    {
+      Project project = ProjectManager.Current;
+      if (project == null || tracks == null)
+        return;
+      if (project.VideoTracks == null)
+        project.VideoTracks = new VideoTrackList();
+      foreach (VideoTrack track in tracks)
+      {
+        track.UiVideoIndex = project.VideoTracks.Count;
+        project.VideoTracks.Add(track);
+        Logger.Log("Added track " + track.GuiRecordingName + " to project " + projectName);
+      }
+      if (project.Recording == null)
+        project.Recording = tracks.FirstOrDefault(t => !t.UseAsAudioTrack);
+    }
+
+    /// <summary>
+    /// The files of the tracks that must be transcoded before they can be edited (by their type).
+    /// The host is told through ShowTranscodeRecodeInfo.
+    /// </summary>
+    public static List<string> TranscodeFiles(ref VideoTrackList tracks, string separator)
+    {
+      List<string> files = tracks
+        .Where(t => t.FilePath != null && TranscodingExtensions.Contains(Path.GetExtension(t.FilePath).ToLower()))
+        .Select(t => t.FilePath).ToList();
+      if (files.Count > 0 && ProjectManager.ShowTranscodeRecodeInfo != null)
+        ProjectManager.ShowTranscodeRecodeInfo();
+      return files;
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace c
+{
+	/// <summary>
+	/// Element type of ItemRegistry.Items (an obfuscated name); nothing creates or reads items.
+	/// </summary>
+	internal class f
+	{
+	}
+}

@@ -84,7 +84,7 @@ namespace TORBENIX.Conversion
 						 Tools.csResolution._1080p.W.ToString("d") + "x" +
 						 Tools.csResolution._1080p.H.ToString("d") +
 						 @" -analyzeduration 2147483647 -probesize 214748363" +
-						 $@" -i ""{inputFilename}"" -vf yadif -q:v 1 -c copy -timecode_frame_start 0" +
+						 $@" -i ""{inputFilename}"" -q:v 1 -c copy -timecode_frame_start 0" +
 						 $@" ""{outputFilename}""";
 
 			_progress = progress;

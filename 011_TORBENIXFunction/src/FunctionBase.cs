@@ -27,7 +27,7 @@ namespace TORBENIX.Function
     protected IProgress _progessInterface;
     protected CutBase _cutBase;
     protected DeviceHandling _handling;
-    double _process; //Counts where the process is if several files exist. 
+    protected double _process; //Counts where the process is if several files exist. 
 
     protected int _numberOfTracks;
     protected int _currentTrackNumber;
@@ -55,13 +55,12 @@ namespace TORBENIX.Function
         // Get progress interface if Device handling is valid
         _progessInterface = _handling.ProgessInterface();
 
-        // A track loop that stops early ends the job as Canceled (after Cancel) or Failed, not Done.
-        if (!TracksRun((VideoTrackList)_progessInterface.Tracks))
-        {
-          if (_canceled)
-            throw new UserCancelException();
+        // A canceled job ends as Canceled, a track loop that stops early as Failed, not Done.
+        bool tracksDone = TracksRun((VideoTrackList)_progessInterface.Tracks);
+        if (_canceled)
+          throw new UserCancelException();
+        if (!tracksDone)
           throw new InvalidOperationException("TracksRun");
-        }
 
         SetStatusMsg(Settings.Language().Translate("Export_done"));
         _process = 1.0;
@@ -226,6 +225,8 @@ namespace TORBENIX.Function
       _numberOfTracks = tracks.Count;
       foreach (VideoTrack track in tracks)
       {
+        if (_canceled)
+          throw new UserCancelException();
         ++_currentTrackNumber;
         SetStatusMsg("");
 

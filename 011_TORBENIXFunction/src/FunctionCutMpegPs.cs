@@ -25,7 +25,7 @@ namespace TORBENIX.Function
     }
 
     /// <summary>
-    /// Only resets progress and status. This step writes no output.
+    /// Writes the kept ranges as MPEG-PS (CutMpegPs: demultiplexed, then muxed) into the output folder.
     /// </summary>
     protected override bool TrackRun(VideoTrack track)
     {
@@ -35,6 +35,8 @@ namespace TORBENIX.Function
         return false;
 
       SetStatusMsg("");
+      if (!new CutMpegPs().CutMpegPsFile(track, _outputBaseFolder, _filename, _progessInterface, _currentTrackNumber, _numberOfTracks))
+        return false;
       
       return true;
     }

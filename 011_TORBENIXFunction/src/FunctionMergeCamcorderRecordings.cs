@@ -118,11 +118,10 @@ namespace TORBENIX.Function
     {
       WhiteBoxProtection.ExecutedMethod(15754380);
 
-      // A track already scanned OK returns false, which makes TracksRun stop the whole run at that
-      // track.
+      // A track already scanned OK (or prepared so by TracksSetup) goes on to the TS cut.
       if (track.CamcorderScanStatus == VideoTrack.ScanResult.OK)
       {
-        return false;
+        return base.TrackSetup(track);
       }
       else
       {

@@ -7,7 +7,7 @@ namespace TORBENIX.Function {
     /// Re-encodes video to MPEG-2, H.264 or HEVC through a native encoder and then muxes the result
     /// with audio tracks.
     /// </summary>
-    public class FunctionRecode : FunctionCutBase {
+    public partial class FunctionRecode : FunctionCutBase {
         /// <summary>
         /// Marker strings that tell the DVD recode path from the Blu-ray one; callers compare
         /// against these exact spellings.

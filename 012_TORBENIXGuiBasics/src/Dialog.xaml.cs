@@ -5,12 +5,12 @@ namespace TORBENIX.GuiBasics
     /// <summary>
     /// Interaction logic for Dialog.xaml
     /// </summary>
-    public class Dialog : Window
+    public partial class Dialog : Window
     {
         /// <summary>
         /// Style of buttons displayed at the bottom of the window
         /// </summary>
-        public enum ButtonType { OkCancel, Ok, YesNo, Cancel }
+        public enum ButtonType { OkCancel, Ok, YesNo, Cancel, Confirm }
 
         /// <summary>
         /// Icon displayed in the window

@@ -15,6 +15,12 @@ namespace MDPush
 
         public static MDFileInfo GetFileInfo(string md5, string verb = "")
         {
+            // A file from a LAN peer is named by its address on the peer's file server (UPnPPushAdapter.PushFileAsync).
+            if (System.Uri.IsWellFormedUriString(md5, UriKind.Absolute))
+            {
+                return new MDFileInfo { MD5 = md5, IsExists = true, Uri = md5 };
+            }
+
             var reqObj = new JObject();
             reqObj.Add("method", "FILEINFO");
             var argObj = new JObject();

@@ -9,8 +9,8 @@ namespace MDPush
 {
     /// <summary>
     /// The library's client: signs this device in with the push server, keeps the user's device list, sends
-    /// texts and SMS to a device (over the LAN when the device is seen there, else through the server) and
-    /// files through the server's store, and raises what arrives.
+    /// texts, SMS and files to a device (over the LAN when the device is seen there, else through the server
+    /// and its store), and raises what arrives.
     /// </summary>
     public class MDPushClient
     {
@@ -134,13 +134,19 @@ namespace MDPush
         }
 
         /// <summary>
-        /// Sends files to a device through the store (also when the device is seen on the LAN, where the push
-        /// would give no context and the peer nothing to download with); the context tells the progress and
-        /// the end, and can cancel.
+        /// Sends files to a device. Through the server they go to the store first, and the context tells the
+        /// progress and the end, and can cancel. A device seen on the LAN is told where to fetch them on this
+        /// device's file server once that runs (PublishUPnPDevice); then there is no transfer to follow (null).
         /// </summary>
         public IMDAsyncTransferContext PushFilesAsync(int deviceId, List<string> fileNames)
         {
-            return new MDServerPushAdapter(RootDevice, GetPushAdapter(deviceId).TargetDevice).PushFileAsync(UserId, fileNames);
+            var adapter = GetPushAdapter(deviceId);
+            if (RootDevice.FilePool == null)
+            {
+                adapter = new MDServerPushAdapter(RootDevice, adapter.TargetDevice);
+            }
+
+            return adapter.PushFileAsync(UserId, fileNames);
         }
 
         /// <summary>Downloads files from the store to the local names the provider gives.</summary>

@@ -92,7 +92,7 @@ namespace MDPush
         /// <summary>
         /// For the current context, CancelAsync is called on the running client, and the Canceled
         /// result arrives through the completed handler, or through the IsCanceled check before
-        /// the next file. Any other context is told Canceled at once; it stays queued and is
+        /// the next file or after the last. Any other context is told Canceled at once; it stays queued and is
         /// skipped when dequeued if it reports IsCanceled.
         /// </summary>
         public void CancelTransfer(IMDAsyncTransferContext context)
@@ -208,7 +208,8 @@ namespace MDPush
                     {
                         if (completedCallback != null)
                         {
-                            completedCallback(r);
+                            // A cancel that came before the last file's client existed ends it as Canceled too.
+                            completedCallback(context.IsCanceled ? MDTransferResult.Canceled : r);
                         }
                     }
                 }
@@ -332,7 +333,8 @@ namespace MDPush
                     {
                         if (completedCallback != null)
                         {
-                            completedCallback(r);
+                            // A cancel that came before the last file's client existed ends it as Canceled too.
+                            completedCallback(context.IsCanceled ? MDTransferResult.Canceled : r);
                         }
                     }
                 }

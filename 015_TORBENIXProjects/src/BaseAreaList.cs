@@ -139,6 +139,33 @@ namespace TORBENIX.Projects
       return result;
     }
 
+    /// <summary>
+    /// The areas that lie in kept parts of the cut list, moved onto the cut-down time line.
+    /// </summary>
+    public static L OfCutList(L areas, CutList cuts)
+    {
+      L result = new L();
+      if (areas == null)
+        return result;
+      result._parentVideoTrack = areas._parentVideoTrack;
+      long offset = 0;
+      foreach (CutArea cut in cuts)
+      {
+        foreach (T area in areas)
+        {
+          if (area.End > cut.Start && area.Start < cut.End)
+          {
+            T moved = (T)area.Clone();
+            moved.Start = Math.Max(area.Start, cut.Start) - cut.Start + offset;
+            moved.End = Math.Min(area.End, cut.End) - cut.Start + offset;
+            result.Add(moved);
+          }
+        }
+        offset += cut.Length;
+      }
+      return result;
+    }
+
 		#endregion
 	}
 }

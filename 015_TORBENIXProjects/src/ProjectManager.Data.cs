@@ -58,6 +58,27 @@ namespace TORBENIX.Projects
     }
 
     /// <summary>
+    /// Writes what every save keeps beside the container file: the .eldetroDVD marker that lists
+    /// the folder as a project, and the saved state of each track and audio segment.
+    /// </summary>
+    private static void SaveProjectState(Project project)
+    {
+      string name = project.Name.ToLower();
+      File.WriteAllText(Path.Combine(Path.Combine(PROJECTS, name), name + ".eldetroDVD"), project.Name);
+      foreach (VideoTrack track in project.VideoTracks.Concat(project.VideoTracks.SelectMany(t => t.AudioSegments)))
+      {
+        try
+        {
+          track.Save();
+        }
+        catch (Exception e)
+        {
+          Logger.ErrorLog(e);
+        }
+      }
+    }
+
+    /// <summary>
     /// Adds the tracks to the current project, numbered after the tracks it has; the first one
     /// becomes the recording when there is none.
     /// </summary>

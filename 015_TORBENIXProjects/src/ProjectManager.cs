@@ -261,9 +261,12 @@ namespace TORBENIX.Projects
                         if (file == null)
                         {
                             Logger.Log("Track " + video_uiname + " not found in project folder. Adding project folder to ssd files...");
+                            // Files come first; a recording folder matches by its whole name.
                             file = (from f in Directory.GetFiles(ProjectManager.MEDIA)
                                     where Path.GetFileNameWithoutExtension(f) == video_uiname
-                                    select f).FirstOrDefault<string>();
+                                    select f).Concat(from d in Directory.GetDirectories(ProjectManager.MEDIA)
+                                                     where Path.GetFileName(d) == video_uiname
+                                                     select d).FirstOrDefault<string>();
                         }
                         if (file == null)
                         {
@@ -530,6 +533,7 @@ namespace TORBENIX.Projects
                         Directory.CreateDirectory(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower()));
                     }
                     Basics.Helper.WriteObject(ProjectManager.Current, Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower() + "\\" + ProjectManager.Current.Name.ToLower() + ".json"));
+                    ProjectManager.SaveProjectState(ProjectManager.Current);
                     Logger.Log("SaveAs ===== Container project created in " + stopwatch.ElapsedMilliseconds + "ms =====");
                     List<VideoTrack> list = new List<VideoTrack>();
                     foreach (VideoTrack current in ProjectManager.Current.VideoTracks)

@@ -1137,28 +1137,11 @@ namespace TORBENIX.Projects
         /// <summary>
         /// The formats of the kept parts of the cut list, moved onto the cut-down time line.
         /// </summary>
-        public static VideoFormatList OfCutList(VideoFormatList formats, CutList cuts)
+        public static new VideoFormatList OfCutList(VideoFormatList formats, CutList cuts)
         {
-            VideoFormatList result = new VideoFormatList();
-            if (formats == null)
-                return result;
-            result._parentVideoTrack = formats._parentVideoTrack;
-            result.Description = formats.Description;
-            long offset = 0;
-            foreach (CutArea cut in cuts)
-            {
-                foreach (VideoFormatArea format in formats)
-                {
-                    if (format.End > cut.Start && format.Start < cut.End)
-                    {
-                        VideoFormatArea moved = (VideoFormatArea)format.Clone();
-                        moved.Start = Math.Max(format.Start, cut.Start) - cut.Start + offset;
-                        moved.End = Math.Min(format.End, cut.End) - cut.Start + offset;
-                        result.Add(moved);
-                    }
-                }
-                offset += cut.Length;
-            }
+            VideoFormatList result = BaseAreaList<VideoFormatArea, VideoFormatList>.OfCutList(formats, cuts);
+            if (formats != null)
+                result.Description = formats.Description;
             return result;
         }
     }

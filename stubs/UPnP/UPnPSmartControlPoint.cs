@@ -1,6 +1,7 @@
 // Stand-in for OpenSource.UPnP.UPnPSmartControlPoint (UPnP.dll), written from the callers in 014 MDPush and 006:
-// finds root devices by SSDP (M-SEARCH and NOTIFY on 239.255.255.250:1900 over the loopback interface), reads
-// their descriptions and reports them through OnAddedDevice / OnRemovedDevice.
+// finds root devices by SSDP (M-SEARCH and NOTIFY on 239.255.255.250:1900 over the loopback interface; the devices
+// of this process are handed over directly, so that finding them does not rest on multicast), reads their
+// descriptions and reports them through OnAddedDevice / OnRemovedDevice.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,6 +69,10 @@ namespace OpenSource.UPnP
                 if (stopped)
                 {
                     return;
+                }
+                if (wait == 200)
+                {
+                    Ssdp.AnswerLocally(this);
                 }
                 try { search.Send(request, request.Length, Ssdp.Group); }
                 catch { return; }
@@ -138,21 +143,38 @@ namespace OpenSource.UPnP
 
         internal static void UseLoopback(UdpClient client)
         {
-            client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
-            client.MulticastLoopback = true;
+            try
+            {
+                client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Loopback.GetAddressBytes());
+                client.MulticastLoopback = true;
+            }
+            catch (SocketException)
+            {
+            }
         }
 
         internal static void Publish(UPnPDevice device)
         {
             Open();
             lock (published) { published.Add(device); }
-            Send(Notify(device, "ssdp:alive"), Group);
+            Announce(Notify(device, "ssdp:alive"));
         }
 
         internal static void Unpublish(UPnPDevice device)
         {
             lock (published) { published.Remove(device); }
-            Send(Notify(device, "ssdp:byebye"), Group);
+            Announce(Notify(device, "ssdp:byebye"));
+        }
+
+        /// <summary>Answers a control point of this process for the devices published here, as a search would.</summary>
+        internal static void AnswerLocally(UPnPSmartControlPoint controlPoint)
+        {
+            UPnPDevice[] devices;
+            lock (published) { devices = published.ToArray(); }
+            foreach (var device in devices)
+            {
+                controlPoint.Heard(Parse(Encoding.ASCII.GetBytes(Answer(device))));
+            }
         }
 
         internal static void Listen(UPnPSmartControlPoint controlPoint)
@@ -182,6 +204,29 @@ namespace OpenSource.UPnP
             return message;
         }
 
+        private static string Answer(UPnPDevice device)
+        {
+            return "HTTP/1.1 200 OK\r\nST: upnp:rootdevice\r\nLOCATION: " + device.BaseURL +
+                "\r\nUSN: uuid:" + device.UniqueDeviceName + "::upnp:rootdevice\r\n\r\n";
+        }
+
+        /// <summary>Sends a NOTIFY to the group (for other processes) and hands it to this process's control points.</summary>
+        private static void Announce(string notify)
+        {
+            Send(notify, Group);
+            Tell(Parse(Encoding.ASCII.GetBytes(notify)));
+        }
+
+        private static void Tell(Dictionary<string, string> message)
+        {
+            UPnPSmartControlPoint[] controlPoints;
+            lock (listeners) { controlPoints = listeners.ToArray(); }
+            foreach (var controlPoint in controlPoints)
+            {
+                ThreadPool.QueueUserWorkItem(_ => controlPoint.Heard(message));
+            }
+        }
+
         private static string Notify(UPnPDevice device, string nts)
         {
             return "NOTIFY * HTTP/1.1\r\nHOST: 239.255.255.250:1900\r\nNT: upnp:rootdevice\r\nNTS: " + nts +
@@ -191,10 +236,17 @@ namespace OpenSource.UPnP
         private static void Send(string text, IPEndPoint to)
         {
             byte[] data = Encoding.ASCII.GetBytes(text);
-            using (var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            try
             {
-                UseLoopback(client);
-                client.Send(data, data.Length, to);
+                using (var client = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                {
+                    UseLoopback(client);
+                    client.Send(data, data.Length, to);
+                }
+            }
+            catch (SocketException)
+            {
+                // No multicast here: only the control points of this process hear of the device.
             }
         }
 
@@ -206,10 +258,20 @@ namespace OpenSource.UPnP
                 {
                     return;
                 }
-                socket = new UdpClient();
-                socket.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-                socket.Client.Bind(new IPEndPoint(IPAddress.Any, Group.Port));
-                socket.JoinMulticastGroup(Group.Address, IPAddress.Loopback);
+                var client = new UdpClient();
+                try
+                {
+                    client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                    client.Client.Bind(new IPEndPoint(IPAddress.Any, Group.Port));
+                    client.JoinMulticastGroup(Group.Address, IPAddress.Loopback);
+                }
+                catch (SocketException)
+                {
+                    // Port 1900 taken or no multicast on loopback: other processes' devices stay unseen.
+                    client.Close();
+                    return;
+                }
+                socket = client;
             }
             new Thread(Receive) { IsBackground = true, Name = "SSDP" }.Start();
         }
@@ -228,18 +290,12 @@ namespace OpenSource.UPnP
                     lock (published) { devices = published.ToArray(); }
                     foreach (var device in devices)
                     {
-                        Send("HTTP/1.1 200 OK\r\nST: upnp:rootdevice\r\nLOCATION: " + device.BaseURL +
-                            "\r\nUSN: uuid:" + device.UniqueDeviceName + "::upnp:rootdevice\r\n\r\n", from);
+                        Send(Answer(device), from);
                     }
                 }
                 else if (message["START"].StartsWith("NOTIFY"))
                 {
-                    UPnPSmartControlPoint[] controlPoints;
-                    lock (listeners) { controlPoints = listeners.ToArray(); }
-                    foreach (var controlPoint in controlPoints)
-                    {
-                        ThreadPool.QueueUserWorkItem(_ => controlPoint.Heard(message));
-                    }
+                    Tell(message);
                 }
             }
         }

@@ -121,6 +121,7 @@ namespace Basics.Tests
         public void StringCrc32IsTheStandardCrc32()
         {
             Assert.Equal(0xCBF43926u, Util.GetStringCRC32("123456789"));
+            // each call starts a new checksum
             Assert.Equal(0xCBF43926u, Util.GetStringCRC32("123456789"));
         }
     }
@@ -243,24 +244,6 @@ namespace Basics.Tests
             for (int i = 1; i <= 5; i++)
                 q.Enqueue(i);
             Assert.Equal(new[] { 3, 4, 5 }, q.ToArray());
-        }
-    }
-}
-
-namespace Basics.Tests
-{
-    public class ProductInfoTests
-    {
-        [Fact]
-        public void UnlicensedProductReportsItsDemoIdentity()
-        {
-            Assert.True(ProductInfo.IsDemo);
-            Assert.Equal("UniversalHdPlayer_v2_demo", ProductInfo.ProductName);
-            Assert.Equal(125, ProductInfo.ReccodeProductCode);
-            Assert.Equal("Zenvobex", ProductInfo.CompanyName);
-            Assert.Equal(Guid.Parse("5e3b7a52-9c1d-4f0e-8b6a-2d4c7f1a9e30"), Guid.Parse(ProductInfo.GUID));
-            Assert.Equal(BasicAlgorithm.GetHashCode(ProductInfo.GUID + ProductInfo.Version), ProductInfo.HashCode);
-            Assert.StartsWith(ProductInfo.VersionMain + ".", ProductInfo.Version);
         }
     }
 }

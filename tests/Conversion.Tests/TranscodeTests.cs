@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using TORBENIX.Basics;
 using TORBENIX.Conversion;
 using Xunit;
@@ -24,23 +25,37 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void TranscodeRunsFFmpegWithTheBuiltArgumentsAndReportsItsOutcome()
+        public void TranscodeRunsFFmpegWithTheBuiltArgumentsAndReportsItsProgress()
         {
             string dir = TestUtil.NewTempDir();
             string input = MakeTs(dir);
+            string output = Path.Combine(dir, "out.ts");
             Message.Clear();
             var progress = new RecordingProgress();
 
-            int rc = new TranscodeTS_FFmpeg(true, input, Path.Combine(dir, "out.ts"), progress, 1, 1).Transcode();
+            int rc = new TranscodeTS_FFmpeg(true, input, output, progress, 1, 1).Transcode();
 
-            // ffmpeg read the input named in the arguments; its "Duration:" line went to the progress
-            // parser, its other lines to the messages, each with a progress report.
+            // The stream copy needs no CUDA decoder: ffmpeg read the input named in the arguments
+            // and wrote the output.
+            Assert.Equal(0, rc);
+            Assert.True(File.Exists(output));
             Assert.Contains(Message.Messages, m => m.Value.Contains("Input #0, mpegts, from '" + input + "'"));
-            Assert.DoesNotContain(Message.Messages, m => m.Value.Contains("Duration:"));
             Assert.Equal(new[] { "1/1 Transcoding..." }, progress.Titles);
-            Assert.Contains(50.0, progress.Percents);
-            // The built arguments ask for "-vf yadif" with "-c copy", which ffmpeg refuses: the run
-            // ends with an error that is reported.
+            // "Duration:" (1 s) and the "time=" lines went to the progress parser, not to the
+            // messages: the last time reached (0.96 s or more) is reported as its share of the duration.
+            Assert.DoesNotContain(Message.Messages, m => m.Value.Contains("Duration:") || m.Value.Contains("time="));
+            Assert.InRange(progress.Percents.Max(), 90.0, 100.0);
+            Assert.DoesNotContain(Message.Messages, m => m.Key == Message.Kind.Error);
+        }
+
+        [Fact]
+        public void TranscodeOfAMissingInputReportsFFmpegsExitCode()
+        {
+            string dir = TestUtil.NewTempDir();
+            Message.Clear();
+
+            int rc = new TranscodeTS_FFmpeg(false, Path.Combine(dir, "gone.ts"), Path.Combine(dir, "out.ts"), new RecordingProgress(), 1, 1).Transcode();
+
             Assert.NotEqual(0, rc);
             Assert.Contains(Message.Messages, m => m.Key == Message.Kind.Error && m.Value.Contains("ffmpeg ended with exit code " + rc));
         }

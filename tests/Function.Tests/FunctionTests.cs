@@ -91,14 +91,62 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void CutDemux_WritesOneFilePerStream()
+        public void CutDemux_WritesOneFilePerStreamOfTheKeptRanges()
         {
-            Select(TsFile.Make(10, Sd));
+            Select(TsFile.Make(10, Sd), "rec.ts", Kept(2, 8), Kept(12, 22)); // frames 0-2 and 5-9
             Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutDemux"));
             byte[] video = File.ReadAllBytes(Path.Combine(_dir, "rec_257.m2v"));
             Assert.Equal(new byte[] { 0, 0, 1, 0xb3 }, video.Take(4).ToArray());
-            Assert.Equal(10 * 16, video.Length);
-            Assert.Equal(10 * 4, new FileInfo(Path.Combine(_dir, "rec_258.mpa")).Length);
+            Assert.Equal(8 * 16, video.Length);
+            Assert.Equal(8 * 4, new FileInfo(Path.Combine(_dir, "rec_258.mpa")).Length);
+        }
+
+        /// <summary>A selected recording of 10 frames (video ES 16 bytes, audio 4 bytes a frame) of a project.</summary>
+        private VideoTrack SelectInProject()
+        {
+            VideoTrack track = Select(TsFile.Make(10, Sd));
+            track.Owner = new Project();
+            track.Duration = 0.4;
+            return track;
+        }
+
+        private static void AssertMuxedStreams(string file)
+        {
+            byte[] muxed = File.ReadAllBytes(file);
+            Assert.Equal(10 * 16 + 10 * 4, muxed.Length); // the muxer stand-in puts the video, then the audio stream
+            Assert.Equal(new byte[] { 0, 0, 1, 0xb3 }, muxed.Take(4).ToArray());
+            Assert.Equal(new byte[] { 0xff, 0xfd, 0x90, 0x00 }, muxed.Skip(muxed.Length - 4).ToArray());
+        }
+
+        [Fact]
+        public void CutMpegPs_MuxesTheDemuxedStreams()
+        {
+            SelectInProject();
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutMpegPs"));
+            AssertMuxedStreams(Path.Combine(_dir, "rec.mpg"));
+        }
+
+        [Fact]
+        public void Recode_MuxesTheStreamsThroughItsMuxer()
+        {
+            SelectInProject();
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode"));
+            AssertMuxedStreams(Path.Combine(_dir, "rec_recode.mpg"));
+            Assert.Contains("_258.mpa type 131", File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log")));
+        }
+
+        [Fact]
+        public void AuthorDvd_AuthorsTheTitlesIntoTheDiscFolder_ProgressReachesDone()
+        {
+            SelectInProject();
+            Scheduler.RegisterClass("FunctionAuthorDvd", typeof(TORBENIX.Authoring.FunctionAuthorDvd).Assembly.FullName);
+            int id = Scheduler.Start("FunctionAuthorDvd", null, null);
+            Assert.True(Scheduler.Wait(id, 60000));
+            Assert.Equal(TorbenixProcessStatus.Done, Scheduler.Status(id));
+            Assert.Equal(1.0, Scheduler.Progress(id));
+            string videoTs = Path.Combine(_dir, "rec_DVD", "VIDEO_TS");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(_dir, "rec.mpg")), File.ReadAllBytes(Path.Combine(videoTs, "VTS_01_1.VOB")));
+            Assert.True(File.Exists(Path.Combine(videoTs, "VIDEO_TS.IFO")));
         }
 
         private string FfmpegRecording()

@@ -222,10 +222,24 @@ namespace TORBENIX.Tests
             Assert.Equal(a.CurrentDevice.DeviceId, message.From.DeviceId);
             Assert.Equal("over the LAN", message.Contents.Single().Content);
 
-            // Signed out and in again, B publishes anew on the same ports.
+            // A process holds one LAN device (its ports are fixed). Once B has stopped, A publishes on the same
+            // ports and sends a file to itself, which is fetched from its file server.
             b.ReleaseAuthorize();
-            SignIn(b, "localhost");
-            b.PublishUPnPDevice();
+            a.PublishUPnPDevice();
+            var self = (MDDevice)a.CurrentDevice;
+            Assert.True(SpinWait.SpinUntil(() => self.UPnPDevice != null, Timeout), "A not found on the LAN");
+            var own = Received(a);
+            string file = Path.Combine(dir, "lan.bin");
+            var data = new byte[100000];
+            new Random(2).NextBytes(data);
+            File.WriteAllBytes(file, data);
+            Assert.Null(a.PushFilesAsync(self.DeviceId, new List<string> { file }));
+
+            var contents = Next(own).Contents.Select(MDFileContent.Parse).ToList();
+            string folder = Path.Combine(dir, "down");
+            var download = Transfer(a.DownloadFilesAsync(contents, new MDAutoRenameFileNameProvider(contents, folder)), null);
+            Assert.Equal(MDTransferResult.Success, Next(download));
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "lan.bin")));
         }
 
         static BlockingCollection<MDTransferResult> Transfer(IMDAsyncTransferContext context, BlockingCollection<MDTransferProgressChangedEventArgs> progress)

@@ -5,7 +5,6 @@ using System.Linq;
 using TORBENIX.Basics;
 using TORBENIX.Basics.Serialization;
 using TORBENIX.Projects;
-using TORBENIX.Projects.DiskMenus;
 using Xunit;
 
 // The project model keeps its state in statics (current project, data folder).
@@ -33,7 +32,7 @@ namespace TORBENIX.Tests
 
             string ts = Path.Combine(ProjectManager.MEDIA, "holiday.ts");
             WriteTs(ts, 20);
-            string folder = Path.Combine(Settings.DataFolder, "rec1");
+            string folder = Path.Combine(ProjectManager.MEDIA, "rec1");
             Directory.CreateDirectory(Path.Combine(folder, ProjectManager.InfoFileName));
             WriteTs(Path.Combine(folder, "recording.ts"), 10);
 
@@ -46,7 +45,6 @@ namespace TORBENIX.Tests
             VideoTrack recording = ProjectManager.Current.Recording;
             recording.CutList.Add(new CutArea { Start = 1000, End = 5000 });
             recording.ChapterList.Add(new Chapter(2000, new Timestamp(2000)) { Name = "Beach" });
-            ProjectManager.Current.Menu.Actions.Add(new MenuAction { TrackIndex = 0, MenuIndex = 0 });
             ProjectManager.Save();
 
             Assert.Equal(new[] { "trip" }, ProjectManager.GetProjectList(true).Select(p => p.Name));
@@ -55,11 +53,12 @@ namespace TORBENIX.Tests
             ProjectManager.Load("trip");
             Project project = ProjectManager.Current;
             Assert.Equal("trip", project.Name);
-            VideoTrack reopened = project.VideoTracks.Single(t => t.GuiRecordingName == "holiday");
+            Assert.Equal(new[] { "holiday", "rec1" }, project.VideoTracks.Select(t => t.GuiRecordingName));
+            Assert.Equal(Path.Combine(folder, "recording.ts"), project.VideoTracks[1].FilePath);
+            VideoTrack reopened = project.VideoTracks[0];
             Assert.Equal(4000, reopened.CutList.Duration.TotalMSeconds);
             Assert.Equal("Beach", reopened.ChapterList.Single().Name);
             Assert.Equal(2000, reopened.ChapterList[0].StartTime.TotalMSeconds);
-            Assert.Single(project.Menu.Actions);
 
             ProjectManager.SaveAs("trip2");
             Assert.Equal(new[] { "trip", "trip2" }, ProjectManager.GetProjectList(true).Select(p => p.Name).OrderBy(n => n));

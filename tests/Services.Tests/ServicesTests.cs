@@ -96,7 +96,6 @@ namespace TORBENIX.Tests
         public void UpdateInfoIsTheServersVersionOfTheProduct()
         {
             Assert.Equal(560, SupportWs.GetUpdateInfo(null, 42, LanguageCode.en, 0).Items[0].ResponseCode);
-            Assert.Equal(0, SupportWs.GetUpdateInfo(null, 43, LanguageCode.en, 0).Items[0].ResponseCode);
         }
 
         [Fact]

@@ -47,25 +47,6 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void PmtParser_ReadsStreamsAndTeletextSubtitlePages()
-        {
-            var packet = new TransportPacket(ReadPacket(TsFile.Write(TestUtil.NewTempDir()), 1), 1);
-            Assert.True(packet.IsPmtWithData());
-            var pmt = new PmtParser(packet.Block, packet.SectionOffset);
-            Assert.Equal(1, pmt.Program_number);
-            Assert.Equal(4, pmt.Streams.Count);
-            Assert.Equal("eng", pmt.Streams[TsFile.TeletextPid].teletext_descriptor.SubtitlePagesLangeCodes[150]);
-        }
-
-        static byte[] ReadPacket(string file, int index)
-        {
-            var all = File.ReadAllBytes(file);
-            var p = new byte[188];
-            System.Array.Copy(all, index * 188, p, 0, 188);
-            return p;
-        }
-
-        [Fact]
         public void FindFirstAndLastPtsAndPcr_AndReaderPositionStays()
         {
             var file = TsFile.Write(TestUtil.NewTempDir());

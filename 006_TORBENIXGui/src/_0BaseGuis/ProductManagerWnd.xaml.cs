@@ -724,15 +724,14 @@ namespace TORBENIX.Gui._0BaseGuis
         }
 
         /// <summary>
-        /// Returns true only when the stored flag is exactly "1". Any other value, including none,
-        /// gives false.
+        /// Allowed while no request is stored: false once the flag is exactly "1".
         /// </summary>
         bool isHd3DemoRequestAllowed()
         {
             var requested = PlhSystem.ProductHd3.IniDoesAlreadyHaveRequest;
             if (requested == "1")
-                return true;
-            return false;
+                return false;
+            return true;
         }
         void writeHd3DemoRequestRegEntry()
         {
@@ -1229,14 +1228,14 @@ namespace TORBENIX.Gui._0BaseGuis
         }
 
         /// <summary>
-        /// True only when the stored flag is exactly "1".
+        /// Allowed while no request is stored: false once the flag is exactly "1".
         /// </summary>
         bool isSd1DemoRequestAllowed()
         {
             var requested = PlhSystem.ProductSd1.IniDoesAlreadyHaveRequest;
             if (requested == "1")
-                return true;
-            return false;
+                return false;
+            return true;
         }
         void writeSd1DemoRequestRegEntry()
         {

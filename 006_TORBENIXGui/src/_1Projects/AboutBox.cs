@@ -34,7 +34,7 @@ namespace TORBENIX.Gui._1Projects
 
         private void BTN_openProdMngrWnd_Click(object sender, RoutedEventArgs e)
         {
-            
+            Session.Instance.GetMainWindow().OpenProductManager();
         }
 
         private void BTN_openLegalsWnd_Click(object sender, RoutedEventArgs e)
@@ -61,17 +61,29 @@ namespace TORBENIX.Gui._1Projects
 
         #region RefreshProjectAboutBox Methods
 
+        /// <summary>
+        /// Shows the studio's licence state and customer id, and which other products are installed.
+        /// </summary>
         public void RefreshProjectAboutBox()
         {
+            PlhSystem.ProductHd3.CheckLicenseStateIfNeeded();
+            ProductState state = PlhSystem.ProductHd3.LicenseState;
+            HD3_LicState.Text = state == ProductState.Registered ? ML.Product_registered
+                : state == ProductState.Trial ? ML.Product_in_trial_mode : ML.Product_not_registered;
+            int customerId = PlhSystem.ProductHd3.GetRegisteredCustomerId();
+            HD3_LicId.Text = customerId > 0 ? customerId.ToString() : "";
+            ImgCompress.Visibility = PlhSystem.ProductComp2.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
+            ImgTrueCover.Visibility = PlhSystem.ProductTC.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
+            ImgRecodeHd3.Visibility = PlhSystem.ProductR.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
         }
 
         #endregion
 
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Each time the control becomes visible, the OEM resource file is loaded, unless the
-            // current source path contains "projects\aboutbox".
-            if (this.IsVisible && (Resources.Source == null || Resources.Source.LocalPath.ToLower().Contains("projects\\aboutbox") == false))
+            // The OEM resource file is loaded when the control becomes visible, unless it is
+            // already the current source.
+            if (this.IsVisible && (Resources.Source == null || Resources.Source.LocalPath.ToLower().Contains("projectsaboutbox") == false))
             {
                 this.Resources.Source = new Uri(string.Format("{0}UserFiles\\oem\\ProjectsAboutBox.AML", AppDomain.CurrentDomain.BaseDirectory), UriKind.Absolute);
             }

@@ -36,18 +36,20 @@ namespace TORBENIX.Gui._1Projects
         }
 
         /// <summary>
-        /// The project directory is copied into the parent of the project base file's directory and
-        /// opened. The list is then refreshed, and the previous directory's content is cloned into
-        /// the copy before saving.
+        /// The project directory is copied into the parent of the project base file's directory,
+        /// the project is closed and the copy opened. The list is then refreshed, and the previous
+        /// directory's content is cloned into the copy before saving.
         /// </summary>
         private void SaveAs_Click(object sender, RoutedEventArgs e)
         {
             // Read before Close; CloneProjectDirectory uses it at the end.
             string prevPath = Session.Instance.GetProject().GetDirectoryPath();
-            Session.Instance.Close();
-            Session.Instance.OpenProject(Session.Instance.GetProject().CopyProjectDirTo(
+            // Copied while the project is still open.
+            string copyPath = Session.Instance.GetProject().CopyProjectDirTo(
                 new System.IO.DirectoryInfo(((ProjectBase)Session.Instance.GetProject().GetB()).FilePath).Parent.FullName
-            ));
+            );
+            Session.Instance.Close();
+            Session.Instance.OpenProject(copyPath);
             Session.Instance.GetMainWindow().UcProjects.projectListBox.RefreshProjectList();
             Session.Instance.Main.UcProjects.projectListBox.OpenProject(Session.Instance.GetProject().name);
             Session.Instance.Main.UcRecordings.RefreshGui();

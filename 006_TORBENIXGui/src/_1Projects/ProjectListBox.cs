@@ -117,8 +117,12 @@ namespace TORBENIX.Gui._1Projects
             object selItm = null;
             if (Session.Instance.GetProject().IsValid())
             {
-                // ... that is open
-                selItm = this.ListBox.Items[Session.Instance.GetProject().GetParameter()._id-1];
+                // ... that is open, found by its name (the list is sorted by OrderBy, so its id is no index)
+                foreach (object obj in this.ListBox.Items)
+                {
+                    if (string.Equals(((Project)((ListBoxItem)obj).Content).name, Session.Instance.GetProject().name, StringComparison.OrdinalIgnoreCase))
+                        selItm = obj;
+                }
             }
             else
             {
@@ -206,9 +210,13 @@ namespace TORBENIX.Gui._1Projects
                 {
                     UcRecordings UCRecordings = Session.Instance.GetMainWindow().UcRecordings;
                 	UCRecordings.ReInitGui();
-                    // The path comes from the current selection, not from the projectName
-                    // argument.
-                    xmlFilePath = ((Project)((ListBoxItem)this.ListBox.SelectedItem).Content).xmlFilePath;
+                    // The path is the one of the project named projectName.
+                    foreach (object obj in this.ListBox.Items)
+                    {
+                        Project p = (Project)((ListBoxItem)obj).Content;
+                        if (string.Equals(p.name, (string)projectName, StringComparison.OrdinalIgnoreCase))
+                            xmlFilePath = p.xmlFilePath;
+                    }
                 }));
 
                 // The project is opened on this worker thread.
@@ -275,8 +283,14 @@ namespace TORBENIX.Gui._1Projects
             }
         }
 
+        /// <summary>
+        /// A new sort order lists the projects again (the constructor's choice waits for the host's
+        /// first refresh).
+        /// </summary>
         private void OrderBy_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            if (this.IsLoaded)
+                this.RefreshProjectList();
         }
     }
 }

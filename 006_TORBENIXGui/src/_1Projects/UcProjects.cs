@@ -18,12 +18,13 @@ namespace TORBENIX.Gui._1Projects
         /// <summary>
         /// With a valid project, Visible shows the current-project box and list and hides the
         /// new-project box. Otherwise only the new-project box is shown. Any other value collapses
-        /// everything, and Visible never sets this control's own Visibility back.
+        /// everything; Visible shows this control again.
         /// </summary>
         public void VisibilityChanged(Visibility v)
         {
             if (v == Visibility.Visible)
             {
+                this.Visibility = Visibility.Visible;
                 if (Session.Instance.GetProject().IsValid())
                 {
                     this.projectBoxCur.Visibility = Visibility.Visible;

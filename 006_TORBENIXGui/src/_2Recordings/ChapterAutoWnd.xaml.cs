@@ -35,9 +35,8 @@ namespace TORBENIX.Gui._2Recordings
 
 
         /// <summary>
-        /// Spacing mode. The value must parse as an int and be at least 1. It goes to
-        /// CallbackAutoChapters as the first argument, with a count of 0. The prompt calls it a
-        /// percentage.
+        /// Spacing mode. The value (minutes) must parse as an int and be at least 1. It goes to
+        /// CallbackAutoChapters as the first argument, with a count of 0.
         /// </summary>
         private void SubmitMinAutoChp_Click(object sender, RoutedEventArgs e)
         {
@@ -51,7 +50,7 @@ namespace TORBENIX.Gui._2Recordings
 
             if(min < 1)
             {
-                DialogBox.Show("Please enter a percentage amount greater than 0", MessageBoxButtonEx.OK);
+                DialogBox.Show("Please enter a spacing greater than 0", MessageBoxButtonEx.OK);
                 return;
             }
 

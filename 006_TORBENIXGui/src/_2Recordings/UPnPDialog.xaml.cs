@@ -414,7 +414,7 @@ namespace TORBENIX.Gui._2Recordings
         /// <summary>
         /// Top-level browse. DisplayResults resets the progress UI, and any exception is swallowed,
         /// so the tree keeps whatever nodes were added before the failure. ParseData reads the
-        /// response text from args[4].
+        /// response text (Result) from args[6].
         /// </summary>
         void Browse(bool DisplayResults, string filter, string targetID, int recursionDepth, List<MyTreeViewItem> displayChild)
         {
@@ -431,16 +431,19 @@ namespace TORBENIX.Gui._2Recordings
                     bitmaps.Clear();
                 }
 
-                object[] args = new object[6];
+                object[] args = new object[10];
                 args[0] = targetID;                    //ObjectID - 0 is root.
-                args[1] = "BrowseMetadata";            //BrowseFlag
+                args[1] = "BrowseDirectChildren";      //BrowseFlag: the object's children.
                 args[2] = filter;         //filter.
                 args[3] = 0;                           //Starting Index, Leave this to 0, and slide in the method.
+                args[4] = 0;                           //RequestedCount: 0 is all.
                 args[5] = "";                          //Sorting.
+                string noReturn;                       //Browse has no return value; usedFilter stays.
 
-                contentDirectoryService.InvokeSyncEx("Browse", args, out usedFilter);
+                contentDirectoryService.InvokeSyncEx("Browse", args, out noReturn);
 
-                ParseData((string)args[4], targetID, recursionDepth, displayChild);
+                // Out arguments follow the six in arguments: Result, NumberReturned, TotalMatches, UpdateID.
+                ParseData((string)args[6], targetID, recursionDepth, displayChild);
             }
             catch (Exception)
             {
@@ -453,16 +456,18 @@ namespace TORBENIX.Gui._2Recordings
         /// </summary>
         void BrowseSub(string filter, string targetID, int recursionDepth, List<MyTreeViewItem> displayChild)
         {
-            object[] args = new object[6];
+            object[] args = new object[10];
             args[0] = targetID;                    //ObjectID - 0 is root.
-            args[1] = "BrowseMetadata";            //BrowseFlag
+            args[1] = "BrowseDirectChildren";      //BrowseFlag: the object's children.
             args[2] = filter;         //filter.
             args[3] = 0;                           //Starting Index, Leave this to 0, and slide in the method.
+            args[4] = 0;                           //RequestedCount: 0 is all.
             args[5] = "";                          //Sorting.
+            string noReturn;
 
-            contentDirectoryService.InvokeSyncEx("Browse", args, out usedFilter);
+            contentDirectoryService.InvokeSyncEx("Browse", args, out noReturn);
 
-            ParseData((string)args[4], targetID, recursionDepth, displayChild);
+            ParseData((string)args[6], targetID, recursionDepth, displayChild);
             
         }
 
@@ -512,7 +517,6 @@ namespace TORBENIX.Gui._2Recordings
                 if (ObjectID.Length > 6)
                 {
                     ObjectID = indata.Substring(a, b - a);
-                    obj = 4;
                 }
 
                 MatchCollection mc = Regex.Matches(ObjectID, "((?<Key>.*?)=\".*?\")+");
@@ -535,7 +539,10 @@ namespace TORBENIX.Gui._2Recordings
 
                 if (obj == 0)
                 {
-                    string xml = "<uia " + indata.Substring(a, b - a) + "</uia>";
+                    // The element is parsed as the item of a DIDL-Lite document (a container as an item too).
+                    string tag = container ? "<container" : "<item";
+                    string xml = "<DIDL-Lite xmlns=\"urn:schemas-upnp-org:metadata-1-0/DIDL-Lite/\" xmlns:dc=\"http://purl.org/dc/elements/1.1/\" xmlns:upnp=\"urn:schemas-upnp-org:metadata-1-0/upnp/\" xmlns:dlna=\"urn:schemas-dlna-org:metadata-1-0/\">"
+                        + "<item" + indata.Substring(a + tag.Length, b - a - tag.Length) + "</item></DIDL-Lite>";
                     MetaUpnpItem item = GetItemInfoFromXml(xml);
                     string title = item.title;
                     // "#,#" groups digits by the current culture, so 1234567 becomes "1,234,567"
@@ -711,7 +718,7 @@ namespace TORBENIX.Gui._2Recordings
                         }
                         else
                         {
-                            TreeView1.Items.Clear();
+                            TreeView1.ItemsSource = null;
                             Grid1.IsEnabled = false;
                             Grid5.Visibility = System.Windows.Visibility.Visible;
                         }

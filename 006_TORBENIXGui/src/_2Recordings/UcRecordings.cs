@@ -261,13 +261,13 @@ namespace TORBENIX.Gui._2Recordings
             this.RefreshGui(false);
         }
         /// <summary>
-        /// The device list is rebuilt only in some cases. &amp;&amp; binds tighter than ||, so it
-        /// is rebuilt when the list is collapsed or when definitions are Visible.
+        /// The device list is rebuilt only in some cases, never with omitRecList. &amp;&amp; binds
+        /// tighter than ||, so it is rebuilt when the list is collapsed or when definitions are Visible.
         /// </summary>
         public void RefreshGui(bool omitRecList)
         {
             EditableCollection listItems = Session.Instance.GetProject().GetListDevices();
-            if (recordingsList.Visibility == Visibility.Collapsed || definitions.Visibility != Visibility.Collapsed && definitions.Visibility != Visibility.Hidden)
+            if (!omitRecList && (recordingsList.Visibility == Visibility.Collapsed || definitions.Visibility != Visibility.Collapsed && definitions.Visibility != Visibility.Hidden))
             {
                 this.recordingsList.Update(listItems);
             }

@@ -177,6 +177,9 @@ namespace TORBENIX.Conversion
     protected string _source;
     protected List<KeyValuePair<long, long>> _ranges;
 
+    /// <summary>The kept ranges (start and end byte) of the file set up.</summary>
+    public IEnumerable<KeyValuePair<long, long>> Ranges { get { return _ranges; } }
+
     public long CorrectedCutFirst { get; protected set; }
     public long CorrectedCutLast { get; protected set; }
 
@@ -403,7 +406,7 @@ namespace TORBENIX.Conversion
       long first = byteOffsets.Values.Min() * (long)length;
       try
       {
-        foreach (TsPacket p in TsPacket.Read(track.CutFilenameBase, Math.Max(first, cutter.CorrectedCutFirst), cutter.CorrectedCutLast))
+        foreach (TsPacket p in cutter.Ranges.SelectMany(r => TsPacket.Read(track.CutFilenameBase, Math.Max(first, r.Key), r.Value)))
         {
           if (p.PayloadIndex < 0)
             continue;
@@ -499,6 +502,52 @@ namespace TORBENIX.Conversion
         if (Directory.Exists(temp))
           Directory.Delete(temp, true);
       }
+    }
+  }
+
+  /// <summary>
+  /// Exports a recording's kept ranges as MPEG-PS: its streams are demultiplexed (CutDemux) into a temporary
+  /// folder, then the MPEG muxer (MuxMpeg_MC) joins the video and up to four audio streams into filename.mpg.
+  /// </summary>
+  public class CutMpegPs
+  {
+    public bool CutMpegPsFile(VideoTrack track, string folder, string filename, IProgress progress, int curTitle, int maxTitle)
+    {
+      string temp = Path.Combine(Path.GetTempPath(), "cutmpegps_" + Guid.NewGuid().ToString("N"));
+      string output = Path.Combine(folder, filename + ".mpg");
+      try
+      {
+        List<string> streams = DemuxStreams(track, temp, filename);
+        if (streams == null)
+          return false;
+        new MuxMpeg_MC(track, streams, output, progress, curTitle, maxTitle);
+        if (!File.Exists(output))
+          return false;
+        track.OutputDecoratedFilenames = new Dictionary<string, string> { { output, "" } };
+        return true;
+      }
+      finally
+      {
+        if (Directory.Exists(temp))
+          Directory.Delete(temp, true);
+      }
+    }
+
+    /// <summary>
+    /// Demultiplexes the kept ranges into folder: the video stream's file first, then at most four audio
+    /// streams' files; null when there is no video stream.
+    /// </summary>
+    public static List<string> DemuxStreams(VideoTrack track, string folder, string filename)
+    {
+      if (!new CutDemux().CutFile(folder, filename, track.PtsList, track.ByteOffsets, track.TrackId))
+        return null;
+      var files = track.OutputDecoratedFilenames.Keys;
+      string video = files.FirstOrDefault(f => f.EndsWith(".m2v") || f.EndsWith(".h264"));
+      if (video == null)
+        return null;
+      var streams = new List<string> { video };
+      streams.AddRange(files.Where(f => f.EndsWith(".mpa") || f.EndsWith(".ac3") || f.EndsWith(".aac")).Take(4));
+      return streams;
     }
   }
 

@@ -12,7 +12,7 @@ using System.Windows.Input;
 namespace CyraDor.ViewModel
 {
     /// <summary>
-    /// Files sent to or received from a device. A sent record uploads its LocalFileNames to the
+    /// Files sent to or received from a device. A sent record sends its LocalFileNames to the
     /// target; a received one downloads its contents into the download folder.
     /// </summary>
     public class FileRecord : Record
@@ -89,12 +89,14 @@ namespace CyraDor.ViewModel
             }
             catch
             {
-                context = null;
+                OnCompleted(MDTransferResult.Error);
+                return;
             }
 
+            // Sent to a LAN peer, which fetches the files from this device: there is no transfer to follow.
             if (context == null)
             {
-                OnCompleted(MDTransferResult.Error);
+                OnCompleted(MDTransferResult.Success);
                 return;
             }
 

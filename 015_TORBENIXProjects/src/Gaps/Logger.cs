@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using TORBENIX.Projects;
 using TORBENIX.Projects.DiskMenus;
 
@@ -67,9 +66,8 @@ namespace TORBENIX.Basics
     }
 
     /// <summary>
-    /// Writes the project's ISO folder: the root menu as isoDir/&lt;name&gt;.json, each disk menu as
-    /// &lt;menu&gt;.json in the project folder, the .eldetroDVD marker that lists the folder as a
-    /// project, and the saved state of every track of the project.
+    /// Writes the project's ISO folder: the root menu as isoDir/&lt;name&gt;.json and each disk
+    /// menu as &lt;menu&gt;.json in the project folder.
     /// </summary>
     public static void Save(string title, VideoTrack recording, Project project, DirectoryInfo isoDir, DirectoryInfo projectsDir)
     {
@@ -78,22 +76,10 @@ namespace TORBENIX.Basics
         isoDir.Create();
       string projectDir = Path.Combine(projectsDir.FullName, project.Name.ToLower());
       Helper.WriteObject(project.Menu, Path.Combine(isoDir.FullName, project.Name + ".json"));
-      File.WriteAllText(Path.Combine(projectDir, project.Name.ToLower() + ".eldetroDVD"), title);
       if (project.DiskMenus != null)
       {
         foreach (DiskMenu menu in project.DiskMenus)
           Helper.WriteObject(menu, Path.Combine(projectDir, menu.MenuName + ".json"));
-      }
-      foreach (VideoTrack track in project.VideoTracks.Concat(project.VideoTracks.SelectMany(t => t.AudioSegments)))
-      {
-        try
-        {
-          track.Save();
-        }
-        catch (Exception e)
-        {
-          ErrorLog(e);
-        }
       }
     }
   }

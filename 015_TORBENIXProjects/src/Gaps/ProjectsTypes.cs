@@ -251,32 +251,6 @@ namespace TORBENIX.Projects
     {
       get { return Count == 0 ? string.Empty : Count.ToString(); }
     }
-
-    /// <summary>
-    /// The errors that lie in kept parts of the cut list, moved onto the cut-down time line.
-    /// </summary>
-    public static ErrorList OfCutList(ErrorList errors, CutList cuts)
-    {
-      ErrorList result = new ErrorList(errors == null ? null : errors._parentVideoTrack);
-      if (errors == null)
-        return result;
-      long offset = 0;
-      foreach (CutArea cut in cuts)
-      {
-        foreach (ErrorArea error in errors)
-        {
-          if (error.End > cut.Start && error.Start < cut.End)
-          {
-            ErrorArea moved = (ErrorArea)error.Clone();
-            moved.Start = Math.Max(error.Start, cut.Start) - cut.Start + offset;
-            moved.End = Math.Min(error.End, cut.End) - cut.Start + offset;
-            result.Add(moved);
-          }
-        }
-        offset += cut.Length;
-      }
-      return result;
-    }
   }
 }
 

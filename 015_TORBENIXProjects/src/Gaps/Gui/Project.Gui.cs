@@ -282,10 +282,13 @@ namespace TORBENIX.Projects
       return new EditableCollection(VideoTracks ?? new VideoTrackList());
     }
 
-    /// <summary>Adds a file or recording folder to the open project.</summary>
+    /// <summary>
+    /// Adds a file or recording folder to the open project; with no project open (this is the
+    /// empty stand-in) ProjectManager starts a new one.
+    /// </summary>
     public void AddClip(string file)
     {
-      if (ProjectManager.Current == this)
+      if (ProjectManager.Current == this || (ProjectManager.Current == null && !IsValid()))
         ProjectManager.AddVideoTracks(file);
     }
   }
@@ -306,10 +309,11 @@ namespace TORBENIX.Projects
       set { IsTransfering = value == RecordingType.Yes.ToString(); }
     }
 
+    /// <summary>No analysis of the recording is running (any more).</summary>
     [XmlIgnore, JsonIgnore]
     public bool isAnalysed
     {
-      get { return Scanned; }
+      get { return !IsAnalysing; }
     }
 
     [XmlIgnore, JsonIgnore]

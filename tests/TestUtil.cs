@@ -40,9 +40,10 @@ namespace TORBENIX.Tests
             };
             using (Process p = Process.Start(info))
             {
-                string err = p.StandardError.ReadToEndAsync().Result;
-                output = p.StandardOutput.ReadToEnd() + err;
+                var err = p.StandardError.ReadToEndAsync();
+                var outText = p.StandardOutput.ReadToEndAsync();
                 if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException(exe); }
+                output = outText.Result + err.Result;
                 return p.ExitCode;
             }
         }

@@ -33,6 +33,16 @@ static long copy_file(const char *src, const char *dst)
     return total;
 }
 
+static void copied(const char *src, const char *dst)
+{
+    char size[32];
+    long n = copy_file(src, dst);
+    if (n < 0) return;
+    snprintf(size, sizeof size, "%ld bytes", n);
+    log_line("copied", src, dst);
+    log_line("size", src, size);
+}
+
 void Setup(int size, const char *logFile)
 {
     target_size = size;
@@ -53,7 +63,7 @@ void SetVtsSize(int nVTS, int nPercent)
 void Shrink(const char *src, const char *dst)
 {
     struct stat st;
-    char s[4096], d[4096], size[32];
+    char s[4096], d[4096];
     if (stat(src, &st) != 0) { log_line("missing source", src, dst); return; }
     if (S_ISDIR(st.st_mode)) {
         DIR *dir = opendir(src);
@@ -63,15 +73,11 @@ void Shrink(const char *src, const char *dst)
             snprintf(s, sizeof s, "%s/%s", src, e->d_name);
             if (stat(s, &st) != 0 || !S_ISREG(st.st_mode)) continue;
             snprintf(d, sizeof d, "%s/%s", dst, e->d_name);
-            snprintf(size, sizeof size, "%ld bytes", copy_file(s, d));
-            log_line("copied", s, d);
-            log_line("size", s, size);
+            copied(s, d);
         }
         if (dir) closedir(dir);
     } else {
-        snprintf(size, sizeof size, "%ld bytes", copy_file(src, dst));
-        log_line("copied", src, dst);
-        log_line("size", src, size);
+        copied(src, dst);
     }
     progress = 100;
     log_line(cancelled ? "cancelled" : "done", src, dst);

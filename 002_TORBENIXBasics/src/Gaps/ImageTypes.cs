@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
 
 namespace TORBENIX.Basics
 {
@@ -19,11 +18,7 @@ namespace TORBENIX.Basics
 		/// </summary>
 		public static long GetCompressedImageFileSize(this Image image, ImageFormat format)
 		{
-			using (var ms = new MemoryStream())
-			{
-				image.Save(ms, format);
-				return ms.Length;
-			}
+			return ImageHelper.ConvertImage(image, format).LongLength;
 		}
 	}
 

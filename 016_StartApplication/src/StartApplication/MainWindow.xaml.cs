@@ -54,7 +54,7 @@ namespace StartApplication
             full.Visibility = Visibility.Hidden;
             fullSd.Visibility = Visibility.Visible;
             //Build a BitmapFrame object to specify a primary and secondary image source.
-            IconBitmapDecoder ibd = new IconBitmapDecoder(new Uri(@"pack://application:,,/StartApplication;component/resources/SD1.ico", UriKind.RelativeOrAbsolute),
+            IconBitmapDecoder ibd = new IconBitmapDecoder(new Uri(@"pack://application:,,,/StartApplication;component/resources/SD1.ico", UriKind.RelativeOrAbsolute),
                 BitmapCreateOptions.None, BitmapCacheOption.Default);
 
             //Get the primary icon in the IconBitmapDecoder

@@ -23,15 +23,15 @@ namespace TORBENIX.Function {
                 List<string> streams = CutMpegPs.DemuxStreams(track, temp, _filename);
                 if (streams == null)
                     return false;
-                _videoInput = _newH264File = streams[0];
+                _videoInput = streams[0];
                 _newMuxedFile = Path.Combine(_outputBaseFolder, _filename + "_recode.mpg");
                 _bitrate = (int)(track.BitRateEstimated() / 1000);
                 var audio = new List<string>(streams.Skip(1));
                 while (audio.Count < 4)
                     audio.Add(null);
                 Directory.CreateDirectory(Settings.DebugSaveFolder);
-                int result = DoMux(Path.Combine(Settings.DebugSaveFolder, "Recode.log"), MCPROFILE_DVD, _newMuxedFile, _newH264File, _bitrate,
-                    _newH264File.EndsWith(".h264") ? mctH264 : mctMPEG2V, streams.Count - 1,
+                int result = DoMux(Path.Combine(Settings.DebugSaveFolder, "Recode.log"), MCPROFILE_DVD, _newMuxedFile, _videoInput, _bitrate,
+                    _videoInput.EndsWith(".h264") ? mctH264 : mctMPEG2V, streams.Count - 1,
                     audio[0], AudioType(audio[0]), Language(track, audio[0]), audio[1], AudioType(audio[1]), Language(track, audio[1]),
                     audio[2], AudioType(audio[2]), Language(track, audio[2]), audio[3], AudioType(audio[3]), Language(track, audio[3]));
                 if (result < 0 || !File.Exists(_newMuxedFile))

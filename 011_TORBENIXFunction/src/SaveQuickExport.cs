@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
 using TORBENIX.Basics;
-using TORBENIX.Projects;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
@@ -22,33 +20,16 @@ namespace TORBENIX.Function
         public static QuickExportSettingList Load()
         {
             lock (thisLock)
-            {
-                if (_list == null)
-                {
-                    if (File.Exists(FileName))
-                        using (FileStream stream = File.OpenRead(FileName))
-                            _list = (QuickExportSettingList)new XmlSerializer(typeof(QuickExportSettingList)).Deserialize(stream);
-                    else
-                        _list = new QuickExportSettingList { List = new List<QuickExportSetting>() };
-                }
-                return _list;
-            }
+                return _list ?? (_list = XmlListFile.Load("QuickExport.xml", () => new QuickExportSettingList { List = new List<QuickExportSetting>() }));
         }
 
         public static void Save(QuickExportSettingList list)
         {
             lock (thisLock)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FileName));
-                using (FileStream stream = File.Create(FileName))
-                    new XmlSerializer(typeof(QuickExportSettingList)).Serialize(stream, list);
+                XmlListFile.Save("QuickExport.xml", list);
                 _list = list;
             }
-        }
-
-        private static string FileName
-        {
-            get { return Path.Combine(Settings.DataFolder, "QuickExport.xml"); }
         }
     }
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
 using TORBENIX.Basics;
-using TORBENIX.Projects;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
@@ -24,33 +22,16 @@ namespace TORBENIX.Function
         public static RecodeProfileSettingList Load()
         {
             lock (thisLock)
-            {
-                if (_list == null)
-                {
-                    if (File.Exists(FileName))
-                        using (FileStream stream = File.OpenRead(FileName))
-                            _list = (RecodeProfileSettingList)new XmlSerializer(typeof(RecodeProfileSettingList)).Deserialize(stream);
-                    else
-                        _list = new RecodeProfileSettingList { List = new List<RecodeProfileSetting>() };
-                }
-                return _list;
-            }
+                return _list ?? (_list = XmlListFile.Load("RecodeProfiles.xml", () => new RecodeProfileSettingList { List = new List<RecodeProfileSetting>() }));
         }
 
         public static void Save(RecodeProfileSettingList list)
         {
             lock (thisLock)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FileName));
-                using (FileStream stream = File.Create(FileName))
-                    new XmlSerializer(typeof(RecodeProfileSettingList)).Serialize(stream, list);
+                XmlListFile.Save("RecodeProfiles.xml", list);
                 _list = list;
             }
-        }
-
-        private static string FileName
-        {
-            get { return Path.Combine(Settings.DataFolder, "RecodeProfiles.xml"); }
         }
         #endregion
     }

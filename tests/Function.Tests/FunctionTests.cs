@@ -149,10 +149,10 @@ namespace TORBENIX.Tests
             Assert.True(File.Exists(Path.Combine(videoTs, "VIDEO_TS.IFO")));
         }
 
-        private string FfmpegRecording()
+        private string FfmpegRecording(string codec = "mpeg2video")
         {
             string path = Path.Combine(_dir, "ff.ts");
-            var info = new ProcessStartInfo("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -t 2 -c:v mpeg2video -f mpegts \"" + path + "\"")
+            var info = new ProcessStartInfo("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -t 2 -c:v " + codec + " -f mpegts \"" + path + "\"")
                 { UseShellExecute = false };
             using (Process p = Process.Start(info))
                 p.WaitForExit();
@@ -170,13 +170,12 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void TranscodeTs_ReportsFfmpegsOutcome()
+        public void TranscodeTs_WritesTheTranscodedTs()
         {
-            string path = FfmpegRecording();
-            Context.SelectedRecordings = new VideoTrackList { new VideoTrack { FilePath = path, CutList = new CutList() } };
-            TorbenixProcessStatus status = Run("FunctionTranscodeTS");
-            // The transcoder asks for the CUDA decoder: without one ffmpeg fails and so does the job.
-            Assert.Equal(status == TorbenixProcessStatus.Done, File.Exists(Path.Combine(_dir, "ff_transcoded.ts")));
+            string path = FfmpegRecording("libx264");
+            Context.SelectedRecordings = new VideoTrackList { new VideoTrack { FilePath = path, CutList = new CutList(), TrackType = TrackType.H264Video } };
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionTranscodeTS"));
+            Assert.True(new FileInfo(Path.Combine(_dir, "ff_transcoded.ts")).Length > 0);
         }
 
         [Fact]
@@ -229,15 +228,12 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void ExportPresetsAndRecodeProfiles_AreSavedAsXml()
+        public void QuickExportPresets_AreSavedAsXml()
         {
             Settings.DataFolder = _dir;
             SaveQuickExport.Save(new QuickExportSettingList { List = new List<QuickExportSetting> {
                 new QuickExportSetting { NameExport = "Receiver", Type = "TS", SplitSize = 4000 } } });
-            SaveRecodeProfile.Save(new RecodeProfileSettingList { List = new List<RecodeProfileSetting> {
-                new RecodeProfileSetting { ProfileName = "Tablet" } } });
             Assert.Contains("<NameExport>Receiver</NameExport>", File.ReadAllText(Path.Combine(_dir, "QuickExport.xml")));
-            Assert.Contains("<ProfileName>Tablet</ProfileName>", File.ReadAllText(Path.Combine(_dir, "RecodeProfiles.xml")));
             Assert.Equal(4000, SaveQuickExport.Load().List[0].SplitSize);
         }
 

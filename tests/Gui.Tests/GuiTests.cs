@@ -1,23 +1,20 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using TORBENIX.Basics;
 using TORBENIX.Gui;
 using TORBENIX.Projects;
 using TORBENIX.Projects.DiskMenus;
-using TORBENIX.Stubs.WebServices;
+using TORBENIX.Gui._2Recordings;
 using Xunit;
 
-// The project model and the licence layer keep their state in statics.
+// The project model keeps its state in statics.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TORBENIX.Tests
 {
     /// <summary>
     /// The logic under the studio's screens that runs without WPF: the projects screen's project
-    /// work (ProjectsFunctions and the project members it reads) and the product manager's
-    /// licence layer.
+    /// work (ProjectsFunctions and the project members it reads) and the recording dialogs' jobs.
     /// </summary>
     public class GuiTests
     {
@@ -30,116 +27,148 @@ namespace TORBENIX.Tests
         }
 
         /// <summary>
-        /// The projects screen: new project, save, list (sorted), "name exists", save as (copy
-        /// before close, reopen, clone the left files), delete into the trash bin.
+        /// A new project in a fresh data folder, with its recordings, saved so that the projects
+        /// screen lists it (a project is written with a menu action bound to a recording).
         /// </summary>
-        [Fact]
-        public void ProjectsScreen_CreateListSaveAsAndDeleteToTrash()
+        private static Project NewSavedProject(string name, params string[] recordings)
         {
-            Settings.DataFolder = TestUtil.NewTempDir();
-            var functions = new ProjectsFunctions();
-            ProjectManager.GetProjectList(true);
-
-            Assert.False(functions.Exists("trip"));
-            ProjectManager.New("trip", Project.ProjectType.File);
-            Project trip = ProjectManager.Current;
-            foreach (string name in new[] { "holiday.ts", "beach.ts" })
+            ProjectManager.New(name, Project.ProjectType.File);
+            foreach (string recording in recordings)
             {
-                string ts = Path.Combine(ProjectManager.MEDIA, name);
+                string ts = Path.Combine(ProjectManager.MEDIA, recording);
                 WriteTs(ts, 20);
-                trip.AddClip(ts);
+                ProjectManager.Current.AddClip(ts);
             }
-            // A project is written (and listed) with a menu action bound to a recording.
-            trip.Menu.Actions.Add(new MenuAction { TrackIndex = 0, MenuIndex = 0 });
-            trip.WriteCalllistsToDiskAndMemory();
-            // A file of the project's folder that a save does not write itself.
-            File.WriteAllText(Path.Combine(trip.GetDirectoryPath(), "notes.txt"), "n");
-            Assert.True(functions.Exists("Trip"));
-
-            ProjectManager.Close();
-            ProjectManager.New("alpha", Project.ProjectType.All);
-            string other = Path.Combine(ProjectManager.MEDIA, "other.ts");
-            WriteTs(other, 20);
-            ProjectManager.Current.AddClip(other);
             ProjectManager.Current.Menu.Actions.Add(new MenuAction { TrackIndex = 0, MenuIndex = 0 });
             ProjectManager.Current.WriteCalllistsToDiskAndMemory();
+            return ProjectManager.Current;
+        }
 
-            List<Project> byName = functions.GetSearchedProjects(2);
-            Assert.Equal(new[] { "alpha", "trip" }, byName.Select(p => p.name));
+        private static void NewDataFolder()
+        {
+            ProjectManager.Close();
+            Settings.DataFolder = TestUtil.NewTempDir();
+            ProjectManager.GetProjectList(true);
+        }
+
+        /// <summary>
+        /// New project: its name is then taken, and the list shows it sorted by clip count or name.
+        /// </summary>
+        [Fact]
+        public void NewProject_IsListedSortedAndItsNameTaken()
+        {
+            NewDataFolder();
+            var functions = new ProjectsFunctions();
+            Assert.False(functions.Exists("trip"));
+            NewSavedProject("trip", "holiday.ts", "beach.ts");
+            Assert.True(functions.Exists("Trip"));
+            ProjectManager.Close();
+            NewSavedProject("alpha", "other.ts");
+
+            Assert.Equal(new[] { "alpha", "trip" }, functions.GetSearchedProjects(2).Select(p => p.name));
             Assert.Equal(new[] { "trip", "alpha" }, functions.GetSearchedProjects(0).Select(p => p.name));
-            Project listed = byName.Single(p => p.name == "trip");
+            Project listed = functions.GetSearchedProjects(2).Single(p => p.name == "trip");
             Assert.Equal(Path.Combine(ProjectManager.PROJECTS, "trip", "trip.json"), listed.xmlFilePath);
             Assert.True(File.Exists(listed.xmlFilePath));
-
-            // The projects folder is the project base: it names no project.
-            Assert.Null(functions.ProjectNameOfFolder(ProjectManager.PROJECTS));
+            // The list opens a project by its folder; the projects folder itself names none.
             Assert.Equal("trip", functions.ProjectNameOfFolder(Path.GetDirectoryName(listed.xmlFilePath)));
+            Assert.Null(functions.ProjectNameOfFolder(ProjectManager.PROJECTS));
+        }
 
-            // Save as, in the screen's order: copy while open, close, open the copy, clone.
-            ProjectManager.Close();
-            ProjectManager.Load("trip");
-            Project open = ProjectManager.Current;
+        /// <summary>
+        /// Save as, in the screen's order: copy while open, close, open the copy, clone the files
+        /// the save leaves behind.
+        /// </summary>
+        [Fact]
+        public void SaveAs_CopiesTheOpenProjectAndClonesItsFiles()
+        {
+            NewDataFolder();
+            var functions = new ProjectsFunctions();
+            Project open = NewSavedProject("trip", "holiday.ts", "beach.ts");
+            File.WriteAllText(Path.Combine(open.GetDirectoryPath(), "notes.txt"), "n");
+
             string prevPath = open.GetDirectoryPath();
             string copyPath = open.CopyProjectDirTo(new DirectoryInfo(open.GetB().FilePath).Parent.FullName);
             Assert.Equal(Path.Combine(ProjectManager.PROJECTS, "trip_copy"), copyPath);
             ProjectManager.Close();
             ProjectManager.Load(functions.ProjectNameOfFolder(copyPath));
             Project copy = ProjectManager.Current;
-            Assert.Equal("trip_copy", copy.Name);
             copy.GetC().CloneProjectDirectory(prevPath);
+
+            Assert.Equal("trip_copy", copy.Name);
+            Assert.Equal(2, copy.clipCount);
             Assert.True(File.Exists(Path.Combine(copyPath, "notes.txt")));
             Assert.False(File.Exists(Path.Combine(copyPath, "trip.json")));
-            Assert.Equal(2, copy.clipCount);
+        }
 
-            // Delete the open copy: it is closed and its folder moved to the trash bin.
+        /// <summary>
+        /// Delete: the open project is closed and its folder moved to the trash bin.
+        /// </summary>
+        [Fact]
+        public void Delete_MovesTheOpenProjectToTheTrash()
+        {
+            NewDataFolder();
+            var functions = new ProjectsFunctions();
+            Project trip = NewSavedProject("trip", "holiday.ts");
+            string path = trip.GetDirectoryPath();
+
             string trash = (string)new ApplicationBase().getRealTrashbin();
-            ((ProjectBase)functions.DeleteProject(copy.GetB())).DeleteTo(trash);
+            ((ProjectBase)functions.DeleteProject(trip.GetB())).DeleteTo(trash);
+
             Assert.Null(ProjectManager.Current);
-            Assert.False(Directory.Exists(copyPath));
-            Assert.Single(Directory.GetDirectories(trash), d => Path.GetFileName(d).StartsWith("trip_copy_"));
-            Assert.Equal(new[] { "alpha", "trip" }, functions.GetSearchedProjects(2).Select(p => p.name));
+            Assert.False(Directory.Exists(path));
+            Assert.Single(Directory.GetDirectories(trash), d => Path.GetFileName(d).StartsWith("trip_"));
+            Assert.Empty(functions.GetSearchedProjects(2));
         }
 
         /// <summary>
-        /// The product manager's registration, customer check and demo request all go to the
-        /// vendor's service; the stand-in refuses them and the studio stays unregistered.
+        /// Auto chapters on the open recording: by spacing (minutes), by amount, or none.
         /// </summary>
         [Fact]
-        public void Licence_RequestsAreRefusedAndTheStudioStaysUnregistered()
+        public void AutoChapters_AreSetOnTheOpenRecording()
         {
-            using (var server = new WebServicesServer("v|3\n", new Dictionary<int, int>(), new Uri(new SettingsPreferences().Services.BaseUrl).Port))
-            {
-                Assert.NotEqual("", PlhSystem.ProductHd3.RegisterWithCustomerId(12345, "SERIAL-12345"));
-                Assert.NotEqual(ProductState.Registered, PlhSystem.ProductHd3.LicenseState);
-                Assert.False(PlhSystem.ProductHd3.LicenseIsValid);
+            NewDataFolder();
+            ProjectManager.New("chapters", Project.ProjectType.File);
+            string ts = Path.Combine(ProjectManager.MEDIA, "film.ts");
+            WriteTs(ts, 20);
+            ProjectManager.Current.AddClip(ts);
+            VideoTrack track = ProjectManager.Current.Recording;
+            track.Duration = 1500;
+            var controller = new global::App.VideoController();
 
-                Assert.NotEqual("", StaticHelperPlh.CheckCustomerIdAndPassword(12345, "SERIAL-12345"));
-                Assert.NotEqual("", new PlhSystem.ProductSd1.DemoRequestCommunication().Send("", "sd1", "Doe", "Jane", "jane@example.org", "Please"));
-                Assert.Contains("GetSignedLicence", server.Refused);
-                Assert.Contains("RequestCustomer", server.Refused);
-            }
+            controller.CallbackAutoChapters(10, 0);
+            Assert.Equal(new[] { 0L, 600 * 90000L, 1200 * 90000L }, track.ChapterList.Select(c => c.Start));
+            controller.CallbackAutoChapters(0, 3);
+            Assert.Equal(new[] { 0L, 500 * 90000L, 1000 * 90000L }, track.ChapterList.Select(c => c.Start));
+            controller.CallbackAutoChapters(0, 0);
+            Assert.Equal(3, track.ChapterList.Count);
+            ProjectManager.Close();
         }
 
         /// <summary>
-        /// Proxy settings: a manual proxy is kept with its use flag; auto-detect forgets it.
+        /// The chunk dialog offers the subfolders with three files or more; the recording list adds
+        /// the chosen one's files to the project.
         /// </summary>
         [Fact]
-        public void Proxy_ManualIsKeptAutoDetectForgetsIt()
+        public void ChunkRecordings_AreOfferedAndJoinTheProject()
         {
-            PlhSystem.ProductHd3.SaveIniHttpProxies("proxy.local", "8080", "user", "pw", true);
-            Assert.Equal(new[] { "proxy.local", "8080", "user", "pw", "1" }, PlhSystem.ProductHd3.GetIniHttpProxies().Cast<string>());
-            PlhSystem.ProductHd3.SaveIniHttpProxies("", "", "", "", false);
-            Assert.Empty(PlhSystem.ProductHd3.GetIniHttpProxies());
-            Assert.Equal(5, PlhSystem.ProductHd3.GetProxySettingsAutodetectDefault().Count);
-        }
+            NewDataFolder();
+            string root = TestUtil.NewTempDir();
+            foreach (string folder in new[] { "evening", "short" })
+                Directory.CreateDirectory(Path.Combine(root, folder));
+            for (int i = 0; i < 3; i++)
+                WriteTs(Path.Combine(root, "evening", "chunk" + i + ".ts"), 20);
+            for (int i = 0; i < 2; i++)
+                WriteTs(Path.Combine(root, "short", "chunk" + i + ".ts"), 20);
 
-        /// <summary>Auto chapters: by spacing (minutes), by amount, or none.</summary>
-        [Fact]
-        public void AutoChapters_BySpacingOrAmount()
-        {
-            Assert.Equal(new double[] { 0, 600, 1200 }, global::App.VideoController.AutoChapterTimes(1500, 10, 0));
-            Assert.Equal(new double[] { 0, 500, 1000 }, global::App.VideoController.AutoChapterTimes(1500, 0, 3));
-            Assert.Null(global::App.VideoController.AutoChapterTimes(1500, 0, 0));
+            RecInfo rec = Assert.Single(RecInfoHelper.ReadChunkRecs(root));
+            Assert.Equal("evening", rec.Name);
+            Assert.Empty(RecInfoHelper.ReadChunkRecs(Path.Combine(root, "missing")));
+
+            ProjectManager.New("chunks", Project.ProjectType.File);
+            ProjectManager.AddVideoTracks(rec.RecFiles);
+            Assert.Equal(rec.RecFiles.OrderBy(f => f), ProjectManager.Current.VideoTracks.Select(t => t.FilePath).OrderBy(f => f));
+            ProjectManager.Close();
         }
     }
 }

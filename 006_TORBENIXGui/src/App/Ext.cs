@@ -83,12 +83,12 @@ namespace App
         public readonly List<int> DownloadJobs = new List<int>();
 
         /// <summary>
-        /// Sets chapters on the open recording: every spacing minutes, or amount chapters spread
-        /// evenly; (0, 0) leaves them.
+        /// Sets chapters on the open project's recording: every spacing minutes, or amount chapters
+        /// spread evenly; (0, 0) leaves them.
         /// </summary>
         public void CallbackAutoChapters(double spacing, int amount)
         {
-            VideoTrack track = Session.Instance.GetProject().Recording;
+            VideoTrack track = ProjectManager.Current != null ? ProjectManager.Current.Recording : null;
             if (track == null)
                 return;
             List<double> seconds = AutoChapterTimes(track.Duration, spacing, amount);
@@ -109,7 +109,7 @@ namespace App
         /// Chapter times in seconds for a recording of the given length; null when neither spacing
         /// (minutes) nor amount is set.
         /// </summary>
-        public static List<double> AutoChapterTimes(double durationSeconds, double spacingMinutes, int amount)
+        private static List<double> AutoChapterTimes(double durationSeconds, double spacingMinutes, int amount)
         {
             var times = new List<double>();
             if (spacingMinutes > 0)

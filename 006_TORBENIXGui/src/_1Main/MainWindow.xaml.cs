@@ -60,22 +60,18 @@ namespace TORBENIX.Gui._1Main
 
         /// <summary>
         /// A worker of the project model waits (GuiWorkerInterface.WaitForResult) until the UI
-        /// has shown its message and set the answer.
+        /// has shown its message and set the answer. The worker sets Status before the message, so
+        /// a request is answered only once its message is there; requests without one (the loading
+        /// window's, the merge progress) wait for no answer. The message is taken before it is
+        /// shown, so a tick while the message box is open does not show it again.
         /// </summary>
         private void WorkerRequestTimer_Tick(object sender, EventArgs e)
         {
-            if (GuiWorkerInterface.Status != GuiWorkerInterface.StatusEnum.Request)
+            string text = GuiWorkerInterface.MsgText;
+            if (GuiWorkerInterface.Status != GuiWorkerInterface.StatusEnum.Request || string.IsNullOrEmpty(text))
                 return;
-            if (!string.IsNullOrEmpty(GuiWorkerInterface.MsgText))
-            {
-                GuiWorkerInterface.LastResult = MessageBox.Show(this, GuiWorkerInterface.MsgText, GuiWorkerInterface.DialogTitle ?? Title, GuiWorkerInterface.MsgButtons);
-                GuiWorkerInterface.MsgText = null;
-            }
-            else if (!string.IsNullOrEmpty(GuiWorkerInterface.WaitingText))
-            {
-                OutputText.Text = GuiWorkerInterface.WaitingText;
-                GuiWorkerInterface.LastResult = MessageBoxResult.OK;
-            }
+            GuiWorkerInterface.MsgText = null;
+            GuiWorkerInterface.LastResult = MessageBox.Show(this, text, GuiWorkerInterface.DialogTitle ?? Title, GuiWorkerInterface.MsgButtons);
             GuiWorkerInterface.Status = GuiWorkerInterface.StatusEnum.Response;
         }
 

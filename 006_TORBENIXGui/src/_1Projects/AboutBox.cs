@@ -10,6 +10,8 @@ namespace TORBENIX.Gui._1Projects
     /// </summary>
     public partial class AboutBox : UserControl
 	{
+        private bool _oemLoaded;
+
         public AboutBox()
 		{
 			this.InitializeComponent();
@@ -81,11 +83,11 @@ namespace TORBENIX.Gui._1Projects
 
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // The OEM resource file is loaded when the control becomes visible, unless it is
-            // already the current source.
-            if (this.IsVisible && (Resources.Source == null || Resources.Source.LocalPath.ToLower().Contains("projectsaboutbox") == false))
+            // The OEM resource file is loaded when the control first becomes visible.
+            if (this.IsVisible && !_oemLoaded)
             {
-                this.Resources.Source = new Uri(string.Format("{0}UserFiles\\oem\\ProjectsAboutBox.AML", AppDomain.CurrentDomain.BaseDirectory), UriKind.Absolute);
+                this.Resources = OemResources.Load(string.Format("{0}UserFiles\\oem\\ProjectsAboutBox.AML", AppDomain.CurrentDomain.BaseDirectory));
+                _oemLoaded = true;
             }
         }
 

@@ -75,7 +75,7 @@ namespace TORBENIX.Gui._1Projects
             if (this.IsVisible)
             {
                 // The OEM resource file is reloaded on every show.
-                this.Resources.Source = new Uri(string.Format("{0}UserFiles\\oem\\ProjectsProjectBox.AML", AppDomain.CurrentDomain.BaseDirectory), UriKind.Absolute);
+                this.Resources = OemResources.Load(string.Format("{0}UserFiles\\oem\\ProjectsProjectBox.AML", AppDomain.CurrentDomain.BaseDirectory));
             }
         }        
     }

@@ -61,7 +61,7 @@ namespace TORBENIX.Gui._1Projects
         {
             if (this.IsVisible)
             {
-                this.Resources.Source = new Uri(string.Format("{0}UserFiles\\oem\\ProjectsProjectBoxCur.AML", AppDomain.CurrentDomain.BaseDirectory), UriKind.Absolute);
+                this.Resources = OemResources.Load(string.Format("{0}UserFiles\\oem\\ProjectsProjectBoxCur.AML", AppDomain.CurrentDomain.BaseDirectory));
             }
         }
     }

@@ -286,7 +286,8 @@ namespace TORBENIX.Gui._2Recordings
 
         /// <summary>
         /// Non-file drops are ignored. Every dropped path is added as a clip except files named
-        /// exactly "dvsproject.ini", and that comparison is case-sensitive.
+        /// exactly "dvsproject.ini", and that comparison is case-sensitive. The screen then shows
+        /// the project's recordings again.
         /// </summary>
         public void UserControl_Drop(object sender, DragEventArgs e)
         {
@@ -299,6 +300,7 @@ namespace TORBENIX.Gui._2Recordings
                 if (new System.IO.FileInfo(file).Name != "dvsproject.ini")
                     Session.Instance.GetProject().AddClip(file);
             }
+            this.ReInitGui();
         }
 
         void UcRecordings_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)

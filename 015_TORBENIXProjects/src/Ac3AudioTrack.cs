@@ -163,7 +163,7 @@ DD32                               On    2    DD32              spdif output of 
     }
 
     /// <summary>
-    /// The only audio track type here to override CompareTo.
+    /// Overrides CompareTo, as MpegAudioTrack does; obj must be an Ac3AudioTrack.
     /// </summary>
     public override int CompareTo(object obj)
     {

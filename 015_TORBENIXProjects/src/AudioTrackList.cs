@@ -68,9 +68,6 @@ namespace TORBENIX.Projects
       return result;
     }
 
-    /// <summary>
-    /// Deep copy: each track is cloned, so changes to the copy do not reach this list's tracks.
-    /// </summary>
     /// <summary>The list has tracks to make a key of.</summary>
     public bool HasKey
     {
@@ -89,6 +86,9 @@ namespace TORBENIX.Projects
       }
     }
 
+    /// <summary>
+    /// Deep copy: each track is cloned, so changes to the copy do not reach this list's tracks.
+    /// </summary>
     public object Clone()
     {
       AudioTrackList newTrackList = new AudioTrackList();

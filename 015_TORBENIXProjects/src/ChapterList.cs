@@ -78,11 +78,6 @@ namespace TORBENIX.Projects
       return result;
     }
 
-		/// <summary>
-		/// One zero-length chapter for each area that does not start at 0, numbered in order of
-		/// appearance. Areas [0,10], [20,30] and [40,50] give Chapter 01 at 20 and Chapter 02 at
-		/// 40.
-		/// </summary>
     /// <summary>A chapter starts at this time.</summary>
     public bool ContainsTime(Timestamp time)
     {
@@ -100,6 +95,11 @@ namespace TORBENIX.Projects
         Insert(index, chapter);
     }
 
+		/// <summary>
+		/// One zero-length chapter for each area that does not start at 0, numbered in order of
+		/// appearance. Areas [0,10], [20,30] and [40,50] give Chapter 01 at 20 and Chapter 02 at
+		/// 40.
+		/// </summary>
 		public static ChapterList GetChapterList(NeutralAreaList list)
 		{
 			ChapterList result = new ChapterList();

@@ -29,9 +29,6 @@ namespace TORBENIX.Projects
       return null;
     }
 
-    /// <summary>
-    /// Deep copy, with each track cloned.
-    /// </summary>
     public bool HasTeletext
     {
       get { return Exists(t => t is TeletextTrack); }
@@ -47,6 +44,9 @@ namespace TORBENIX.Projects
       get { return Exists(t => t is BdSubtitleTrack); }
     }
 
+    /// <summary>
+    /// Deep copy, with each track cloned.
+    /// </summary>
     public object Clone()
     {
       OtherTrackList newTrackList = new OtherTrackList();

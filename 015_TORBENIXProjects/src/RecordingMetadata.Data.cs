@@ -112,7 +112,10 @@ namespace TORBENIX.Projects
       return maxLength > 0 && !string.IsNullOrEmpty(Path) && Path.Length > maxLength;
     }
 
-    /// <summary>True while the recording may still be used.</summary>
+    /// <summary>
+    /// True while the recording may still be used. The metadata holds no rights or expiry data,
+    /// so no rule can be applied here.
+    /// </summary>
     public bool CheckIfStillAllowed()
     {
       return true;

@@ -54,7 +54,7 @@ namespace MDPush.UPNP
         }
 
         /// <summary>
-        /// Null until StartDevice has started the file server.
+        /// Null until StartDevice has started the file server, and again after StopDevice.
         /// </summary>
         public UPnPFilePool FilePool
         {

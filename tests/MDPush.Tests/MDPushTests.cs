@@ -139,7 +139,8 @@ namespace TORBENIX.Tests
             var progress = new BlockingCollection<MDTransferProgressChangedEventArgs>();
             var upload = Transfer(a.PushFilesAsync(b.CurrentDevice.DeviceId, new List<string> { file }), progress);
             Assert.Equal(MDTransferResult.Success, Next(upload));
-            Assert.Equal(data.Length, progress.Last().TotalBytes);
+            // The web client posts its progress to the thread pool, so a report may come after the end.
+            Assert.Equal(data.Length, Next(progress).TotalBytes);
 
             var content = Next(received).Contents.Single();
             Assert.Equal(MDMessageType.File, content.MessagetType);
@@ -154,7 +155,7 @@ namespace TORBENIX.Tests
             Assert.Equal(MDTransferResult.Success, Next(download));
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "a_1.bin")));
             Assert.Equal("older file", File.ReadAllText(Path.Combine(folder, "a.bin")));
-            Assert.NotEmpty(downloadProgress);
+            Next(downloadProgress);
 
             // The store holds that content now, so a second send uploads nothing and only tells B.
             progress = new BlockingCollection<MDTransferProgressChangedEventArgs>();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace MDPush
@@ -19,25 +18,12 @@ namespace MDPush
 
         public override bool PushText(string userId, string title, string text)
         {
-            var jContent = new JObject();
-            jContent.Add("message_type", (int)MDPushType.Massage);
-            jContent.Add("content", text);
-            jContent.Add("content_info", string.Empty);
-
-            return rootDevice.Push(userId, TargetDevice.DeviceId, title, new JArray(jContent), true);
+            return rootDevice.Push(userId, TargetDevice.DeviceId, title, new JArray(Content(MDPushType.Massage, text, null)), true);
         }
 
         public override bool SendSMS(string userId, string phoneNumber, string text)
         {
-            var jContent = new JObject();
-            jContent.Add("message_type", (int)MDPushType.SMS);
-            jContent.Add("content", "SendSMS");
-            var jContentInfo = new JObject();
-            jContentInfo.Add("phone", phoneNumber);
-            jContentInfo.Add("text", text);
-            jContent.Add("content_info", jContentInfo.ToString());
-
-            return rootDevice.Push(userId, TargetDevice.DeviceId, string.Empty, new JArray(jContent), false);
+            return rootDevice.Push(userId, TargetDevice.DeviceId, string.Empty, new JArray(SmsContent(phoneNumber, text)), false);
         }
 
         /// <summary>
@@ -60,14 +46,7 @@ namespace MDPush
                 var jContents = new JArray();
                 foreach (var fileName in fileNames)
                 {
-                    var jContent = new JObject();
-                    jContent.Add("message_type", (int)MDPushType.File);
-                    jContent.Add("content", Utility.CryptogramHelper.GetMD5(fileName));
-                    var jContentInfo = new JObject();
-                    jContentInfo.Add("file_name", Path.GetFileName(fileName));
-                    jContentInfo.Add("file_size", new FileInfo(fileName).Length);
-                    jContent.Add("content_info", jContentInfo.ToString());
-                    jContents.Add(jContent);
+                    jContents.Add(FileContent(Utility.CryptogramHelper.GetMD5(fileName), fileName));
                 }
 
                 return rootDevice.Push(userId, context.TargetDeviceId, string.Empty, jContents, true)

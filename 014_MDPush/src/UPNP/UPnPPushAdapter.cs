@@ -23,28 +23,14 @@ namespace MDPush.UPNP
         /// </summary>
         public override bool PushText(string userId, string title, string text)
         {
-            var jContent = new JObject();
-            jContent.Add("message_type", (int)MDPushType.Massage);
-            jContent.Add("content", text);
-            jContent.Add("content_info", string.Empty);
-
-            this.PushContent(jContent, true);
+            this.PushContent(Content(MDPushType.Massage, text, null), true);
 
             return true;
         }
 
         public override bool SendSMS(string userId, string phoneNumber, string text)
         {
-            var jContent = new JObject();
-            jContent.Add("message_type", (int)MDPushType.SMS);
-            jContent.Add("content", "SendSMS");
-            var jContentInfo = new JObject();
-            jContentInfo.Add("phone", phoneNumber);
-            jContentInfo.Add("text", text);
-            // content_info is a serialized JSON string, not a nested object.
-            jContent.Add("content_info", jContentInfo.ToString());
-
-            this.PushContent(jContent, false);
+            this.PushContent(SmsContent(phoneNumber, text), false);
 
             return true;
         }
@@ -62,18 +48,7 @@ namespace MDPush.UPNP
                 // FilePool is null until the root device has started its file server.
                 var md5 = MDPushClient.InternalClient.RootDevice.FilePool.AddFile(fileName);
 
-                var jContent = new JObject();
-                jContent.Add("message_type", (int)MDPushType.File);
-                jContent.Add("content", MDPushClient.InternalClient.RootDevice.GetFileUrl(md5));
-
-                var jContentInfo = new JObject();
-                var fileInfo = new FileInfo(fileName);
-                jContentInfo.Add("file_size", fileInfo.Length);
-                jContentInfo.Add("file_name", Path.GetFileName(fileName));
-
-                jContent.Add("content_info", jContentInfo.ToString());
-
-                jContents.Add(jContent);
+                jContents.Add(FileContent(MDPushClient.InternalClient.RootDevice.GetFileUrl(md5), fileName));
             }
 
             this.PushContents(jContents, true);

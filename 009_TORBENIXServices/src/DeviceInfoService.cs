@@ -273,11 +273,11 @@ namespace TORBENIX.Services {
           return;
         }
         if (list != null && num > 0) {
-          // written as ParseDeviceData reads it: the known handlings, then the devices under their category's section
+          // written as ParseDeviceData reads it: the catalogue's handlings, then the devices under their category's section
           string text3 = "str" + Environment.NewLine;
           string xml = "";
-          foreach (DeviceHandling handling in DeviceHandling.Handlings.Values) {
-            text3 += string.Format("{0}|{1}|{2}|{3}{4}", handling.ID, handling.Name, handling.Manufacturer.ID, handling.Manufacturer.Name, Environment.NewLine);
+          foreach (Support.HandlingInfo handling in response.Items[0].Handlings ?? new List<Support.HandlingInfo>()) {
+            text3 += string.Format("{0}|{1}|{2}|{3}{4}", handling.ID, handling.Name, handling.ManufacturerID, handling.ManufacturerName, Environment.NewLine);
           }
           int category = -1;
           foreach (Support.DeviceInfo current in list) {

@@ -24,6 +24,7 @@ namespace TORBENIX.Stubs.WebServices
         readonly Thread thread;
         readonly int catalogueVersion;
         readonly List<XElement> catalogue = new List<XElement>();
+        readonly List<XElement> handlings = new List<XElement>();
         readonly Dictionary<int, int> productVersions;
 
         /// <summary>Reports, statistics and user device lists received, as sent (the request elements).</summary>
@@ -39,19 +40,27 @@ namespace TORBENIX.Stubs.WebServices
 
         /// <summary>
         /// catalogue: device data as in Device.cft ("v|version", section lines "str", "rec", "cam", "player",
-        /// device lines ID|Name|Resolution|FileExtension|InstructionLink|HandlingId|Options).
+        /// handling lines ID|Name|ManufacturerID|ManufacturerName under "str", device lines
+        /// ID|Name|Resolution|FileExtension|InstructionLink|HandlingId|Options; "g|..." lines are not devices).
         /// productVersions: newest version number by product id, for GetUpdateInfo.
         /// </summary>
         public WebServicesServer(string catalogueText, IDictionary<int, int> productVersions, int port = 0)
         {
             this.productVersions = new Dictionary<int, int>(productVersions ?? new Dictionary<int, int>());
             string category = null;
+            bool handlingSection = false;
             foreach (string line in (catalogueText ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] f = line.Split('|');
                 if (f[0] == "v") catalogueVersion = int.Parse(f[1]);
-                else if (f.Length == 1) category = f[0] == "rec" ? "Receiver" : f[0] == "cam" ? "Cam" : f[0] == "player" ? "Player" : null;
-                else if (category != null && f.Length >= 7)
+                else if (f.Length == 1)
+                {
+                    handlingSection = f[0] == "str";
+                    category = f[0] == "rec" ? "Receiver" : f[0] == "cam" ? "Cam" : f[0] == "player" ? "Player" : null;
+                }
+                else if (handlingSection && f.Length >= 4)
+                    handlings.Add(Element("HandlingInfo", Value("ID", f[0]), Value("Name", f[1]), Value("ManufacturerID", f[2]), Value("ManufacturerName", f[3])));
+                else if (category != null && f.Length >= 7 && f[0] != "g")
                     catalogue.Add(Element("DeviceInfo", Value("ID", f[0]), Value("Name", f[1]), Value("Category", category),
                         Value("Resolution", f[2] == "1" ? "HD" : "SD"), Value("FileExtension", f[3]), Value("InstructionLink", f[4]),
                         Value("HandlingId", f[5]), Value("Options", f[6])));
@@ -118,9 +127,10 @@ namespace TORBENIX.Stubs.WebServices
             switch (name)
             {
                 case "GetDeviceList":
-                    int known = int.Parse(Field(request, "KnownVersion") ?? "-1");
+                    bool newer = int.Parse(Field(request, "KnownVersion") ?? "-1") < catalogueVersion;
                     return Result(name, Element("Items", Element("QueryResponseItem", Value("ResponseCode", catalogueVersion),
-                        Element("Items", known < catalogueVersion ? catalogue.Select(d => new XElement(d)).ToArray() : new XElement[0]))));
+                        Element("Items", newer ? catalogue.Select(d => new XElement(d)).ToArray() : new XElement[0]),
+                        Element("Handlings", newer ? handlings.Select(h => new XElement(h)).ToArray() : new XElement[0]))));
                 case "GetStatus":
                     return Result(name, Element("Items", Element("QueryResponseItem", Value("ResponseCode", SystemOnline)),
                         Element("QueryResponseItem", Value("ResponseCode", AppOnline))));
@@ -211,13 +221,18 @@ namespace TORBENIX.Stubs.WebServices
             listener.Close();
         }
 
-        /// <summary>WebServices.exe [port [catalogue file]]: serves until Enter is pressed; prints its base URL.</summary>
+        /// <summary>
+        /// WebServices.exe [port [catalogue file]] [product=version ...]: prints its base URL and serves until Enter is
+        /// pressed, or, when standard input is no terminal, until it is stopped.
+        /// </summary>
         public static void Main(string[] args)
         {
-            using (var server = new WebServicesServer(args.Length > 1 ? File.ReadAllText(args[1]) : null, null, args.Length > 0 ? int.Parse(args[0]) : 0))
+            string[] plain = args.Where(a => !a.Contains("=")).ToArray();
+            var versions = args.Where(a => a.Contains("=")).Select(a => a.Split('=')).ToDictionary(p => int.Parse(p[0]), p => int.Parse(p[1]));
+            using (var server = new WebServicesServer(plain.Length > 1 ? File.ReadAllText(plain[1]) : null, versions, plain.Length > 0 ? int.Parse(plain[0]) : 0))
             {
                 Console.WriteLine(server.BaseUrl);
-                Console.ReadLine();
+                if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             }
         }
     }

@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TORBENIX.Basics;
@@ -17,13 +17,13 @@ namespace TORBENIX.Tests
     /// </summary>
     public class ServerFixture : IDisposable
     {
-        const string Catalogue = "v|3\nrec\n10|Receiver A|1|.ts|none|7|none\n11|Receiver B|0|none|none|99|none\ncam\n20|Camera C|1|.mts|none|none|none\n";
+        const string Catalogue = "v|3\nstr\n7|Handling X|3|Maker Y\nrec\ng|1|Group|0|none|none|none\n10|Receiver A|1|.ts|none|7|none\n11|Receiver B|0|none|none|99|none\ncam\n20|Camera C|1|.mts|none|none|none\n";
         public readonly WebServicesServer Server;
         public readonly string Dir = TestUtil.NewTempDir();
 
         public ServerFixture()
         {
-            Server = new WebServicesServer(Catalogue, new Dictionary<int, int> { { 42, 560 } }, new Uri(new SettingsPreferences().Services.BaseUrl).Port);
+            Server = new WebServicesServer(Catalogue, null, new Uri(new SettingsPreferences().Services.BaseUrl).Port);
             Environment.SetEnvironmentVariable("ProgramData", Path.Combine(Dir, "pd"));
             GlobalDef.devicePath = "TORBENIX";
         }
@@ -58,7 +58,7 @@ namespace TORBENIX.Tests
         public void DeviceCatalogueIsUpdatedFromTheServerOnlyWhenNewer()
         {
             Directory.CreateDirectory(Path.Combine(dir, "pd") + "\\TORBENIX");
-            File.WriteAllText(LocalCatalogue, string.Join(Environment.NewLine, "v|1", "str", "7|Handling X|3|Maker Y", "rec", "1|Old receiver|0|none|none|7|none", ""));
+            File.WriteAllText(LocalCatalogue, string.Join(Environment.NewLine, "v|1", "str", "5|Old handling|4|Old maker", "rec", "1|Old receiver|0|none|none|5|none", ""));
             DeviceInfoService.LoadDeviceData();
             Assert.Equal(1, DeviceInfoService.CurrentDeviceVersion);
 
@@ -67,8 +67,8 @@ namespace TORBENIX.Tests
 
             Assert.Equal(3, DeviceInfoService.CurrentDeviceVersion);
             DataTable devices = DeviceInfoService.DevicesTable;
-            Assert.Equal(new[] { 10, 11, 20 }, devices.Rows.Cast<DataRow>().Select(r => (int)r["ID"]).OrderBy(i => i));
-            Assert.Equal("3", devices.Select("ID = 10")[0]["Manufacturer"]);
+            Assert.Equal(new[] { 10, 11, 20 }, devices.Rows.Cast<DataRow>().Select(r => (int)r["ID"]).OrderBy(i => i));   // the g line is no device
+            Assert.Equal("3", devices.Select("ID = 10")[0]["Manufacturer"]);   // handling 7 came with the catalogue
             Assert.Equal(DBNull.Value, devices.Select("ID = 11")[0]["Manufacturer"]);   // handling 99 is unknown
             Assert.Equal("Maker Y", DeviceInfoService.ManufacturerTable.Rows.Find(3)["Name"]);
             Assert.Equal("Handling X", DeviceInfoService.HandlingTable.Rows.Find(7)["Name"]);
@@ -93,9 +93,32 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void UpdateInfoIsTheServersVersionOfTheProduct()
+        public void ServerStartedInTheBackgroundAnswersUpdateInfoFromTheVersionsItIsGiven()
         {
-            Assert.Equal(560, SupportWs.GetUpdateInfo(null, 42, LanguageCode.en, 0).Items[0].ResponseCode);
+            // as the README starts it from a script: mono bin/WebServices.exe port ... &, no terminal on standard input
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(TestUtil.Bin, "WebServices.exe") + "\" 0 42=560 43=571")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using (Process process = Process.Start(info))
+            {
+                try
+                {
+                    process.StandardInput.Close();
+                    // the client's support address at the started server; StaticService reads its settings before the first
+                    // SOAP client is made, as under Mono the settings section is no longer found after that
+                    string url = StaticService.GetSupportUrl().Replace(server.BaseUrl, process.StandardOutput.ReadLine());
+                    Assert.False(process.WaitForExit(1000));
+                    using (var service = new SupportService { Url = url })
+                        Assert.Equal(560, service.GetUpdateInfo(new GetUpdateInfoRequest { product_ID = 42, language = LanguageCode.en }).Items[0].ResponseCode);
+                }
+                finally
+                {
+                    if (!process.HasExited) process.Kill();
+                }
+            }
         }
 
         [Fact]

@@ -75,6 +75,16 @@ namespace TORBENIX.Services.Support
   {
     public int ResponseCode;
     public List<DeviceInfo> Items;
+    public List<HandlingInfo> Handlings;
+  }
+
+  /// <summary>One handling of the catalogue (its "str" section): ID, name and the receivers' manufacturer.</summary>
+  public class HandlingInfo
+  {
+    public int ID;
+    public string Name;
+    public int ManufacturerID;
+    public string ManufacturerName;
   }
 
   /// <summary>One device of the catalogue; the strings are as the device data file holds them.</summary>

@@ -20,9 +20,15 @@ namespace TORBENIX.Gui
         private readonly ApplicationBase _applicationBase = new ApplicationBase();
         private readonly ProjectsFunctions _projectsFunctions = new ProjectsFunctions();
         private readonly State _state = new State();
-        private GuiUControl _guiUControl;
+        // The WPF objects are held as object, so that the session loads where WPF is missing (Mono).
+        private object _guiUControl;
+        private object _main;
 
-        public _1Main.MainWindow Main { get; set; }
+        public _1Main.MainWindow Main
+        {
+            get { return (_1Main.MainWindow)_main; }
+            set { _main = value; }
+        }
 
         public Session()
         {
@@ -42,7 +48,7 @@ namespace TORBENIX.Gui
 
         public GuiUControl GetGuiUControl()
         {
-            return _guiUControl;
+            return (GuiUControl)_guiUControl;
         }
 
         /// <summary>The open project, or an invalid empty one.</summary>
@@ -52,7 +58,8 @@ namespace TORBENIX.Gui
         }
 
         /// <summary>
-        /// Creates and opens a new project; false when the name is taken.
+        /// Creates, opens and saves a new project; false when the name is taken. It is on disk
+        /// before anything lists projects, because the list's clean-up deletes unlisted folders.
         /// </summary>
         public bool CreateProject(string name, string type)
         {
@@ -62,6 +69,7 @@ namespace TORBENIX.Gui
             if (!Enum.TryParse(type, true, out projectType))
                 projectType = Project.ProjectType.All;
             ProjectManager.New(name, projectType);
+            ProjectManager.Save();
             return true;
         }
 

@@ -601,15 +601,22 @@ namespace TORBENIX.Projects
 					else
 					{
 						Project project = JsonConvert.DeserializeObject<Project>(text);
-						this.VideoTracks = project.VideoTracks;
-						// First() throws when the stored project has no tracks; the catch leaves
-						// the fields already assigned above in place.
-						this.Recording = this.VideoTracks.First<VideoTrack>();
-						this.Menu = project.Menu;
-						this.DiskMenus = project.DiskMenus;
 						this.VideoTrackFiles = project.VideoTrackFiles;
 						this.MenuFiles = project.MenuFiles;
 						this.TempDiskName = project.TempDiskName;
+						this.Type = project.Type;
+						this.TimestampSaved = project.TimestampSaved;
+						// The project file names its tracks (VideoTrackFiles); the tracks and menus
+						// themselves are stored apart and only Load reads them.
+						if (project.VideoTracks != null)
+						{
+							this.VideoTracks = project.VideoTracks;
+							// First() throws when the stored project has no tracks; the catch leaves
+							// the fields already assigned above in place.
+							this.Recording = this.VideoTracks.First<VideoTrack>();
+							this.Menu = project.Menu;
+							this.DiskMenus = project.DiskMenus;
+						}
 					}
 				}
 			}

@@ -59,11 +59,12 @@ namespace TORBENIX.Projects
 
     /// <summary>
     /// Writes what every save keeps beside the container file: the .eldetroDVD marker that lists
-    /// the folder as a project, and the saved state of each track and audio segment.
+    /// the folder as a project, and the saved state (and save time) of each track and audio segment.
     /// </summary>
     private static void SaveProjectState(Project project)
     {
       string name = project.Name.ToLower();
+      Directory.CreateDirectory(Path.Combine(PROJECTS, name));
       File.WriteAllText(Path.Combine(Path.Combine(PROJECTS, name), name + ".eldetroDVD"), project.Name);
       foreach (VideoTrack track in project.VideoTracks.Concat(project.VideoTracks.SelectMany(t => t.AudioSegments)))
       {
@@ -80,7 +81,8 @@ namespace TORBENIX.Projects
 
     /// <summary>
     /// Adds the tracks to the current project, numbered after the tracks it has; the first one
-    /// becomes the recording when there is none.
+    /// becomes the recording when there is none. A recording from outside the project folder and
+    /// MEDIA is copied into MEDIA first, where Load finds it again by its name.
     /// </summary>
     public static void AddVideoTracksToCurrent(VideoTrackList tracks, string projectName)
     {
@@ -89,6 +91,12 @@ namespace TORBENIX.Projects
         return;
       if (project.VideoTracks == null)
         project.VideoTracks = new VideoTrackList();
+      for (int i = 0; i < tracks.Count; i++)
+      {
+        string imported = ImportIntoMedia(tracks[i], project);
+        if (imported != null)
+          tracks[i] = CreateVideoTrack(imported);
+      }
       foreach (VideoTrack track in tracks)
       {
         track.UiVideoIndex = project.VideoTracks.Count;
@@ -97,6 +105,32 @@ namespace TORBENIX.Projects
       }
       if (project.Recording == null)
         project.Recording = tracks.FirstOrDefault(t => !t.UseAsAudioTrack);
+    }
+
+    /// <summary>
+    /// Copies the track's file (with its saved state folder) or recording folder into MEDIA
+    /// unless it lies there or in the project's folder; returns the copy, or null when none is
+    /// needed. A recording of the same name already in MEDIA is kept.
+    /// </summary>
+    private static string ImportIntoMedia(VideoTrack track, Project project)
+    {
+      bool isFolder = track.FolderPath != null && track.FilePath != null && Path.GetDirectoryName(track.FilePath) == track.FolderPath;
+      string source = isFolder ? track.FolderPath : track.FilePath;
+      if (source == null || (!File.Exists(source) && !Directory.Exists(source)))
+        return null;
+      string dir = Path.GetFullPath(Path.GetDirectoryName(source));
+      if (dir == Path.GetFullPath(MEDIA) || (project.IsValid() && dir == Path.GetFullPath(project.GetDirectoryPath())))
+        return null;
+      string target = Path.Combine(MEDIA, Path.GetFileName(source));
+      if (isFolder)
+        Basics.Helper.CopyFiles(new DirectoryInfo(source), new DirectoryInfo(target), "*", true, true, false);
+      else if (!File.Exists(target))
+      {
+        File.Copy(source, target);
+        Basics.Helper.CopyFiles(new DirectoryInfo(track.FolderPath), new DirectoryInfo(Path.Combine(MEDIA, Path.GetFileName(track.FolderPath))), "*", true, true, false);
+      }
+      Logger.Log("Imported " + source + " into " + MEDIA);
+      return target;
     }
 
     /// <summary>

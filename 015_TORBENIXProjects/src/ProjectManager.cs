@@ -527,13 +527,14 @@ namespace TORBENIX.Projects
                         ProjectManager.projects.Insert(0, ProjectManager.Current);
                     }
                     Logger.Log("SaveAs ===== Loaded project list in " + stopwatch.ElapsedMilliseconds + "ms =====");
+                    // The tracks are saved first: UpdateForSave takes the project's save time from them.
+                    ProjectManager.SaveProjectState(ProjectManager.Current);
                     ProjectManager.Current.UpdateForSave();
                     if (!Directory.Exists(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower())))
                     {
                         Directory.CreateDirectory(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower()));
                     }
                     Basics.Helper.WriteObject(ProjectManager.Current, Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower() + "\\" + ProjectManager.Current.Name.ToLower() + ".json"));
-                    ProjectManager.SaveProjectState(ProjectManager.Current);
                     Logger.Log("SaveAs ===== Container project created in " + stopwatch.ElapsedMilliseconds + "ms =====");
                     List<VideoTrack> list = new List<VideoTrack>();
                     foreach (VideoTrack current in ProjectManager.Current.VideoTracks)

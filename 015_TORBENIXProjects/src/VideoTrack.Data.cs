@@ -138,6 +138,12 @@ namespace TORBENIX.Projects
       CutList._parentVideoTrack = this;
       ErrorList._parentVideoTrack = this;
       FormatList._parentVideoTrack = this;
+      // Areas read from a file were timed (by Add) before their recording was known.
+      foreach (BaseArea area in CutList.Concat<BaseArea>(CutByAudioSilenceList).Concat(ErrorList).Concat(FormatList))
+      {
+        area.StartTime = Timestamp.Parse(area.Start, this);
+        area.EndTime = Timestamp.Parse(area.End, this);
+      }
     }
 
     /// <summary>Takes over what a saved track holds (its serialized members).</summary>

@@ -52,22 +52,42 @@ namespace TORBENIX.Tests
         }
 
         /// <summary>
-        /// New project: its name is then taken, and the list shows it sorted by clip count or name.
+        /// New project, as the projects screen makes it: created through the session, then the
+        /// list refreshes (its clean-up deletes unlisted folders), then the screen saves it.
         /// </summary>
         [Fact]
-        public void NewProject_IsListedSortedAndItsNameTaken()
+        public void NewProject_SurvivesTheListRefresh()
+        {
+            NewDataFolder();
+            var session = new Session();
+            Assert.True(session.CreateProject("Trip", "File"));
+            Assert.Equal(new[] { "trip" }, session.getProjectsFunctions().GetSearchedProjects(1).Select(p => p.name));
+            session.GetProject().WriteCalllistsToDiskAndMemory();
+            Assert.True(File.Exists(Path.Combine(ProjectManager.PROJECTS, "trip", "trip.json")));
+            Assert.Equal(Project.ProjectType.File, session.getProjectsFunctions().GetSearchedProjects(1).Single().Type);
+            Assert.False(session.CreateProject("trip", "File"));
+        }
+
+        /// <summary>
+        /// The list shows each project's clips, save time and design, and sorts by them or by name.
+        /// </summary>
+        [Fact]
+        public void ProjectList_ShowsClipsSaveTimeAndDesign()
         {
             NewDataFolder();
             var functions = new ProjectsFunctions();
             Assert.False(functions.Exists("trip"));
+            NewSavedProject("alpha", "other.ts");
+            ProjectManager.Close();
             NewSavedProject("trip", "holiday.ts", "beach.ts");
             Assert.True(functions.Exists("Trip"));
-            ProjectManager.Close();
-            NewSavedProject("alpha", "other.ts");
 
             Assert.Equal(new[] { "alpha", "trip" }, functions.GetSearchedProjects(2).Select(p => p.name));
-            Assert.Equal(new[] { "trip", "alpha" }, functions.GetSearchedProjects(0).Select(p => p.name));
+            Assert.Equal(new long[] { 2, 1 }, functions.GetSearchedProjects(0).Select(p => p.clipCount));
+            Assert.Equal(new[] { "trip", "alpha" }, functions.GetSearchedProjects(1).Select(p => p.name));
             Project listed = functions.GetSearchedProjects(2).Single(p => p.name == "trip");
+            Assert.NotEqual("", listed.lastChanged);
+            Assert.Equal(BusinessDesign.Clip, listed.bDesign);
             Assert.Equal(Path.Combine(ProjectManager.PROJECTS, "trip", "trip.json"), listed.xmlFilePath);
             Assert.True(File.Exists(listed.xmlFilePath));
             // The list opens a project by its folder; the projects folder itself names none.
@@ -167,7 +187,9 @@ namespace TORBENIX.Tests
 
             ProjectManager.New("chunks", Project.ProjectType.File);
             ProjectManager.AddVideoTracks(rec.RecFiles);
-            Assert.Equal(rec.RecFiles.OrderBy(f => f), ProjectManager.Current.VideoTracks.Select(t => t.FilePath).OrderBy(f => f));
+            // They are taken into the media folder, where a reopen finds them.
+            Assert.Equal(rec.RecFiles.Select(f => Path.Combine(ProjectManager.MEDIA, Path.GetFileName(f))).OrderBy(f => f),
+                ProjectManager.Current.VideoTracks.Select(t => t.FilePath).OrderBy(f => f));
             ProjectManager.Close();
         }
     }

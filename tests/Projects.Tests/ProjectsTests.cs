@@ -31,7 +31,7 @@ namespace TORBENIX.Tests
             ProjectManager.New("trip", Project.ProjectType.File);
 
             string ts = Path.Combine(ProjectManager.MEDIA, "holiday.ts");
-            WriteTs(ts, 20);
+            WriteTs(ts, 200);
             string folder = Path.Combine(ProjectManager.MEDIA, "rec1");
             Directory.CreateDirectory(Path.Combine(folder, ProjectManager.InfoFileName));
             WriteTs(Path.Combine(folder, "recording.ts"), 10);
@@ -40,10 +40,18 @@ namespace TORBENIX.Tests
             Assert.Equal(new[] { "holiday", "rec1" }, added.Select(t => t.GuiRecordingName));
             Assert.Equal(2, ProjectManager.Current.VideoTracks.Count);
             Assert.Same(added[0], ProjectManager.Current.Recording);
-            Assert.Equal(20 * 188, added[0].FileSize);
+            Assert.Equal(200 * 188, added[0].FileSize);
+            // A recording dropped from another folder stays there; the project takes a copy.
+            string outside = Path.Combine(TestUtil.NewTempDir(), "concert.ts");
+            WriteTs(outside, 10);
+            ProjectManager.Current.AddClip(outside);
 
+            // A cut from a quarter to half of a 20 s recording: its times are 5 s and 10 s.
             VideoTrack recording = ProjectManager.Current.Recording;
-            recording.CutList.Add(new CutArea { Start = 1000, End = 5000 });
+            recording.Duration = 20;
+            recording.CutList.Add(new CutArea { Start = 50 * 188, End = 100 * 188 });
+            Assert.Equal(new long[] { 5000, 10000 }, new[] { recording.CutList[0].StartTime.TotalMSeconds, recording.CutList[0].EndTime.TotalMSeconds });
+            Assert.Equal(10000, recording.PlayTimeLast);
             recording.ChapterList.Add(new Chapter(2000, new Timestamp(2000)) { Name = "Beach" });
             ProjectManager.Save();
 
@@ -53,10 +61,12 @@ namespace TORBENIX.Tests
             ProjectManager.Load("trip");
             Project project = ProjectManager.Current;
             Assert.Equal("trip", project.Name);
-            Assert.Equal(new[] { "holiday", "rec1" }, project.VideoTracks.Select(t => t.GuiRecordingName));
+            Assert.Equal(new[] { "holiday", "rec1", "concert" }, project.VideoTracks.Select(t => t.GuiRecordingName));
             Assert.Equal(Path.Combine(folder, "recording.ts"), project.VideoTracks[1].FilePath);
+            Assert.True(File.Exists(outside));
             VideoTrack reopened = project.VideoTracks[0];
-            Assert.Equal(4000, reopened.CutList.Duration.TotalMSeconds);
+            Assert.Equal(5000, reopened.CutList.Duration.TotalMSeconds);
+            Assert.Equal(10000, reopened.CutList[0].EndTime.TotalMSeconds);
             Assert.Equal("Beach", reopened.ChapterList.Single().Name);
             Assert.Equal(2000, reopened.ChapterList[0].StartTime.TotalMSeconds);
 
@@ -76,6 +86,13 @@ namespace TORBENIX.Tests
         [Fact]
         public void AreaLists_EditNormalizeReverseAndDurations()
         {
+            // Positions are timed through the open recording: 60000 bytes in 60 s, so a byte is a ms.
+            ProjectManager.New("areas", Project.ProjectType.File);
+            VideoTrack track = VideoTrack.Initialize();
+            track.Size = 60000;
+            track.Duration = 60;
+            track.Ready = true;
+            ProjectManager.Current.Recording = track;
             CutList cuts = new CutList();
             cuts.Add(new CutArea { Start = 10000, End = 20000 });
             cuts.Insert(0, new CutArea { Start = 0, End = 5000 });
@@ -88,9 +105,6 @@ namespace TORBENIX.Tests
             cuts.Remove(cuts[0]);
             Assert.Equal("00:00:10.000", cuts.Duration.ToString());
 
-            VideoTrack track = VideoTrack.Initialize();
-            track.Size = 60000;
-            track.Ready = true;
             track.NeutralAreas.Add(new BaseArea { Start = 10000, End = 20000 });
             track.NeutralAreas.Add(new BaseArea { Start = 30000, End = 40000 });
             CutList kept = CutList.GetReversedCutList(track);
@@ -114,6 +128,7 @@ namespace TORBENIX.Tests
             cuts.Add(new CutArea { Start = 30000, End = 50000 });
             track.CutList = cuts;
             Assert.Equal(35000, track.CalcToNettoTimes(new Timestamp(45.0)).TotalMSeconds);
+            ProjectManager.Close();
         }
 
         [Fact]

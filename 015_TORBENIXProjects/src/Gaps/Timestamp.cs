@@ -1,12 +1,14 @@
 using System;
 using System.Globalization;
 using System.Xml.Serialization;
+using TORBENIX.Projects;
 
 namespace TORBENIX.Basics
 {
   /// <summary>
   /// A point or span of time of a recording. Ticks are 100 ns units (as DateTime/TimeSpan);
-  /// Seconds is kept beside them and callers adjust both in step. Integer values are milliseconds.
+  /// Seconds is kept beside them and callers adjust both in step. Integer values are milliseconds,
+  /// except in Parse, which takes a byte position of a recording.
   /// </summary>
   public class Timestamp : ICloneable, IComparable
   {
@@ -46,9 +48,27 @@ namespace TORBENIX.Basics
       Seconds = seconds;
     }
 
-    public static Timestamp Parse(long milliseconds)
+    /// <summary>
+    /// The time, from the recording's start, at a byte position of the recording being edited
+    /// (the open project's recording).
+    /// </summary>
+    public static Timestamp Parse(long position)
     {
-      return new Timestamp(milliseconds);
+      Project project = ProjectManager.Current;
+      return Parse(position, project != null ? project.Recording : null);
+    }
+
+    /// <summary>
+    /// The time at a byte position of the recording: its play time (Duration, else LastPts less
+    /// FirstPts) spread evenly over its file size; 0 while the recording has no size or play time.
+    /// </summary>
+    public static Timestamp Parse(long position, VideoTrack recording)
+    {
+      if (recording == null || recording.FileSize <= 0)
+        return new Timestamp(0L);
+      double seconds = recording.Duration > 0 ? recording.Duration
+        : recording.FirstPts != null && recording.LastPts != null ? recording.LastPts.ToDouble() - recording.FirstPts.ToDouble() : 0;
+      return new Timestamp(seconds > 0 ? position * seconds / recording.FileSize : 0.0);
     }
 
     public static implicit operator Timestamp(long milliseconds)

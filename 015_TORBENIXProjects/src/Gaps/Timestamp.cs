@@ -60,15 +60,16 @@ namespace TORBENIX.Basics
 
     /// <summary>
     /// The time at a byte position of the recording: its play time (Duration, else LastPts less
-    /// FirstPts) spread evenly over its file size; 0 while the recording has no size or play time.
+    /// FirstPts) spread evenly over its file size. Without a recording that has a size and a play
+    /// time, the position is kept as milliseconds.
     /// </summary>
     public static Timestamp Parse(long position, VideoTrack recording)
     {
-      if (recording == null || recording.FileSize <= 0)
-        return new Timestamp(0L);
-      double seconds = recording.Duration > 0 ? recording.Duration
+      double seconds = recording == null ? 0 : recording.Duration > 0 ? recording.Duration
         : recording.FirstPts != null && recording.LastPts != null ? recording.LastPts.ToDouble() - recording.FirstPts.ToDouble() : 0;
-      return new Timestamp(seconds > 0 ? position * seconds / recording.FileSize : 0.0);
+      if (seconds <= 0 || recording.FileSize <= 0)
+        return new Timestamp(position);
+      return new Timestamp(position * seconds / recording.FileSize);
     }
 
     public static implicit operator Timestamp(long milliseconds)

@@ -1,12 +1,14 @@
 using System;
 using System.Globalization;
 using System.Xml.Serialization;
+using TORBENIX.Projects;
 
 namespace TORBENIX.Basics
 {
   /// <summary>
   /// A point or span of time of a recording. Ticks are 100 ns units (as DateTime/TimeSpan);
-  /// Seconds is kept beside them and callers adjust both in step. Integer values are milliseconds.
+  /// Seconds is kept beside them and callers adjust both in step. Integer values are milliseconds,
+  /// except in Parse, which takes a byte position of a recording.
   /// </summary>
   public class Timestamp : ICloneable, IComparable
   {
@@ -46,9 +48,28 @@ namespace TORBENIX.Basics
       Seconds = seconds;
     }
 
-    public static Timestamp Parse(long milliseconds)
+    /// <summary>
+    /// The time, from the recording's start, at a byte position of the recording being edited
+    /// (the open project's recording).
+    /// </summary>
+    public static Timestamp Parse(long position)
     {
-      return new Timestamp(milliseconds);
+      Project project = ProjectManager.Current;
+      return Parse(position, project != null ? project.Recording : null);
+    }
+
+    /// <summary>
+    /// The time at a byte position of the recording: its play time (Duration, else LastPts less
+    /// FirstPts) spread evenly over its file size. Without a recording that has a size and a play
+    /// time, the position is kept as milliseconds.
+    /// </summary>
+    public static Timestamp Parse(long position, VideoTrack recording)
+    {
+      double seconds = recording == null ? 0 : recording.Duration > 0 ? recording.Duration
+        : recording.FirstPts != null && recording.LastPts != null ? recording.LastPts.ToDouble() - recording.FirstPts.ToDouble() : 0;
+      if (seconds <= 0 || recording.FileSize <= 0)
+        return new Timestamp(position);
+      return new Timestamp(position * seconds / recording.FileSize);
     }
 
     public static implicit operator Timestamp(long milliseconds)

@@ -3,14 +3,11 @@
  * Plain stand-in: DoMux writes output_file from video_file and the audio files, interleaved in
  * blocks as they are (no container format), and appends what it did and its progress (percent) to
  * the log file. Returns 0, or a negative value when an input can't be read or the output written.
- * One export serves both declarations: 007's (after audio_type1 come audio_file2, audio_type2 ...)
- * and 011's (an audio_langN after each audio_typeN); the argument after audio_type1 tells them
- * apart: an existing file there is 007's audio_file2. Built to libmpeg_muxer_x64.so, which Mono
- * loads for "mpeg_muxer_x64.dll". */
-#include <stdarg.h>
+ * 007 declares DoMux with (audio_fileN, audio_typeN) pairs; 011 (FunctionRecode) declares it with
+ * an audio_langN after each audio_typeN, which TORBENIX.Function.dll.config maps to DoMuxWithLanguages.
+ * Built to libmpeg_muxer_x64.so, which Mono loads for "mpeg_muxer_x64.dll". */
 #include <stdio.h>
 #include <string.h>
-#include <unistd.h>
 
 #define MAX_INPUTS 5
 #define BLOCK 65536
@@ -23,37 +20,13 @@ static void log_text(const char *logfile, const char *text)
     fclose(log);
 }
 
-static int is_file(const char *name)
+static int mux(const char *logfile, int mux_profile, const char *output_file, int bitrate, int n_audio_tracks,
+               const char **files, const int *types, const char **langs)
 {
-    return name && access(name, R_OK) == 0;
-}
-
-int DoMux(const char *logfile, int mux_profile, const char *output_file, const char *video_file, int bitrate,
-          int type, int n_audio_tracks, const char *audio_file1, int audio_type1, ...)
-{
-    const char *files[MAX_INPUTS] = { video_file, audio_file1 };
-    const char *langs[MAX_INPUTS] = { NULL };
-    int types[MAX_INPUTS] = { type, audio_type1 };
     FILE *in[MAX_INPUTS] = { NULL }, *out;
     char line[8192], buf[BLOCK];
     long total = 0, done = 0;
     int n = 1 + (n_audio_tracks < 0 ? 0 : n_audio_tracks > 4 ? 4 : n_audio_tracks), i, open_inputs, percent = -1;
-
-    if (n > 2) {
-        va_list ap;
-        const char *next;
-        int with_langs;
-        va_start(ap, audio_type1);
-        next = va_arg(ap, const char *);
-        with_langs = !is_file(next);
-        if (with_langs) langs[1] = next;
-        for (i = 2; i < n; i++) {
-            files[i] = (i == 2 && !with_langs) ? next : va_arg(ap, const char *);
-            types[i] = va_arg(ap, int);
-            if (with_langs) langs[i] = va_arg(ap, const char *);
-        }
-        va_end(ap);
-    }
 
     snprintf(line, sizeof line, "DoMux profile %d -> %s (bitrate %d kbit/s)", mux_profile,
              output_file ? output_file : "(null)", bitrate);
@@ -99,4 +72,26 @@ int DoMux(const char *logfile, int mux_profile, const char *output_file, const c
     snprintf(line, sizeof line, "done: %ld bytes written", done);
     log_text(logfile, line);
     return 0;
+}
+
+int DoMux(const char *logfile, int mux_profile, const char *output_file, const char *video_file, int bitrate,
+          int type, int n_audio_tracks, const char *audio_file1, int audio_type1, const char *audio_file2,
+          int audio_type2, const char *audio_file3, int audio_type3, const char *audio_file4, int audio_type4)
+{
+    const char *files[MAX_INPUTS] = { video_file, audio_file1, audio_file2, audio_file3, audio_file4 };
+    const char *langs[MAX_INPUTS] = { NULL };
+    int types[MAX_INPUTS] = { type, audio_type1, audio_type2, audio_type3, audio_type4 };
+    return mux(logfile, mux_profile, output_file, bitrate, n_audio_tracks, files, types, langs);
+}
+
+int DoMuxWithLanguages(const char *logfile, int mux_profile, const char *output_file, const char *video_file,
+                       int bitrate, int type, int n_audio_tracks, const char *audio_file1, int audio_type1,
+                       const char *audio_lang1, const char *audio_file2, int audio_type2, const char *audio_lang2,
+                       const char *audio_file3, int audio_type3, const char *audio_lang3, const char *audio_file4,
+                       int audio_type4, const char *audio_lang4)
+{
+    const char *files[MAX_INPUTS] = { video_file, audio_file1, audio_file2, audio_file3, audio_file4 };
+    const char *langs[MAX_INPUTS] = { NULL, audio_lang1, audio_lang2, audio_lang3, audio_lang4 };
+    int types[MAX_INPUTS] = { type, audio_type1, audio_type2, audio_type3, audio_type4 };
+    return mux(logfile, mux_profile, output_file, bitrate, n_audio_tracks, files, types, langs);
 }

@@ -98,7 +98,7 @@ namespace TORBENIX.Tests
         {
             string dir = TestUtil.NewTempDir();
             Message.Clear();
-            var files = new List<string> { MakeFile(dir, "rec.264", 40000, 0x56), Path.Combine(dir, "gone.ac3") };
+            var files = new List<string> { MakeFile(dir, "rec.264", 40000, 0x56), MakeFile(dir, "de.ac3", 4000, 0x31), Path.Combine(dir, "gone.ac3") };
 
             new MuxMpeg_MC(Recording(files[0]), files, Path.Combine(dir, "out.mpg"), new RecordingProgress(), 1, 1);
 

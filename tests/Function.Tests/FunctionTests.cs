@@ -160,16 +160,6 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void CutMp4_WritesMp4()
-        {
-            string path = FfmpegRecording();
-            Context.SelectedRecordings = new VideoTrackList { new VideoTrack { FilePath = path, CutList = new CutList() } };
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutMp4"));
-            byte[] mp4 = File.ReadAllBytes(Path.Combine(_dir, "ff.mp4"));
-            Assert.Equal("ftyp", System.Text.Encoding.ASCII.GetString(mp4, 4, 4));
-        }
-
-        [Fact]
         public void TranscodeTs_WritesTheTranscodedTs()
         {
             string path = FfmpegRecording("libx264");

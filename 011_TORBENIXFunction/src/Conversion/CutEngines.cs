@@ -457,7 +457,8 @@ namespace TORBENIX.Conversion
 
   /// <summary>
   /// Exports a recording's kept ranges as MP4: the ranges are cut to a TS first, then ffmpeg (the
-  /// transcoder's program) copies the streams into the MP4 container. byTimeOnlyVideo takes the video only.
+  /// transcoder's program) copies their video and audio streams into the MP4 container, each range a part
+  /// of its concat demuxer, which joins them without the time cut out between them.
   /// </summary>
   public class CutMp4
   {
@@ -466,8 +467,7 @@ namespace TORBENIX.Conversion
       string folder = track.IncludePath;
       string temp = Path.Combine(Path.GetTempPath(), "cutmp4_" + Guid.NewGuid().ToString("N"));
       var cutter = new CutTsHandling();
-      if (writerOffsets == null)
-        writerOffsets = new List<long>();
+      writerOffsets = new List<long>();
       Dictionary<string, string> before = track.OutputDecoratedFilenames;
       try
       {
@@ -475,9 +475,13 @@ namespace TORBENIX.Conversion
           return false;
         string ts = Path.Combine(temp, filename + ".ts");
         string mp4 = Path.Combine(folder, filename + ".mp4");
-        string map = handling == CutHandlingType.byTimeOnlyVideo ? "-map 0:v " : "-map 0 ";
-        var info = new ProcessStartInfo(TranscodeTS_FFmpeg.FFmpegPath,
-          "-y -loglevel error -i \"" + ts + "\" " + map + "-c copy -f mp4 \"" + mp4 + "\"")
+        string list = Path.Combine(temp, filename + ".txt");
+        long size = new FileInfo(ts).Length;
+        List<long> offsets = writerOffsets;
+        File.WriteAllLines(list, offsets.Select((start, i) => "file 'subfile,,start," + start + ",end," +
+          (i + 1 < offsets.Count ? offsets[i + 1] : size) + ",,:" + ts.Replace("'", "'\\''") + "'"));
+        var info = new ProcessStartInfo(TranscodeTS_FFmpeg.FFmpegPath, "-y -loglevel error -f concat -safe 0 " +
+          "-protocol_whitelist file,subfile -i \"" + list + "\" -map 0:v -map 0:a? -c copy -f mp4 \"" + mp4 + "\"")
         {
           UseShellExecute = false,
           CreateNoWindow = true,

@@ -1,0 +1,65 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using TORBENIX.Basics;
+using TORBENIX.Function;
+using TORBENIX.Projects;
+using Xunit;
+
+namespace TORBENIX.Tests
+{
+    /// <summary>The export jobs on ffmpeg-made recordings with kept ranges, started through the Scheduler by
+    /// class name on the recordings selected for export, as the studio's export screen starts them.</summary>
+    [Collection("Scheduler")]
+    public class ExportTests
+    {
+        private readonly string _dir = TestUtil.NewTempDir();
+
+        private static string Tool(string program, string args)
+        {
+            var info = new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd().Trim();
+                p.WaitForExit();
+                return string.Join(",", output.Split(new[] { '\n', ',' }, System.StringSplitOptions.RemoveEmptyEntries));
+            }
+        }
+
+        private static string Probe(string file, string entries, string format = "")
+        {
+            return Tool("ffprobe", "-v error " + format + "-show_entries " + entries + " -of csv=p=0 \"" + file + "\"");
+        }
+
+        /// <summary>A 6 s recording (160x120 MPEG-2 video, MP2 audio) selected for export with the kept
+        /// thirds of its packets given.</summary>
+        private VideoTrack SelectRecording(params int[] keptThirds)
+        {
+            string path = Path.Combine(_dir, "ff.ts");
+            Tool("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -f lavfi -i sine -t 6 -c:v mpeg2video -c:a mp2 -f mpegts \"" + path + "\"");
+            long third = new FileInfo(path).Length / 188 / 3 * 188;
+            var track = new VideoTrack { FilePath = path, CutList = new CutList() };
+            foreach (int i in keptThirds)
+                track.CutList.Add(new CutArea(new Timestamp(i * 2000), new Timestamp(i * 2000 + 2000)) { Start = i * third, End = (i + 1) * third });
+            Context.SelectedRecordings = new VideoTrackList { track };
+            return track;
+        }
+
+        private static TorbenixProcessStatus Run(string job, params object[] parameter)
+        {
+            int id = Scheduler.Start(job, null, null, parameter);
+            Assert.True(Scheduler.Wait(id, 60000), job + " did not end");
+            return Scheduler.Status(id);
+        }
+
+        [Fact]
+        public void CutMp4_HoldsTheKeptRangesVideoAndAudio_WithTheKeptDuration()
+        {
+            SelectRecording(0, 2);
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutMp4"));
+            string mp4 = Path.Combine(_dir, "ff.mp4");
+            Assert.Equal("video,audio", Probe(mp4, "stream=codec_type"));
+            Assert.InRange(double.Parse(Probe(mp4, "format=duration"), CultureInfo.InvariantCulture), 3.6, 4.4);
+        }
+    }
+}

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using TORBENIX.Basics;
 using TORBENIX.Function;
 using TORBENIX.Projects;
@@ -60,6 +61,18 @@ namespace TORBENIX.Tests
             string mp4 = Path.Combine(_dir, "ff.mp4");
             Assert.Equal("video,audio", Probe(mp4, "stream=codec_type"));
             Assert.InRange(double.Parse(Probe(mp4, "format=duration"), CultureInfo.InvariantCulture), 3.6, 4.4);
+        }
+
+        [Fact]
+        public void Technisat_ReceiverExportsWithNoReceiver_FailAndWriteNothing()
+        {
+            foreach (TechnisatExportMode mode in new[] { TechnisatExportMode.Mediaport, TechnisatExportMode.HDD })
+            {
+                SelectRecording();
+                // a failed TechniSat export marks the job canceled (FunctionCutTechnisat.TrackRun)
+                Assert.Equal(TorbenixProcessStatus.Canceled, Run("FunctionCutTechnisat", mode));
+                Assert.Equal(new[] { "ff.ts" }, Directory.GetFiles(_dir).Select(Path.GetFileName));
+            }
         }
     }
 }

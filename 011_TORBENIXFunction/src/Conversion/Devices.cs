@@ -3,6 +3,7 @@
 // path given; no device is attached to this machine, so the device lists come back empty.
 using System.Collections.Generic;
 using System.IO;
+using TORBENIX.Basics;
 using TORBENIX.Function;
 using TORBENIX.Projects;
 
@@ -31,13 +32,16 @@ namespace TORBENIX.Conversion
 
   /// <summary>
   /// Writes a recording as TS for a TechniSat receiver (the receiver's recoder is a device; here the
-  /// recording's kept ranges are written as TS).
+  /// recording's kept ranges are written as TS). Mediaport and HDD export go through the receiver, and no
+  /// receiver is attached: they fail.
   /// </summary>
   public class TechnisatMediaRecoding
   {
     public bool Export(VideoTrack track, string dest, string src, TechnisatExportMode mode, bool overwrite, ref int childPid)
     {
-      if (!File.Exists(src) || (!overwrite && File.Exists(dest)))
+      if (mode != TechnisatExportMode.File)
+        Logger.Instance.Error("No TechniSat receiver attached for the " + mode + " export.");
+      if (mode != TechnisatExportMode.File || !File.Exists(src) || (!overwrite && File.Exists(dest)))
         return false;
       childPid = 0;
       var cutter = new CutTsHandling();

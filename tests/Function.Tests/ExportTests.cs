@@ -74,5 +74,21 @@ namespace TORBENIX.Tests
                 Assert.Equal(new[] { "ff.ts" }, Directory.GetFiles(_dir).Select(Path.GetFileName));
             }
         }
+
+        [Fact]
+        public void AuthorBd_WritesTheKeptRangesAsTheDiscsStream()
+        {
+            SelectRecording(0, 2);
+            long kept = new FileInfo(Path.Combine(_dir, "ff.ts")).Length / 188 / 3 * 2;
+            // the studio's exe, which holds the authoring jobs, is loaded in the studio
+            Scheduler.RegisterClass("FunctionAuthorBd", typeof(TORBENIX.Authoring.FunctionAuthorBd).Assembly.FullName);
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionAuthorBd"));
+            string bdmv = Path.Combine(_dir, "ff_BD", "BDMV");
+            string stream = Path.Combine(bdmv, "STREAM", "00000.m2ts");
+            Assert.Equal(kept * 192, new FileInfo(stream).Length);
+            Assert.Equal(new[] { "mpeg2video", "mp2" }, Probe(stream, "stream=codec_name").Split(',').Distinct());
+            Assert.Equal(new[] { "00000.m2ts" }, Directory.GetFiles(Path.Combine(bdmv, "STREAM")).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(bdmv, "index.bdmv")) && File.Exists(Path.Combine(bdmv, "BACKUP", "PLAYLIST", "00000.mpls")));
+        }
     }
 }

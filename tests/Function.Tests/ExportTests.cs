@@ -90,5 +90,32 @@ namespace TORBENIX.Tests
             Assert.Equal(new[] { "00000.m2ts" }, Directory.GetFiles(Path.Combine(bdmv, "STREAM")).Select(Path.GetFileName));
             Assert.True(File.Exists(Path.Combine(bdmv, "index.bdmv")) && File.Exists(Path.Combine(bdmv, "BACKUP", "PLAYLIST", "00000.mpls")));
         }
+
+        [Fact]
+        public void Recode_EncodesAfterTheSavedProfile_WithTheDemoLogo_ThenMuxes()
+        {
+            VideoTrack track = SelectRecording(0, 1, 2);
+            track.TrackType = TrackType.MpegVideo; // as the intake reads the recording
+            track.Resolution = new Resolution(160, 120);
+            track.FPS = FramesPerSecond.FPS_25;
+            track.Duration = 6;
+            track.AudioTracks = new AudioTrackList { new AudioTrack { PID = 257, TrackType = TrackType.MpegAudio, LanguageCode = "deu" } };
+            Settings.DataFolder = _dir;
+            SaveRecodeProfile.Save(new RecodeProfileSettingList { List = new System.Collections.Generic.List<RecodeProfileSetting> { new RecodeProfileSetting
+            {
+                ProfileName = "small", ResolutionX = 320, ResolutionY = 240, DataRateManValue = 200,
+                CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.H264 },
+            } } });
+            File.Delete(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
+
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode", SaveRecodeProfile.Load().List.Single(p => p.ProfileName == "small")));
+            // the muxer stand-in writes the video stream first
+            Assert.Equal("h264,320,240", Probe(Path.Combine(_dir, "ff_recode.mpg"), "stream=codec_name,width,height", "-f h264 "));
+            string log = File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
+            Assert.Contains("-b:v 200k -preset ultrafast", log);
+            Assert.Contains("drawbox", log); // the licence stand-in never verifies: demo state
+            Assert.Contains("ff.h264 type 10", log);
+            Assert.Contains("_257.mpa type 131 language deu", log);
+        }
     }
 }

@@ -127,15 +127,6 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void Recode_MuxesTheStreamsThroughItsMuxer()
-        {
-            SelectInProject();
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode"));
-            AssertMuxedStreams(Path.Combine(_dir, "rec_recode.mpg"));
-            Assert.Contains("_258.mpa type 131", File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log")));
-        }
-
-        [Fact]
         public void AuthorDvd_AuthorsTheTitlesIntoTheDiscFolder_ProgressReachesDone()
         {
             SelectInProject();

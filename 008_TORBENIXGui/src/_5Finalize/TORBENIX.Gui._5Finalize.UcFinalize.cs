@@ -38,6 +38,7 @@ namespace TORBENIX.Gui._5Finalize
         public UcFinalize()
         {
             InitializeComponent();
+            SetupExportPage();
         }
 
         #endregion

@@ -37,6 +37,14 @@ namespace TORBENIX.Authoring
       return true;
     }
 
+    /// <summary>
+    /// The disc folder authored.
+    /// </summary>
+    public override object ReturnValue()
+    {
+      return _discFolder;
+    }
+
     protected override bool TracksDone(VideoTrackList tracks)
     {
       if (_titles.Count == 0)

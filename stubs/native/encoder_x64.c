@@ -22,10 +22,12 @@ int GetCurrentFrame(void)
     return current_frame;
 }
 
+/* Ends the running encode once; called again, it does nothing more. */
 void CancelEncoding(void)
 {
-    if (child > 0)
-        kill(child, SIGTERM);
+    pid_t pid = child;
+    if (pid > 0 && __sync_bool_compare_and_swap(&child, pid, -pid))
+        kill(pid, SIGTERM);
 }
 
 int DoEncodeHD5(const char *logfile, int add_demo_logo, const char *in_file_v, int codec_input, int in_width,
@@ -39,6 +41,7 @@ int DoEncodeHD5(const char *logfile, int add_demo_logo, const char *in_file_v, i
     char filter[512], fps[32], rate[32], qp[16], line[8192] = "";
     const char *argv[48];
     int argc = 0, fd[2], status = -1, i, preset;
+    pid_t pid = -1;
     FILE *log, *progress;
 
     if (codec_output < 0 || codec_output > 2 || !in_file_v || !out_file || out_width <= 0 || out_height <= 0)
@@ -70,6 +73,10 @@ int DoEncodeHD5(const char *logfile, int add_demo_logo, const char *in_file_v, i
         argv[argc++] = "-preset";
         argv[argc++] = presets[preset < 0 ? 0 : preset > 8 ? 8 : preset];
     }
+    if (codec_output == 2) {
+        argv[argc++] = "-x265-params";
+        argv[argc++] = "log-level=error";
+    }
     argv[argc++] = "-f";
     argv[argc++] = formats[codec_output];
     argv[argc++] = out_file;
@@ -78,20 +85,21 @@ int DoEncodeHD5(const char *logfile, int add_demo_logo, const char *in_file_v, i
         snprintf(line + strlen(line), sizeof line - strlen(line), "%s ", argv[i]);
 
     current_frame = 0;
-    if (pipe(fd) == 0 && (child = fork()) == 0) {
+    if (pipe(fd) == 0 && (pid = fork()) == 0) {
         dup2(fd[1], 1);
         close(fd[0]);
         execvp("ffmpeg", (char *const *)argv);
         _exit(127);
     }
+    child = pid;
     close(fd[1]);
-    if (child > 0) {
+    if (pid > 0) {
         char text[256];
         progress = fdopen(fd[0], "r");
         while (fgets(text, sizeof text, progress))
             sscanf(text, "frame=%d", (int *)&current_frame);
         fclose(progress);
-        waitpid(child, &status, 0);
+        waitpid(pid, &status, 0);
         child = 0;
     }
     if ((log = (logfile && logfile[0]) ? fopen(logfile, "a") : NULL)) {

@@ -186,7 +186,7 @@ namespace TORBENIX.Gui._5Finalize
 
         private void ShowJobProgress()
         {
-            double percent = Scheduler.Progress(_jobId) * 100;
+            double percent = Scheduler.ProgressRate(_jobId) * 100;
             ExportFunctionSetting.Text = Scheduler.StatusMsg(_jobId) + " " + percent.ToString("0") + " %";
             AppResource.AppHandler.HWindow.ShowProgress(Scheduler.ProcessName(_jobId), percent);
         }

@@ -85,6 +85,8 @@ namespace TORBENIX.Function {
                 double fps = (int)track.FPS > 0 ? (int)track.FPS / 100.0 : 25.0;
                 int width = p.KeepResolution || p.ResolutionX <= 0 ? track.Resolution.Width - p.CropLeft - p.CropRight : p.ResolutionX;
                 int height = p.KeepResolution || p.ResolutionY <= 0 ? track.Resolution.Height - p.CropTop - p.CropBottom : p.ResolutionY;
+                if (p.KeepRatio && !p.KeepResolution && track.Resolution.Width > p.CropLeft + p.CropRight) // the height follows the width
+                    height = (int)((long)width * (track.Resolution.Height - p.CropTop - p.CropBottom) / (track.Resolution.Width - p.CropLeft - p.CropRight)) & ~1;
                 // ENCODING_MODE (VBR, CQT, CBR) numbers the rate modes otherwise than the encoder does.
                 int mode = (codec == CODEC_H265 ? new[] { HEVC_VBR, HEVC_CQT, HEVC_CBR } : new[] { H264_Encode_VBR, H264_Encode_CQT, H264_Encode_CBR })[(int)p.EncodingMode];
                 // The data rate modes divide the pixel rate (VERY_LOW the most); MANUAL takes the value set (kbit/s).

@@ -6,6 +6,7 @@ using TORBENIX.Basics;
 using TORBENIX.Function;
 using TORBENIX.Projects;
 using Xunit;
+using static TORBENIX.Tests.FunctionTests;
 
 namespace TORBENIX.Tests
 {
@@ -44,13 +45,6 @@ namespace TORBENIX.Tests
                 track.CutList.Add(new CutArea(new Timestamp(i * 2000), new Timestamp(i * 2000 + 2000)) { Start = i * third, End = (i + 1) * third });
             Context.SelectedRecordings = new VideoTrackList { track };
             return track;
-        }
-
-        private static TorbenixProcessStatus Run(string job, params object[] parameter)
-        {
-            int id = Scheduler.Start(job, null, null, parameter);
-            Assert.True(Scheduler.Wait(id, 60000), job + " did not end");
-            return Scheduler.Status(id);
         }
 
         [Fact]
@@ -106,6 +100,7 @@ namespace TORBENIX.Tests
                 ProfileName = "small", ResolutionX = 320, ResolutionY = 240, DataRateManValue = 200,
                 CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.H264 },
             } } });
+            Directory.CreateDirectory(Settings.DebugSaveFolder);
             File.Delete(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
 
             Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode", SaveRecodeProfile.Load().List.Single(p => p.ProfileName == "small")));

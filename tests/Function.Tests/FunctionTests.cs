@@ -40,7 +40,7 @@ namespace TORBENIX.Tests
             return new CutArea(new Timestamp(firstPacket * 20), new Timestamp(endPacket * 20)) { Start = firstPacket * 188, End = endPacket * 188 };
         }
 
-        private static TorbenixProcessStatus Run(string job, params object[] parameter)
+        internal static TorbenixProcessStatus Run(string job, params object[] parameter)
         {
             int id = Scheduler.Start(job, null, null, parameter);
             Assert.True(Scheduler.Wait(id, 60000), job + " did not end");

@@ -40,7 +40,7 @@ namespace TORBENIX.Tests
             return new CutArea(new Timestamp(firstPacket * 20), new Timestamp(endPacket * 20)) { Start = firstPacket * 188, End = endPacket * 188 };
         }
 
-        private static TorbenixProcessStatus Run(string job, params object[] parameter)
+        internal static TorbenixProcessStatus Run(string job, params object[] parameter)
         {
             int id = Scheduler.Start(job, null, null, parameter);
             Assert.True(Scheduler.Wait(id, 60000), job + " did not end");
@@ -127,15 +127,6 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
-        public void Recode_MuxesTheStreamsThroughItsMuxer()
-        {
-            SelectInProject();
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode"));
-            AssertMuxedStreams(Path.Combine(_dir, "rec_recode.mpg"));
-            Assert.Contains("_258.mpa type 131", File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log")));
-        }
-
-        [Fact]
         public void AuthorDvd_AuthorsTheTitlesIntoTheDiscFolder_ProgressReachesDone()
         {
             SelectInProject();
@@ -157,16 +148,6 @@ namespace TORBENIX.Tests
             using (Process p = Process.Start(info))
                 p.WaitForExit();
             return path;
-        }
-
-        [Fact]
-        public void CutMp4_WritesMp4()
-        {
-            string path = FfmpegRecording();
-            Context.SelectedRecordings = new VideoTrackList { new VideoTrack { FilePath = path, CutList = new CutList() } };
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutMp4"));
-            byte[] mp4 = File.ReadAllBytes(Path.Combine(_dir, "ff.mp4"));
-            Assert.Equal("ftyp", System.Text.Encoding.ASCII.GetString(mp4, 4, 4));
         }
 
         [Fact]

@@ -1,0 +1,116 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TORBENIX.Basics;
+using TORBENIX.Function;
+using TORBENIX.Projects;
+using Xunit;
+using static TORBENIX.Tests.FunctionTests;
+
+namespace TORBENIX.Tests
+{
+    /// <summary>The export jobs on ffmpeg-made recordings with kept ranges, started through the Scheduler by
+    /// class name on the recordings selected for export, as the studio's export screen starts them.</summary>
+    [Collection("Scheduler")]
+    public class ExportTests
+    {
+        private readonly string _dir = TestUtil.NewTempDir();
+
+        private static string Tool(string program, string args)
+        {
+            var info = new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd().Trim();
+                p.WaitForExit();
+                return string.Join(",", output.Split(new[] { '\n', ',' }, System.StringSplitOptions.RemoveEmptyEntries));
+            }
+        }
+
+        private static string Probe(string file, string entries, string format = "")
+        {
+            return Tool("ffprobe", "-v error " + format + "-show_entries " + entries + " -of csv=p=0 \"" + file + "\"");
+        }
+
+        /// <summary>A 6 s recording (160x120 MPEG-2 video, MP2 audio) selected for export with the kept
+        /// thirds of its packets given.</summary>
+        private VideoTrack SelectRecording(params int[] keptThirds)
+        {
+            string path = Path.Combine(_dir, "ff.ts");
+            Tool("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -f lavfi -i sine -t 6 -c:v mpeg2video -c:a mp2 -f mpegts \"" + path + "\"");
+            long third = new FileInfo(path).Length / 188 / 3 * 188;
+            var track = new VideoTrack { FilePath = path, CutList = new CutList() };
+            foreach (int i in keptThirds)
+                track.CutList.Add(new CutArea(new Timestamp(i * 2000), new Timestamp(i * 2000 + 2000)) { Start = i * third, End = (i + 1) * third });
+            Context.SelectedRecordings = new VideoTrackList { track };
+            return track;
+        }
+
+        [Fact]
+        public void CutMp4_HoldsTheKeptRangesVideoAndAudio_WithTheKeptDuration()
+        {
+            SelectRecording(0, 2);
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionCutMp4"));
+            string mp4 = Path.Combine(_dir, "ff.mp4");
+            Assert.Equal("video,audio", Probe(mp4, "stream=codec_type"));
+            Assert.InRange(double.Parse(Probe(mp4, "format=duration"), CultureInfo.InvariantCulture), 3.6, 4.4);
+        }
+
+        [Fact]
+        public void Technisat_ReceiverExportsWithNoReceiver_FailAndWriteNothing()
+        {
+            foreach (TechnisatExportMode mode in new[] { TechnisatExportMode.Mediaport, TechnisatExportMode.HDD })
+            {
+                SelectRecording();
+                // a failed TechniSat export marks the job canceled (FunctionCutTechnisat.TrackRun)
+                Assert.Equal(TorbenixProcessStatus.Canceled, Run("FunctionCutTechnisat", mode));
+                Assert.Equal(new[] { "ff.ts" }, Directory.GetFiles(_dir).Select(Path.GetFileName));
+            }
+        }
+
+        [Fact]
+        public void AuthorBd_WritesTheKeptRangesAsTheDiscsStream()
+        {
+            SelectRecording(0, 2);
+            long kept = new FileInfo(Path.Combine(_dir, "ff.ts")).Length / 188 / 3 * 2;
+            // the studio's exe, which holds the authoring jobs, is loaded in the studio
+            Scheduler.RegisterClass("FunctionAuthorBd", typeof(TORBENIX.Authoring.FunctionAuthorBd).Assembly.FullName);
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionAuthorBd"));
+            string bdmv = Path.Combine(_dir, "ff_BD", "BDMV");
+            string stream = Path.Combine(bdmv, "STREAM", "00000.m2ts");
+            Assert.Equal(kept * 192, new FileInfo(stream).Length);
+            Assert.Equal(new[] { "mpeg2video", "mp2" }, Probe(stream, "stream=codec_name").Split(',').Distinct());
+            Assert.Equal(new[] { "00000.m2ts" }, Directory.GetFiles(Path.Combine(bdmv, "STREAM")).Select(Path.GetFileName));
+            Assert.True(File.Exists(Path.Combine(bdmv, "index.bdmv")) && File.Exists(Path.Combine(bdmv, "BACKUP", "PLAYLIST", "00000.mpls")));
+        }
+
+        [Fact]
+        public void Recode_EncodesAfterTheSavedProfile_WithTheDemoLogo_ThenMuxes()
+        {
+            VideoTrack track = SelectRecording(0, 1, 2);
+            track.TrackType = TrackType.MpegVideo; // as the intake reads the recording
+            track.Resolution = new Resolution(160, 120);
+            track.FPS = FramesPerSecond.FPS_25;
+            track.Duration = 6;
+            track.AudioTracks = new AudioTrackList { new AudioTrack { PID = 257, TrackType = TrackType.MpegAudio, LanguageCode = "deu" } };
+            Settings.DataFolder = _dir;
+            SaveRecodeProfile.Save(new RecodeProfileSettingList { List = new System.Collections.Generic.List<RecodeProfileSetting> { new RecodeProfileSetting
+            {
+                ProfileName = "small", ResolutionX = 320, ResolutionY = 240, DataRateManValue = 200,
+                CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.H264 },
+            } } });
+            Directory.CreateDirectory(Settings.DebugSaveFolder);
+            File.Delete(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
+
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode", SaveRecodeProfile.Load().List.Single(p => p.ProfileName == "small")));
+            // the muxer stand-in writes the video stream first
+            Assert.Equal("h264,320,240", Probe(Path.Combine(_dir, "ff_recode.mpg"), "stream=codec_name,width,height", "-f h264 "));
+            string log = File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
+            Assert.Contains("-b:v 200k -preset ultrafast", log);
+            Assert.Contains("drawbox", log); // the licence stand-in never verifies: demo state
+            Assert.Contains("ff.h264 type 10", log);
+            Assert.Contains("_257.mpa type 131 language deu", log);
+        }
+    }
+}

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using TORBENIX.Basics;
+using TORBENIX.Projects;
 using Tools=TORBENIX.TS.Tools;
 
 namespace TORBENIX.Conversion
@@ -68,15 +69,18 @@ namespace TORBENIX.Conversion
 
 		#region Constructor
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public TranscodeTS_FFmpeg(bool isH264, string inputFilename, string outputFilename, IProgress progress, int curTitle, int maxTitle)
+		public TranscodeTS_FFmpeg(TrackType videoType, string inputFilename, string outputFilename, IProgress progress, int curTitle, int maxTitle)
 		{
 			// discardcorrupt drops corrupt packets, genpts generates missing timestamps, and
-			// igndts ignores DTS. The CUDA decoder follows isH264.
+			// igndts ignores DTS. The CUDA decoder follows the video type; the stream is taken
+			// for what the decoder decodes, so another type gets none.
 			_argument = @"-fflags +discardcorrupt+genpts+igndts -hwaccel cuda";
-			if (isH264)
+			if (videoType == TrackType.H264Video)
 				_argument += @" -c:v h264_cuvid"; // h264
-			else
+			else if (videoType == TrackType.H265Video)
 				_argument += @" -c:v hevc_cuvid";
+			else if (videoType == TrackType.MpegVideo)
+				_argument += @" -c:v mpeg2_cuvid";
 
 			// 2147483647 is Int32.MaxValue. Quotes around the paths keep spaces intact. The
 			// constructor only builds _argument and runs nothing.

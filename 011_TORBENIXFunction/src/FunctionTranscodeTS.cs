@@ -23,7 +23,7 @@ namespace TORBENIX.Function {
                 return false;
             _outputFilename = Path.Combine(track.IncludePath,
                 Path.GetFileNameWithoutExtension(track.FilenameBase) + "_transcoded.ts");
-            TranscodeTS_FFmpeg transcoder = new TranscodeTS_FFmpeg(track.TrackType == TrackType.H264Video,
+            TranscodeTS_FFmpeg transcoder = new TranscodeTS_FFmpeg(track.TrackType,
                 track.CutFilenameBase, _outputFilename, _progessInterface, _currentTrackNumber, _numberOfTracks);
             if (transcoder.Transcode() != 0)
                 return false;

@@ -111,7 +111,7 @@ namespace TORBENIX.Function {
                 PesErrorCheck check;
                 if (_pesErrorCheck.TryGetValue(packet.PID, out check) && check.Diff() > 0)
                     AddError(check.ReaderStartPos, "PES incomplete, PID " + packet.PID);
-                _pesErrorCheck[packet.PID] = new PesErrorCheck(0, packet);
+                _pesErrorCheck[packet.PID] = new PesErrorCheck(position, packet);
                 if (packet.Timestamp != null) {
                     lastTpPts = packet.Timestamp;
                     int streamId = tp[packet.PayloadOffset + 3];

@@ -1422,9 +1422,16 @@ namespace TORBENIX.Projects
             return new string[] { trackId };
         }
 
+        /// <summary>
+        /// Every recording the program takes in is made here; the host's quick analysis reads its
+        /// values from the file.
+        /// </summary>
         private static VideoTrack CreateVideoTrack(string filename)
         {
-            return new VideoTrack(filename);
+            VideoTrack track = new VideoTrack(filename);
+            if (ProjectManager.RunAnalyserQuickStep != null)
+                ProjectManager.RunAnalyserQuickStep(track);
+            return track;
         }
 
         /// <summary>

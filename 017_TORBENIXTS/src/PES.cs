@@ -96,7 +96,7 @@ namespace TORBENIX.TS
             if ((m_feld[0 + offset] != 0x00) || (m_feld[1 + offset] != 0x00) || (m_feld[2 + offset] != 0x01))
                 return;
 
-            if ((m_feld[3 + offset] == 0xbd) || ((m_feld[3 + offset] >= 0xe0) && (m_feld[3 + offset] <= 0xef)))
+            if ((m_feld[3 + offset] == 0xbd) || ((m_feld[3 + offset] >= 0xc0) && (m_feld[3 + offset] <= 0xef)))
             {
                 PES_header_data_length = m_feld[8 + offset];
                 PESHeaderLength = 0;

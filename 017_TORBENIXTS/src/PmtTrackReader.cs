@@ -66,8 +66,8 @@ namespace TORBENIX.TS
 
 		public static KeyValuePair<int, long> GetFirstPmt(TSreader reader, long position)
 		{
-			// Position is a packet index; each transport packet is 188 bytes.
-			var num = position * 188L;
+			// Position is a packet index, counted from the reader's first packet.
+			var num = reader.BeginPosition + position * (long) reader.PacketSize;
 
 			var tpos = -1L;
 
@@ -76,16 +76,22 @@ namespace TORBENIX.TS
 			while (num < reader.FileSize)
 			{
 				reader.Position = num;
-				array = reader.ReadTp();
+				var tp = reader.ReadTp();
+				// A short last packet ends the search like the file end.
+				if (tp == null)
+				{
+					break;
+				}
+				array = tp;
 				tpos = (long) ((ulong)num / (ulong)reader.DataBlockSize);
 				if (new TransportPacket(array, tpos).IsPmtWithData())
 				{
 					break;
 				}
-				num += 188L;
+				num = reader.Position;
 			}
-			// Only null if the loop never ran, i.e. start is past the end of the file. If no PMT
-			// is found, the last packet read is parsed anyway.
+			// Only null if no whole packet lies behind the start. If no PMT is found, the last
+			// packet read is parsed anyway.
 			if (array == null)
 			{
 				throw new ApplicationException("Not possible to get first PMT");
@@ -151,8 +157,8 @@ namespace TORBENIX.TS
 				foreach (var keyValuePair in packet.PatLineup)
 				{
 					if (keyValuePair.Value == 0L) continue;
-					// Values up to 0x100 are skipped, so 0x100 itself is never collected.
-					if (keyValuePair.Value <= 0x100L)
+					// Values below 0x100 are skipped; 0x100 is the PMT PID of M2TS (BD) recordings.
+					if (keyValuePair.Value < 0x100L)
 					{
 						continue;
 					}

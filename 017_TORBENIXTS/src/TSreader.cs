@@ -89,6 +89,7 @@ namespace TORBENIX.TS
         private int _bufferFill;
         private long _lastPcr = -1;
         private long _lastPcrPosition = -1;
+        private int _stride;
 
         public TSreader(string fileName) : this(fileName, null)
         {
@@ -111,23 +112,30 @@ namespace TORBENIX.TS
             _thelper = new TimestampHelper();
             tpBufferAdr = -1;
 
-            // The first packet starts at the first sync byte followed by another one 188 bytes on.
+            // The first packet starts at the first sync byte that two more follow a packet on: 188
+            // bytes, or 192 for M2TS (4 bytes before each TS packet).
             m_firstSyncByte = 0;
-            for (long i = 0; i < Math.Min(m_fileSize, 188 * 2); i++)
+            Fill(0);
+            foreach (var size in new[] {188, 192})
             {
-                _position = i;
-                var first = ReadTp();
-                if (first == null) break;
-                if (first[0] == 0x47 && (i + 376 > m_fileSize || ReadTp()[0] == 0x47))
+                for (var i = 0; i < size && i + 188 <= _bufferFill && PacketSize == 0; i++)
                 {
-                    m_firstSyncByte = i;
-                    break;
+                    if (tpBuffer[i] == 0x47 && (i + size >= _bufferFill || tpBuffer[i + size] == 0x47) &&
+                        (i + 2 * size >= _bufferFill || tpBuffer[i + 2 * size] == 0x47))
+                    {
+                        m_firstSyncByte = i;
+                        PacketSize = size;
+                    }
                 }
             }
+            _stride = PacketSize == 0 ? 188 : PacketSize;
             _position = m_firstSyncByte;
             _lastPcr = -1;
             _lastPcrPosition = -1;
         }
+
+        /// <summary>Bytes from one packet to the next: 188, or 192 for M2TS; 0 when the file start holds no packets.</summary>
+        public int PacketSize { get; private set; }
 
         public long FileSize
         {
@@ -197,15 +205,25 @@ namespace TORBENIX.TS
             tpBufferEOF = start + _bufferFill >= m_fileSize;
         }
 
-        /// <summary>Reads the packet at Position and moves on by one packet; null at the file end.</summary>
+        /// <summary>
+        /// Reads the (188-byte TS) packet at Position and moves on by one packet; null at the file end.
+        /// A packet starts at a sync byte that another one follows a packet on (unless no whole packet
+        /// follows): after lost bytes reading goes on at the next such byte.
+        /// </summary>
         public byte[] ReadTp()
         {
-            if (_position < 0 || _position + 188 > m_fileSize) return null;
-            if (_position < tpBufferAdr || _position + 188 > tpBufferAdr + _bufferFill) ReadFile();
+            int at;
+            for (;; _position++)
+            {
+                if (_position < 0 || _position + 188 > m_fileSize) return null;
+                if (_position < tpBufferAdr || _position + _stride >= tpBufferAdr + _bufferFill && !tpBufferEOF) ReadFile();
+                at = (int) (_position - tpBufferAdr);
+                if (tpBuffer[at] == 0x47 && (_position + _stride + 188 > m_fileSize || tpBuffer[at + _stride] == 0x47)) break;
+            }
             var tp = new byte[188];
-            Buffer.BlockCopy(tpBuffer, (int) (_position - tpBufferAdr), tp, 0, 188);
+            Buffer.BlockCopy(tpBuffer, at, tp, 0, 188);
             _lastTpPosition = _position;
-            _position += 188;
+            _position += _stride;
             tpsRead++;
 
             // PCR of the packet; a value far below the one before it, further on in the file, is a
@@ -224,7 +242,7 @@ namespace TORBENIX.TS
         /// <summary>Packet index of the packet read last.</summary>
         public long GetTpPosition()
         {
-            return _lastTpPosition / 188;
+            return _lastTpPosition / _stride;
         }
 
         /// <summary>The PCR of the packet read last that carried one, null if none was read.</summary>
@@ -236,7 +254,7 @@ namespace TORBENIX.TS
         /// <summary>Moves behind the last whole packet.</summary>
         public void GoToFileEnd()
         {
-            _position = m_firstSyncByte + (m_fileSize - m_firstSyncByte) / 188 * 188;
+            _position = m_firstSyncByte + (m_fileSize - m_firstSyncByte - 188 + _stride) / _stride * _stride;
         }
 
         /// <summary>Reads on to the next packet of the video track; null at the file end.</summary>
@@ -253,16 +271,33 @@ namespace TORBENIX.TS
         /// <summary>Reads back to the previous packet of the video track and stays before it; null at the file begin.</summary>
         public TransportPacket ReadBackVideo(VideoTrack videoTrack)
         {
-            while (_position - 188 >= m_firstSyncByte)
+            while (_position - _stride >= m_firstSyncByte)
             {
-                _position -= 188;
-                if (_position < tpBufferAdr) Fill(Math.Max(0L, _position + 188 - BufferSize));
+                _position -= _stride;
+                // After lost bytes the packet before starts further back, at a sync byte another
+                // one follows or precedes a packet on.
+                while (_position > m_firstSyncByte && !IsSyncBack(_position)) _position--;
+                if (ByteAt(_position) != 0x47) return null;
                 var tp = ReadTp();
-                _position -= 188;
+                _position = _lastTpPosition;
                 if ((((tp[1] & 0x1F) << 8) | tp[2]) == videoTrack.PID)
                     return new TransportPacket(tp, GetTpPosition()) {TrackType = videoTrack.TrackType};
             }
             return null;
+        }
+
+        private bool IsSyncBack(long position)
+        {
+            return ByteAt(position) == 0x47 && (position + _stride + 188 > m_fileSize || ByteAt(position + _stride) == 0x47 ||
+                                                position - _stride >= m_firstSyncByte && ByteAt(position - _stride) == 0x47);
+        }
+
+        /// <summary>The byte at the file position; a block read for it ends behind it, as reading goes backwards.</summary>
+        private byte ByteAt(long position)
+        {
+            if (position < tpBufferAdr || position >= tpBufferAdr + _bufferFill)
+                Fill(Math.Max(0L, position + 2 * _stride - BufferSize));
+            return tpBuffer[position - tpBufferAdr];
         }
 
         /// <summary>

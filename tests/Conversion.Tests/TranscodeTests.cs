@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using TORBENIX.Basics;
 using TORBENIX.Conversion;
+using TORBENIX.Projects;
 using Xunit;
 
 namespace TORBENIX.Tests
@@ -33,7 +34,7 @@ namespace TORBENIX.Tests
             Message.Clear();
             var progress = new RecordingProgress();
 
-            int rc = new TranscodeTS_FFmpeg(true, input, output, progress, 1, 1).Transcode();
+            int rc = new TranscodeTS_FFmpeg(TrackType.H264Video, input, output, progress, 1, 1).Transcode();
 
             // The stream copy needs no CUDA decoder: ffmpeg read the input named in the arguments
             // and wrote the output.
@@ -54,7 +55,7 @@ namespace TORBENIX.Tests
             string dir = TestUtil.NewTempDir();
             Message.Clear();
 
-            int rc = new TranscodeTS_FFmpeg(false, Path.Combine(dir, "gone.ts"), Path.Combine(dir, "out.ts"), new RecordingProgress(), 1, 1).Transcode();
+            int rc = new TranscodeTS_FFmpeg(TrackType.H265Video, Path.Combine(dir, "gone.ts"), Path.Combine(dir, "out.ts"), new RecordingProgress(), 1, 1).Transcode();
 
             Assert.NotEqual(0, rc);
             Assert.Contains(Message.Messages, m => m.Key == Message.Kind.Error && m.Value.Contains("ffmpeg ended with exit code " + rc));

@@ -20,18 +20,14 @@ namespace TORBENIX.Tests
 
         private static int[] Sd(int f) { return new[] { 720, 576 }; }
 
-        /// <summary>Writes the recording and selects it (with its analysed first/last PTS) for export.</summary>
+        /// <summary>Writes the recording, takes it in and selects it for export.</summary>
         private VideoTrack Select(byte[] ts, string name = "rec.ts", params CutArea[] cuts)
         {
             string path = Path.Combine(_dir, name);
             File.WriteAllBytes(path, ts);
-            var track = new VideoTrack { FilePath = path, CutList = new CutList() };
-            track.FirstPts = new Timestamp((long)TsFile.PtsStart / 90);
-            int frames = Enumerable.Range(0, ts.Length / 188).Count(i => ((ts[i * 188 + 1] & 0x1f) << 8 | ts[i * 188 + 2]) == TsFile.VideoPid);
-            track.LastPts = new Timestamp((TsFile.PtsStart + (frames - 1) * 3600L) / 90);
+            VideoTrack track = IntakeTests.TakeIn(path);
             foreach (CutArea cut in cuts)
                 track.CutList.Add(cut);
-            Context.SelectedRecordings = new VideoTrackList { track };
             return track;
         }
 
@@ -106,7 +102,6 @@ namespace TORBENIX.Tests
         {
             VideoTrack track = Select(TsFile.Make(10, Sd));
             track.Owner = new Project();
-            track.Duration = 0.4;
             return track;
         }
 
@@ -172,10 +167,15 @@ namespace TORBENIX.Tests
         [Fact]
         public void TranscodeTs_WritesTheTranscodedTs()
         {
-            string path = FfmpegRecording("libx264");
-            Context.SelectedRecordings = new VideoTrackList { new VideoTrack { FilePath = path, CutList = new CutList(), TrackType = TrackType.H264Video } };
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionTranscodeTS"));
-            Assert.True(new FileInfo(Path.Combine(_dir, "ff_transcoded.ts")).Length > 0);
+            foreach (string codec in new[] { "libx264", "mpeg2video" })
+            {
+                File.Delete(Path.Combine(_dir, "ff_transcoded.ts"));
+                IntakeTests.TakeIn(FfmpegRecording(codec));
+                Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionTranscodeTS"));
+                // the video copied as it is: all 50 frames of its own type
+                Assert.Equal((codec == "libx264" ? "h264" : codec) + ",50", IntakeTests.Run("ffprobe", "-v error -count_frames -select_streams v " +
+                    "-show_entries stream=codec_name,nb_read_frames -of csv=p=0 \"" + Path.Combine(_dir, "ff_transcoded.ts") + "\"").Split('\n')[0].TrimEnd(','));
+            }
         }
 
         [Fact]

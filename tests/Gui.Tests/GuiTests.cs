@@ -130,18 +130,21 @@ namespace TORBENIX.Tests
             NewDataFolder();
             ProjectManager.New("chapters", Project.ProjectType.File);
             string ts = Path.Combine(ProjectManager.MEDIA, "film.ts");
-            WriteTs(ts, 20);
+            // 130 s of ffmpeg's test source, taken in as the studio takes it in (its quick analysis reads it)
+            using (var ffmpeg = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg",
+                "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -t 130 -c:v mpeg2video -f mpegts \"" + ts + "\"") { UseShellExecute = false }))
+                ffmpeg.WaitForExit();
+            ProjectManager.RunAnalyserQuickStep = TORBENIX.TS.PmtTrackReader.ReadRecording;
             ProjectManager.Current.AddClip(ts);
             VideoTrack track = ProjectManager.Current.Recording;
-            track.Duration = 1500;
             var controller = new global::App.VideoController();
 
-            controller.CallbackAutoChapters(10, 0);
-            Assert.Equal(new[] { 0L, 600 * 90000L, 1200 * 90000L }, track.ChapterList.Select(c => c.Start));
-            controller.CallbackAutoChapters(0, 3);
-            Assert.Equal(new[] { 0L, 500 * 90000L, 1000 * 90000L }, track.ChapterList.Select(c => c.Start));
+            controller.CallbackAutoChapters(1, 0);
+            Assert.Equal(new[] { 0L, 60 * 90000L, 120 * 90000L }, track.ChapterList.Select(c => c.Start));
+            controller.CallbackAutoChapters(0, 4); // over 129.96 s
+            Assert.Equal(new[] { 0L, 32, 64, 97 }, track.ChapterList.Select(c => c.Start / 90000));
             controller.CallbackAutoChapters(0, 0);
-            Assert.Equal(3, track.ChapterList.Count);
+            Assert.Equal(4, track.ChapterList.Count);
             ProjectManager.Close();
         }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using TORBENIX.Basics.Formats;
 using TORBENIX.Projects;
 using TORBENIX.TS;
@@ -41,7 +42,8 @@ namespace TORBENIX.Tests
         {
             var dir = TestUtil.NewTempDir();
             var file = Path.Combine(dir, "nopmt.ts");
-            File.WriteAllBytes(file, TsFile.Pes(TsFile.VideoPid, true, 0, TsFile.PesData(0xE0, 0, 0xFF)));
+            // one packet, then the short rest of a cut one
+            File.WriteAllBytes(file, TsFile.Pes(TsFile.VideoPid, true, 0, TsFile.PesData(0xE0, 0, 0xFF)).Concat(new byte[100]).ToArray());
             using (var reader = new TSreader(file))
                 Assert.Empty(PmtTrackReader.FindTracksInStream(reader, 0));
         }

@@ -9,6 +9,7 @@ using TORBENIX.Function;
 using TORBENIX.Gui;
 using TORBENIX.Gui._1Main;
 using TORBENIX.Projects;
+using TORBENIX.TS;
 
 namespace TORBENIX.Studio
 {
@@ -57,11 +58,15 @@ namespace TORBENIX.Studio
         }
 
         /// <summary>
-        /// Quick analysis of a newly added recording (format scan); the recording counts as
-        /// analysed when the scan is done.
+        /// Quick analysis of a recording taken in: its streams, types, languages, PTS and duration
+        /// are read from the file, then a recording with video gets a format scan; the recording
+        /// counts as analysed when the scan is done.
         /// </summary>
         private static void RunAnalyserQuickStep(VideoTrack track)
         {
+            PmtTrackReader.ReadRecording(track);
+            if (track.LastPts == null)
+                return;
             track.IsAnalysing = true;
             Context.SelectedRecordings.Clear();
             Context.SelectedRecordings.Add(track);

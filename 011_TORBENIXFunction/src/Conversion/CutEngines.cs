@@ -444,13 +444,14 @@ namespace TORBENIX.Conversion
     {
       if (streamId >= 0xe0 && streamId <= 0xef)
         return track.TrackType == TrackType.H264Video ? ".h264" : ".m2v";
-      if (streamId >= 0xc0 && streamId <= 0xdf)
-        return ".mpa";
+      // AAC comes with an MPEG audio stream id too: the track read from the PMT tells it apart.
       var audio = track.AudioTracks == null ? null : track.AudioTracks.FirstOrDefault(a => a.PID == pid);
-      if (audio != null && audio.TrackType == TrackType.Ac3Audio)
-        return ".ac3";
       if (audio != null && audio.TrackType == TrackType.AacAudio)
         return ".aac";
+      if (streamId >= 0xc0 && streamId <= 0xdf)
+        return ".mpa";
+      if (audio != null && audio.TrackType == TrackType.Ac3Audio)
+        return ".ac3";
       return ".es";
     }
   }

@@ -134,13 +134,15 @@ namespace TORBENIX.Tests
                 if (!(tp.PID == 0x101 && drop))
                     kept.Add(p);
             }
+            int cc = 0; // the audio packets counted on without gaps: only the checks of PES and PTS find what is missing
+            foreach (byte[] p in kept.Where(p => ((p[1] & 0x1f) << 8 | p[2]) == 0x101))
+                p[3] = (byte)((p[3] & 0xf0) | (cc++ & 0x0f));
             string server = Path.Combine(_dir, "server.ts"), dest = Path.Combine(_dir, "download.ts");
             File.WriteAllBytes(server, kept.SelectMany(p => p).ToArray());
             int id = Scheduler.Start("FunctionUpnpDownload", null, null, new Uri(server).AbsoluteUri, dest, new FileInfo(server).Length);
             Assert.True(Scheduler.Wait(id, 60000));
             var errors = (List<long>)Scheduler.ReturnValue(id);
-            Assert.Contains(incompletePes, errors);
-            Assert.Contains(gap, errors);
+            Assert.Equal(new[] { incompletePes, gap }, errors);
         }
 
         [Fact]

@@ -274,10 +274,9 @@ namespace TORBENIX.TS
             while (_position - _stride >= m_firstSyncByte)
             {
                 _position -= _stride;
-                // After lost bytes the packet before starts further back, at a sync byte another
-                // one follows or precedes a packet on.
-                while (_position > m_firstSyncByte && !IsSyncBack(_position)) _position--;
-                if (ByteAt(_position) != 0x47) return null;
+                // After lost bytes the packet before starts further back, where ReadTp takes one.
+                while (_position > m_firstSyncByte && !IsPacketStart(_position)) _position--;
+                if (!IsPacketStart(_position)) return null;
                 var tp = ReadTp();
                 _position = _lastTpPosition;
                 if ((((tp[1] & 0x1F) << 8) | tp[2]) == videoTrack.PID)
@@ -286,10 +285,10 @@ namespace TORBENIX.TS
             return null;
         }
 
-        private bool IsSyncBack(long position)
+        /// <summary>A sync byte that another one follows a packet on (unless no whole packet follows), as ReadTp takes it.</summary>
+        private bool IsPacketStart(long position)
         {
-            return ByteAt(position) == 0x47 && (position + _stride + 188 > m_fileSize || ByteAt(position + _stride) == 0x47 ||
-                                                position - _stride >= m_firstSyncByte && ByteAt(position - _stride) == 0x47);
+            return ByteAt(position) == 0x47 && (position + _stride + 188 > m_fileSize || ByteAt(position + _stride) == 0x47);
         }
 
         /// <summary>The byte at the file position; a block read for it ends behind it, as reading goes backwards.</summary>

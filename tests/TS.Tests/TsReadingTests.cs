@@ -51,17 +51,20 @@ namespace TORBENIX.Tests
         {
             string path = Recording("rec.ts", 8, "");
             byte[] ts = File.ReadAllBytes(path);
-            int cut = ts.Length / 2 + 100;
-            File.WriteAllBytes(path, ts.Take(cut).Concat(ts.Skip(cut + 50)).ToArray()); // 50 bytes lost
-            using (var reader = new TSreader(path))
+            for (int offset = 0; offset < 188; offset += 47)
             {
-                List<long> pts = VideoPts(reader, 0x100);
-                Assert.InRange(pts.Count, 199, 200); // of 200 frames, the one the bytes were lost from may go
-                Assert.Equal(7960, pts.Last() - pts.First());
-                // read backwards from the end, too
-                var video = new VideoTrack { PID = 0x100 };
-                reader.GoToFileEnd();
-                Assert.Equal(pts.Count, Enumerable.Range(0, 100000).Select(i => reader.ReadBackVideo(video)).TakeWhile(p => p != null).Count(p => p.Timestamp != null));
+                int cut = ts.Length / 2 + offset;
+                File.WriteAllBytes(path, ts.Take(cut).Concat(ts.Skip(cut + 50)).ToArray()); // 50 bytes lost
+                using (var reader = new TSreader(path))
+                {
+                    List<long> pts = VideoPts(reader, 0x100);
+                    Assert.InRange(pts.Count, 199, 200); // of 200 frames, the one the bytes were lost from may go
+                    Assert.Equal(7960, pts.Last() - pts.First());
+                    // read backwards from the end, too
+                    var video = new VideoTrack { PID = 0x100 };
+                    reader.GoToFileEnd();
+                    Assert.Equal(pts.Count, Enumerable.Range(0, 100000).Select(i => reader.ReadBackVideo(video)).TakeWhile(p => p != null).Count(p => p.Timestamp != null));
+                }
             }
         }
     }

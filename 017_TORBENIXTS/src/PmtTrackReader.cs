@@ -90,11 +90,15 @@ namespace TORBENIX.TS
 				}
 				num = reader.Position;
 			}
-			// Only null if no whole packet lies behind the start. If no PMT is found, the last
-			// packet read is parsed anyway.
+			// Only null if no whole packet lies behind the start. Without a PMT the key is 0: no
+			// usable PMT.
 			if (array == null)
 			{
 				throw new ApplicationException("Not possible to get first PMT");
+			}
+			if (!new TransportPacket(array, tpos).IsPmtWithData())
+			{
+				return new KeyValuePair<int, long>(0, 0L);
 			}
 			// Offsets are shifted by array[5] as an adaptation length; each value is two
 			// big-endian bytes.

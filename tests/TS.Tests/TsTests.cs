@@ -42,8 +42,8 @@ namespace TORBENIX.Tests
         {
             var dir = TestUtil.NewTempDir();
             var file = Path.Combine(dir, "nopmt.ts");
-            // one packet, then the short rest of a cut one
-            File.WriteAllBytes(file, TsFile.Pes(TsFile.VideoPid, true, 0, TsFile.PesData(0xE0, 0, 0xFF)).Concat(new byte[100]).ToArray());
+            // one packet (its payload 0xFF bytes), then the short rest of a cut one
+            File.WriteAllBytes(file, TsFile.Psi(TsFile.VideoPid).Concat(new byte[100]).ToArray());
             using (var reader = new TSreader(file))
                 Assert.Empty(PmtTrackReader.FindTracksInStream(reader, 0));
         }

@@ -2,6 +2,7 @@
 // client's calls: on 127.0.0.1 it answers the 3DES-encrypted JSON calls (REGISTERDEVICE, AUTHORIZE,
 // RELEASEAUTHORIZE, RENAMEDEVICE, FEEDBACK, FILEINFO, DEVICELIST, PUSH), keeps the push sockets (BIND <session>,
 // then frames of a 4-byte little-endian length and UTF-8 JSON) and a file store keyed by content MD5, all in memory.
+// Started as a program (PushServer.exe [http port [socket port]]) or in-process by the tests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +28,7 @@ namespace PushServer
         readonly Dictionary<int, Session> sessions = new Dictionary<int, Session>();
         readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
         readonly HttpListener http = new HttpListener();
-        readonly TcpListener push = new TcpListener(IPAddress.Loopback, 0);
+        TcpListener push;
         int lastDeviceId, lastSessionId;
 
         /// <summary>Every call is answered under this lock; holding it keeps the server from answering.</summary>
@@ -39,15 +40,21 @@ namespace PushServer
         public string ServerUri { get; private set; }
         public int SocketPort { get; private set; }
 
-        public void Start()
+        /// <summary>Listens on 127.0.0.1 on the given ports, or on free ones where a port is 0.</summary>
+        public void Start(int httpPort = 0, int socketPort = 0)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = httpPort;
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             ServerUri = "http://127.0.0.1:" + port + "/";
             http.Prefixes.Add(ServerUri);
             http.Start();
+            push = new TcpListener(IPAddress.Loopback, socketPort);
             push.Start();
             SocketPort = ((IPEndPoint)push.LocalEndpoint).Port;
             new Thread(ServeHttp) { IsBackground = true, Name = "PushServer.Http" }.Start();
@@ -129,9 +136,14 @@ namespace PushServer
                     return new JObject { { "device_id", device.Id } };
                 case "AUTHORIZE":
                     Device known;
-                    if (!devices.TryGetValue((int)arg["device_id"], out known))
+                    int deviceId = (int)arg["device_id"];
+                    if (!devices.TryGetValue(deviceId, out known))
                     {
-                        throw new Fault(1002, "device not registered");
+                        // A client keeps the id an earlier run of this server gave it. Only this machine's clients
+                        // reach the server (127.0.0.1), and they register with the host name as a desktop.
+                        known = new Device { Id = deviceId, Name = Dns.GetHostName(), Type = 1 };
+                        devices.Add(deviceId, known);
+                        lastDeviceId = Math.Max(lastDeviceId, deviceId);
                     }
                     var session = new Session { Id = ++lastSessionId, UserId = Required(arg, "user_id"), Device = known };
                     bool added = !UserDevices(session.UserId).Contains(known);
@@ -348,6 +360,15 @@ namespace PushServer
                     return encrypt ? Convert.ToBase64String(result) : Encoding.UTF8.GetString(result);
                 }
             }
+        }
+
+        /// <summary>PushServer.exe [http port [socket port]]: serves until the process is stopped; prints its addresses.</summary>
+        public static void Main(string[] args)
+        {
+            var server = new PushServer();
+            server.Start(args.Length > 0 ? int.Parse(args[0]) : 0, args.Length > 1 ? int.Parse(args[1]) : 0);
+            Console.WriteLine(server.ServerUri + " " + server.SocketPort);
+            Thread.Sleep(Timeout.Infinite);
         }
 
         class Fault : Exception

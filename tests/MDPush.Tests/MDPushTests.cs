@@ -108,6 +108,19 @@ namespace TORBENIX.Tests
             // A client that never signed in has no session the server knows.
             var error = Assert.Throws<MDException>(() => new MDPushClient().Feedback("content", "contact"));
             Assert.Equal(1001, error.Code);
+
+            // A restarted server holds no devices; the id the client cached from its earlier run signs in again.
+            using (var restarted = new PushServer.PushServer())
+            {
+                restarted.Start();
+                MDContract.ServerUri = restarted.ServerUri;
+                MDContract.SocketPort = restarted.SocketPort;
+                Assert.True(a.Authorize("user1") > 0);
+                Assert.Equal(aId, a.CurrentDevice.DeviceId);
+                Assert.True(a.ReleaseAuthorize());
+            }
+            MDContract.ServerUri = server.ServerUri;
+            MDContract.SocketPort = server.SocketPort;
         }
         [Fact]
         public void PushTextToAnotherDevice()

@@ -14,6 +14,7 @@ namespace MDPush
         private Timer speedTimer;
         private bool reporting;
         private bool speedChanging;
+        private readonly MDCompletedEvent completed = new MDCompletedEvent();
 
         public MDDownloadContext()
         {
@@ -21,7 +22,11 @@ namespace MDPush
         }
 
         public event EventHandler<MDTransferProgressChangedEventArgs> ProgressChanged;
-        public event EventHandler<MDTransferCompletedEventArgs> Completed;
+        public event EventHandler<MDTransferCompletedEventArgs> Completed
+        {
+            add { this.completed.Add(this, value); }
+            remove { this.completed.Remove(value); }
+        }
         public event EventHandler SpeedChanged;
 
         public List<MDFileContent> FileContents { get; set; }
@@ -102,10 +107,7 @@ namespace MDPush
             }
             finally
             {
-                if (this.Completed != null)
-                {
-                    this.Completed(this, new MDTransferCompletedEventArgs(result));
-                }
+                this.completed.Raise(this, result);
             }
         }
 

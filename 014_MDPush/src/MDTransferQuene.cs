@@ -142,18 +142,20 @@ namespace MDPush
                 }
 
                 currentContext = contexts.Dequeue();
+                // Set under the lock, so that no second Start takes another context meanwhile. Cleared only by
+                // the completion callbacks below, which then pull the next context.
+                isBusy = true;
             }
 
             // A canceled context is dropped here without any notification, and the recursive call
             // moves on to the next queued one.
             if (currentContext.IsCanceled)
             {
+                isBusy = false;
                 Start();
                 return;
             }
 
-            // Cleared only by the completion callbacks below, which then pull the next context.
-            isBusy = true;
             if (currentContext is MDUploadContext)
             {
                 var uploadContext = currentContext as MDUploadContext;

@@ -15,6 +15,7 @@ namespace MDPush
         private Timer speedTimer;
         private bool reporting;
         private bool speedChanging;
+        private readonly MDCompletedEvent completed = new MDCompletedEvent();
 
         public MDUploadContext()
         {
@@ -22,7 +23,11 @@ namespace MDPush
         }
 
         public event EventHandler<MDTransferProgressChangedEventArgs> ProgressChanged;
-        public event EventHandler<MDTransferCompletedEventArgs> Completed;
+        public event EventHandler<MDTransferCompletedEventArgs> Completed
+        {
+            add { this.completed.Add(this, value); }
+            remove { this.completed.Remove(value); }
+        }
         public event EventHandler SpeedChanged;
 
         public List<string> Files { get; set; }
@@ -105,10 +110,7 @@ namespace MDPush
             }
             finally
             {
-                if (this.Completed != null)
-                {
-                    this.Completed(this, new MDTransferCompletedEventArgs(result));
-                }
+                this.completed.Raise(this, result);
             }
         }
 

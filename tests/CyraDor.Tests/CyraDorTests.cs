@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CyraDor.Model;
 using CyraDor.ViewModel;
 using MDPush;
@@ -10,7 +12,7 @@ using Xunit;
 namespace TORBENIX.Tests
 {
     /// <summary>
-    /// CyraDor's own logic that runs without WPF: the settings file and the transfer history.
+    /// CyraDor's own logic that runs without WPF: the settings file, the transfer history and received files.
     /// The data folder is moved to a temporary one (XDG_CONFIG_HOME under Mono).
     /// </summary>
     public class CyraDorTests
@@ -84,6 +86,68 @@ namespace TORBENIX.Tests
             Assert.Equal("hello", loadedText.Text);
             Assert.Equal(TransferState.Success, loadedText.TransferState);
             Assert.Equal("phone", loadedText.To.DeviceName);
+        }
+
+        [Fact]
+        public void ReceivedFilesEndComplete()
+        {
+            using (var server = new PushServer.PushServer())
+            {
+                server.Start();
+                MDContract.ServerUri = server.ServerUri;
+                MDContract.SocketPort = server.SocketPort;
+                // As App.OnStartup: the view model, then the sign-in. Without a WPF Application the view model stops
+                // at its TransmissionCenter, after the Settings that the records use. The sign-in is Me.Login's
+                // without its LAN device, whose fixed ports the MDPush tests use.
+                Assert.ThrowsAny<Exception>(() => new AppViewModel());
+                AppViewModel.Current.Settings.DownLoadPath = TestUtil.NewTempDir();
+                var me = MDPushClient.DefaultClient;
+                me.Authorize("user18");
+                Assert.True(me.BuildPushListener(0));
+
+                // Received data becomes a record whose transfer starts at once, as TransmissionCenter does it.
+                var records = new List<FileRecord>();
+                var history = new History();
+                me.ReceivedData += (s, e) =>
+                {
+                    var record = history.CreateReceiveRecord(e) as FileRecord;
+                    if (record != null)
+                    {
+                        lock (records) records.Add(record);
+                        record.TransferAsync();
+                    }
+                };
+                // Another sign-in of the user sends through the store; a push finds the receiver once its socket is bound.
+                var sender = new MDPushClient();
+                sender.Authorize("user18");
+                int to = me.CurrentDevice.DeviceId;
+                Assert.True(SpinWait.SpinUntil(() => sender.PushText(to, "", "ping"), 20000));
+
+                string dir = TestUtil.NewTempDir();
+                var random = new Random(18);
+                var sent = new List<byte[]>();
+                for (int i = 0; i < 16; i++)
+                {
+                    sent.Add(new byte[200000]);
+                    random.NextBytes(sent[i]);
+                    string file = Path.Combine(dir, "f" + i + ".bin");
+                    File.WriteAllBytes(file, sent[i]);
+                    Assert.NotNull(sender.PushFilesAsync(to, new List<string> { file }));
+                }
+
+                Assert.True(SpinWait.SpinUntil(() => { lock (records) return records.Count == 16 && records.All(r => r.TransferState >= TransferState.Fail); }, 30000),
+                    "states: " + string.Join(", ", records.Select(r => r.TransferState)));
+                // Progress reports are posted to the thread pool and may come after the end; they change nothing then.
+                Thread.Sleep(500);
+                foreach (var record in records)
+                {
+                    Assert.Equal(TransferState.Complete, record.TransferState);
+                    Assert.Equal(100.0, record.Progress);
+                    Assert.Contains(File.ReadAllBytes(record.LocalFileNames.Single()), sent);
+                }
+                sender.ReleaseAuthorize();
+                me.ReleaseAuthorize();
+            }
         }
 
         static MDContent Content(MDMessageType type, string content, string info)

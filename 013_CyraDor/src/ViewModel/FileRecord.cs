@@ -100,12 +100,21 @@ namespace CyraDor.ViewModel
                 return;
             }
 
+            // The web client posts its progress reports to the thread pool, so one may come after the end:
+            // it changes nothing then. A transfer that ended before this subscribes is reported at once.
             context.ProgressChanged += (sender, e) =>
             {
-                TransferState = TransferState.Transfering;
-                if (e.TotalBytes > 0)
+                lock (this)
                 {
-                    Progress = e.TotalSentBytes * 100.0 / e.TotalBytes;
+                    if (TransferState == TransferState.Complete || TransferState == TransferState.Fail)
+                    {
+                        return;
+                    }
+                    TransferState = TransferState.Transfering;
+                    if (e.TotalBytes > 0)
+                    {
+                        Progress = e.TotalSentBytes * 100.0 / e.TotalBytes;
+                    }
                 }
             };
             context.SpeedChanged += (sender, e) => Speed = context.Speed;
@@ -122,12 +131,15 @@ namespace CyraDor.ViewModel
 
         private void OnCompleted(MDTransferResult result)
         {
-            if (result == MDTransferResult.Success)
+            lock (this)
             {
-                Progress = 100.0;
+                if (result == MDTransferResult.Success)
+                {
+                    Progress = 100.0;
+                }
+                Speed = 0.0;
+                TransferState = result == MDTransferResult.Success ? TransferState.Complete : TransferState.Fail;
             }
-            Speed = 0.0;
-            TransferState = result == MDTransferResult.Success ? TransferState.Complete : TransferState.Fail;
             StatisticHelper.Instance.AutoStatisticFunc(Direction == Direction.Send ? StatisticAction.PushFile : StatisticAction.ReceiveFile,
                 result == MDTransferResult.Success ? "成功" : "失败");
             try

@@ -82,7 +82,8 @@ namespace TORBENIX.Projects
     /// <summary>
     /// Adds the tracks to the current project, numbered after the tracks it has; the first one
     /// becomes the recording when there is none. A recording from outside the project folder and
-    /// MEDIA is copied into MEDIA first, where Load finds it again by its name.
+    /// MEDIA has been copied into MEDIA as it was made (CreateVideoTrack), where Load finds it
+    /// again by its name.
     /// </summary>
     public static void AddVideoTracksToCurrent(VideoTrackList tracks, string projectName)
     {
@@ -91,12 +92,6 @@ namespace TORBENIX.Projects
         return;
       if (project.VideoTracks == null)
         project.VideoTracks = new VideoTrackList();
-      for (int i = 0; i < tracks.Count; i++)
-      {
-        string imported = ImportIntoMedia(tracks[i], project);
-        if (imported != null)
-          tracks[i] = CreateVideoTrack(imported);
-      }
       foreach (VideoTrack track in tracks)
       {
         track.UiVideoIndex = project.VideoTracks.Count;
@@ -110,7 +105,8 @@ namespace TORBENIX.Projects
     /// <summary>
     /// Copies the track's file (with its saved state folder) or recording folder into MEDIA
     /// unless it lies there or in the project's folder; returns the copy, or null when none is
-    /// needed. A recording of the same name already in MEDIA is kept.
+    /// needed. A recording of the same name and size already in MEDIA is kept; a file of another
+    /// size gets a free name (name_2, ...).
     /// </summary>
     private static string ImportIntoMedia(VideoTrack track, Project project)
     {
@@ -122,12 +118,14 @@ namespace TORBENIX.Projects
       if (dir == Path.GetFullPath(MEDIA) || (project.IsValid() && dir == Path.GetFullPath(project.GetDirectoryPath())))
         return null;
       string target = Path.Combine(MEDIA, Path.GetFileName(source));
+      for (int n = 2; !isFolder && File.Exists(target) && new FileInfo(target).Length != new FileInfo(source).Length; n++)
+        target = Path.Combine(MEDIA, Path.GetFileNameWithoutExtension(source) + "_" + n + Path.GetExtension(source));
       if (isFolder)
         Basics.Helper.CopyFiles(new DirectoryInfo(source), new DirectoryInfo(target), "*", true, true, false);
       else if (!File.Exists(target))
       {
         File.Copy(source, target);
-        Basics.Helper.CopyFiles(new DirectoryInfo(track.FolderPath), new DirectoryInfo(Path.Combine(MEDIA, Path.GetFileName(track.FolderPath))), "*", true, true, false);
+        Basics.Helper.CopyFiles(new DirectoryInfo(track.FolderPath), new DirectoryInfo(target + Path.GetExtension(track.FolderPath)), "*", true, true, false);
       }
       Logger.Log("Imported " + source + " into " + MEDIA);
       return target;

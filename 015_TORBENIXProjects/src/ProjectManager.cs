@@ -790,7 +790,7 @@ namespace TORBENIX.Projects
                     }
                     else
                     {
-                        videoTrackList.Add(ProjectManager.CreateVideoTrack(fileName));
+                        videoTrackList.Add(ProjectManager.CreateVideoTrack(fileName, true));
                         if (Projects.ProjectManager.Current.Name == null)
                         {
                             Projects.ProjectManager.Current.Name = "TEMP";
@@ -801,7 +801,7 @@ namespace TORBENIX.Projects
             }
             else if (Directory.Exists(Path.Combine(fileName, ProjectManager.InfoFileName)))
             {
-                videoTrackList.Add(ProjectManager.CreateVideoTrack(fileName));
+                videoTrackList.Add(ProjectManager.CreateVideoTrack(fileName, true));
                 if (Projects.ProjectManager.Current.Name == null)
                 {
                     Projects.ProjectManager.Current.Name = "TEMP";
@@ -861,14 +861,14 @@ namespace TORBENIX.Projects
                             continue;
                         }
 
-                        videoTrackList.Add(ProjectManager.CreateVideoTrack(text));
+                        videoTrackList.Add(ProjectManager.CreateVideoTrack(text, true));
                     }
                     else
                     {
                         DirectoryInfo directoryInfo = new DirectoryInfo(text);
                         if (directoryInfo.Exists && Directory.Exists(Path.Combine(text, ProjectManager.InfoFileName)))
                         {
-                            videoTrackList.Add(ProjectManager.CreateVideoTrack(text));
+                            videoTrackList.Add(ProjectManager.CreateVideoTrack(text, true));
                         }
                     }
                     // Runs inside the per-file loop, so tracks added earlier get metadata attached
@@ -1424,12 +1424,16 @@ namespace TORBENIX.Projects
         }
 
         /// <summary>
-        /// Every recording the program takes in is made here; the host's quick analysis reads its
-        /// values from the file.
+        /// Every recording the program takes in is made here; one added to the open project from
+        /// elsewhere is first copied into MEDIA (ImportIntoMedia), then the host's quick analysis
+        /// reads its values from the file.
         /// </summary>
-        private static VideoTrack CreateVideoTrack(string filename)
+        private static VideoTrack CreateVideoTrack(string filename, bool import = false)
         {
             VideoTrack track = new VideoTrack(filename);
+            string imported = import && ProjectManager.Current != null ? ImportIntoMedia(track, ProjectManager.Current) : null;
+            if (imported != null)
+                track = new VideoTrack(imported);
             if (ProjectManager.RunAnalyserQuickStep != null)
                 ProjectManager.RunAnalyserQuickStep(track);
             return track;

@@ -386,6 +386,11 @@ namespace TORBENIX.TS
 
             public long Num_ref_frames { get; private set; }
 
+            public long Chroma_format_idc
+            {
+                get { return chroma_format_idc; }
+            }
+
             public long Frame_crop_left_offset { get; private set; }
 
             public long Frame_crop_right_offset { get; private set; }
@@ -442,7 +447,7 @@ namespace TORBENIX.TS
             private readonly long level_idc;
             // ue(v)
             private readonly long seq_parameter_set_id;
-            private long chroma_format_idc;
+            private long chroma_format_idc = 1; // 4:2:0 where the profile does not send it
             private long bit_depth_chroma_minus8;
             private long bit_depth_luma_minus8;
             private long separate_colour_plane_flag;

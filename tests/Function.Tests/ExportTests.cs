@@ -15,7 +15,7 @@ namespace TORBENIX.Tests
     [Collection("Scheduler")]
     public class ExportTests
     {
-        private readonly string _dir = TestUtil.NewTempDir();
+        private readonly string _dir = IntakeTests.NewMediaFolder();
 
         private static string Tool(string program, string args)
         {
@@ -33,17 +33,16 @@ namespace TORBENIX.Tests
             return Tool("ffprobe", "-v error " + format + "-show_entries " + entries + " -of csv=p=0 \"" + file + "\"");
         }
 
-        /// <summary>A 6 s recording (160x120 MPEG-2 video, MP2 audio) selected for export with the kept
-        /// thirds of its packets given.</summary>
+        /// <summary>A 6 s recording (160x120 MPEG-2 video, German MP2 audio) taken in and selected for export
+        /// with the kept thirds of its packets given.</summary>
         private VideoTrack SelectRecording(params int[] keptThirds)
         {
             string path = Path.Combine(_dir, "ff.ts");
-            Tool("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -f lavfi -i sine -t 6 -c:v mpeg2video -c:a mp2 -f mpegts \"" + path + "\"");
+            Tool("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=160x120:rate=25 -f lavfi -i sine -t 6 -c:v mpeg2video -c:a mp2 -metadata:s:a:0 language=deu -f mpegts \"" + path + "\"");
             long third = new FileInfo(path).Length / 188 / 3 * 188;
-            var track = new VideoTrack { FilePath = path, CutList = new CutList() };
+            VideoTrack track = IntakeTests.TakeIn(path);
             foreach (int i in keptThirds)
                 track.CutList.Add(new CutArea(new Timestamp(i * 2000), new Timestamp(i * 2000 + 2000)) { Start = i * third, End = (i + 1) * third });
-            Context.SelectedRecordings = new VideoTrackList { track };
             return track;
         }
 
@@ -88,17 +87,15 @@ namespace TORBENIX.Tests
         [Fact]
         public void Recode_EncodesAfterTheSavedProfile_WithTheDemoLogo_ThenMuxes()
         {
-            VideoTrack track = SelectRecording(0, 1, 2);
-            track.TrackType = TrackType.MpegVideo; // as the intake reads the recording
-            track.Resolution = new Resolution(160, 120);
-            track.FPS = FramesPerSecond.FPS_25;
-            track.Duration = 6;
-            track.AudioTracks = new AudioTrackList { new AudioTrack { PID = 257, TrackType = TrackType.MpegAudio, LanguageCode = "deu" } };
-            Settings.DataFolder = _dir;
+            SelectRecording(0, 1, 2);
             SaveRecodeProfile.Save(new RecodeProfileSettingList { List = new System.Collections.Generic.List<RecodeProfileSetting> { new RecodeProfileSetting
             {
                 ProfileName = "small", ResolutionX = 320, ResolutionY = 240, DataRateManValue = 200,
                 CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.H264 },
+            }, new RecodeProfileSetting
+            {
+                ProfileName = "same size", KeepResolution = true, DataRateManValue = 500,
+                CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.MPEG2 },
             } } });
             Directory.CreateDirectory(Settings.DebugSaveFolder);
             File.Delete(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
@@ -111,6 +108,11 @@ namespace TORBENIX.Tests
             Assert.Contains("drawbox", log); // the licence stand-in never verifies: demo state
             Assert.Contains("ff.h264 type 10", log);
             Assert.Contains("_257.mpa type 131 language deu", log);
+
+            // an H.264 recording (320x240, 25 fps) kept at the size and frame rate the intake read from its header
+            IntakeTests.TakeIn(IntakeTests.Recording(_dir, "hd.ts", 2, "libx264", "aac"));
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode", SaveRecodeProfile.Load().List.Single(p => p.ProfileName == "same size")));
+            Assert.Equal("mpeg2video,320,240,25/1", Probe(Path.Combine(_dir, "hd_recode.mpg"), "stream=codec_name,width,height,r_frame_rate", "-f mpegvideo "));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace TORBENIX.Tests
     [Collection("Scheduler")]
     public class FunctionTests
     {
-        private readonly string _dir = TestUtil.NewTempDir();
+        private readonly string _dir = IntakeTests.NewMediaFolder();
 
         private static int[] Sd(int f) { return new[] { 720, 576 }; }
 
@@ -211,10 +211,9 @@ namespace TORBENIX.Tests
         [Fact]
         public void QuickExportPresets_AreSavedAsXml()
         {
-            Settings.DataFolder = _dir;
             SaveQuickExport.Save(new QuickExportSettingList { List = new List<QuickExportSetting> {
                 new QuickExportSetting { NameExport = "Receiver", Type = "TS", SplitSize = 4000 } } });
-            Assert.Contains("<NameExport>Receiver</NameExport>", File.ReadAllText(Path.Combine(_dir, "QuickExport.xml")));
+            Assert.Contains("<NameExport>Receiver</NameExport>", File.ReadAllText(Path.Combine(Settings.DataFolder, "QuickExport.xml")));
             Assert.Equal(4000, SaveQuickExport.Load().List[0].SplitSize);
         }
 

@@ -16,7 +16,16 @@ namespace TORBENIX.Tests
     [Collection("Scheduler")]
     public class IntakeTests
     {
-        private readonly string _dir = TestUtil.NewTempDir();
+        private readonly string _dir = NewMediaFolder();
+
+        /// <summary>A new data folder with no project open; returns its media folder, where the test's
+        /// recordings lie as the studio keeps those it takes in (a recording from elsewhere is copied there).</summary>
+        public static string NewMediaFolder()
+        {
+            Settings.DataFolder = TestUtil.NewTempDir();
+            ProjectManager.Close();
+            return ProjectManager.MEDIA;
+        }
 
         public static string Run(string program, string args)
         {
@@ -56,8 +65,6 @@ namespace TORBENIX.Tests
         [Fact]
         public void TakenIn_TheRecordingsStreamsPtsAndDurationAreRead()
         {
-            Settings.DataFolder = _dir;
-            ProjectManager.Close();
             ProjectManager.New("intake", Project.ProjectType.File);
             string path = Recording(ProjectManager.MEDIA, "news.ts", 10, "mpeg2video", "mp2", "ac3");
             ProjectManager.RunAnalyserQuickStep = PmtTrackReader.ReadRecording;
@@ -72,6 +79,7 @@ namespace TORBENIX.Tests
             Assert.Equal(1440, track.FirstPts.TotalMSeconds); // ffmpeg starts the video at 1.44 s
             Assert.Equal(1440 + 9960, track.LastPts.TotalMSeconds); // last of 250 frames
             Assert.Equal(9.96, track.Duration, 3);
+            Assert.Equal(new[] { 320, 240, 2500 }, new[] { track.Resolution.Width, track.Resolution.Height, (int)track.FPS });
 
             ProjectManager.Close();
         }
@@ -90,7 +98,8 @@ namespace TORBENIX.Tests
             Assert.Equal(TorbenixProcessStatus.Done, RunJob("FunctionCutDemux"));
             Assert.True(File.Exists(Path.Combine(_dir, "h264_256.h264")));
             Assert.True(File.Exists(Path.Combine(_dir, "h264_257.aac")));
-            Assert.Equal(TorbenixProcessStatus.Done, RunJob("FunctionRecode"));
+            Assert.Equal(TorbenixProcessStatus.Done, RunJob("FunctionRecode", new RecodeProfileSetting { CoreValues =
+                new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.KeepVideo } }));
             Assert.Contains("h264_256.h264 type 10", File.ReadAllText(Path.Combine(Settings.DebugSaveFolder, "Recode.log"))); // mctH264
 
             TakeIn(Recording(_dir, "mpeg2.ts", 2, "mpeg2video", "mp2", "ac3"));

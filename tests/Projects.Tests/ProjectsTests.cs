@@ -44,7 +44,13 @@ namespace TORBENIX.Tests
             // A recording dropped from another folder stays there; the project takes a copy.
             string outside = Path.Combine(TestUtil.NewTempDir(), "concert.ts");
             WriteTs(outside, 10);
+            var analysed = new List<VideoTrack>();
+            ProjectManager.RunAnalyserQuickStep = analysed.Add;
             ProjectManager.Current.AddClip(outside);
+            ProjectManager.RunAnalyserQuickStep = null;
+            // The copy is read once, as the track the project holds; the dropped file is not read.
+            Assert.Same(ProjectManager.Current.VideoTracks.Last(), analysed.Single());
+            Assert.Equal(Path.Combine(ProjectManager.MEDIA, "concert.ts"), analysed[0].FilePath);
 
             // A cut from a quarter to half of a 20 s recording: its times are 5 s and 10 s.
             VideoTrack recording = ProjectManager.Current.Recording;
@@ -81,6 +87,14 @@ namespace TORBENIX.Tests
             ProjectManager.Delete("trip2");
             Assert.False(Directory.Exists(Path.Combine(ProjectManager.PROJECTS, "trip2")));
             Assert.Equal(new[] { "trip" }, ProjectManager.GetProjectList(true).Select(p => p.Name));
+
+            // Another recording of the same name gets its own copy; the first one stays as it is.
+            string other = Path.Combine(TestUtil.NewTempDir(), "concert.ts");
+            WriteTs(other, 20);
+            ProjectManager.Load("trip");
+            ProjectManager.Current.AddClip(other);
+            Assert.Equal(10 * 188, new FileInfo(Path.Combine(ProjectManager.MEDIA, "concert.ts")).Length);
+            Assert.Equal(20 * 188, ProjectManager.Current.VideoTracks.Last().FileSize);
         }
 
         [Fact]

@@ -83,6 +83,9 @@ namespace TORBENIX.Function {
                 var cancel = Entry<CancelEncoding>("CancelEncoding");
                 RecodeProfileSetting p = _profile;
                 double fps = (int)track.FPS > 0 ? (int)track.FPS / 100.0 : 25.0;
+                // FramesPerSecond cuts the NTSC rates (x * 1000 / 1001) down to whole numbers.
+                if (track.FPS == FramesPerSecond.FPS_23_97 || track.FPS == FramesPerSecond.FPS_29_97 || track.FPS == FramesPerSecond.FPS_59_94)
+                    fps = (fps + 1) * 1000 / 1001;
                 int width = p.KeepResolution || p.ResolutionX <= 0 ? track.Resolution.Width - p.CropLeft - p.CropRight : p.ResolutionX;
                 int height = p.KeepResolution || p.ResolutionY <= 0 ? track.Resolution.Height - p.CropTop - p.CropBottom : p.ResolutionY;
                 if (p.KeepRatio && !p.KeepResolution && track.Resolution.Width > p.CropLeft + p.CropRight) // the height follows the width

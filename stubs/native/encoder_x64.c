@@ -49,7 +49,8 @@ int DoEncodeHD5(const char *logfile, int add_demo_logo, const char *in_file_v, i
     snprintf(filter, sizeof filter, "crop=iw-%d:ih-%d:%d:%d,scale=%d:%d%s", crop_x + crop_right, crop_y + crop_bottom,
              crop_x, crop_y, out_width, out_height,
              add_demo_logo ? ",drawbox=x=iw*3/4:y=ih*7/8:w=iw/5:h=ih/10:color=white@0.6:t=fill" : "");
-    snprintf(fps, sizeof fps, "%.3f", out_frame_rate > 0 ? out_frame_rate : in_frame_rate > 0 ? in_frame_rate : 25.0);
+    /* in 1/1001 units, so that the NTSC rates (x * 1000 / 1001) stay exact */
+    snprintf(fps, sizeof fps, "%.0f/1001", 1001 * (out_frame_rate > 0 ? out_frame_rate : in_frame_rate > 0 ? in_frame_rate : 25.0));
     snprintf(rate, sizeof rate, "%dk", bitrate);
     snprintf(qp, sizeof qp, "%d", codec_output == 0 && quant_parameter > 31 ? 31 : quant_parameter < 1 ? 1 : quant_parameter);
     const char *head[] = { "ffmpeg", "-y", "-loglevel", "error", "-nostats", "-progress", "pipe:1", "-i", in_file_v,

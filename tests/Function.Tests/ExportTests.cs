@@ -95,7 +95,7 @@ namespace TORBENIX.Tests
             }, new RecodeProfileSetting
             {
                 ProfileName = "same size", KeepResolution = true, DataRateManValue = 500,
-                CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.MPEG2 },
+                CoreValues = new RecodeProfileSetting.CoreValueSettings { CodecType = RecodeProfileSetting.CODEC_TYPE.H264 },
             } } });
             Directory.CreateDirectory(Settings.DebugSaveFolder);
             File.Delete(Path.Combine(Settings.DebugSaveFolder, "Recode.log"));
@@ -109,10 +109,12 @@ namespace TORBENIX.Tests
             Assert.Contains("ff.h264 type 10", log);
             Assert.Contains("_257.mpa type 131 language deu", log);
 
-            // an H.264 recording (320x240, 25 fps) kept at the size and frame rate the intake read from its header
-            IntakeTests.TakeIn(IntakeTests.Recording(_dir, "hd.ts", 2, "libx264", "aac"));
+            // an H.264 recording (320x240, 29.97 fps) kept at the size and frame rate the intake read from its header
+            string hd = Path.Combine(_dir, "hd.ts");
+            Tool("ffmpeg", "-y -loglevel error -f lavfi -i testsrc=size=320x240:rate=30000/1001 -t 2 -c:v libx264 -f mpegts \"" + hd + "\"");
+            IntakeTests.TakeIn(hd);
             Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionRecode", SaveRecodeProfile.Load().List.Single(p => p.ProfileName == "same size")));
-            Assert.Equal("mpeg2video,320,240,25/1", Probe(Path.Combine(_dir, "hd_recode.mpg"), "stream=codec_name,width,height,r_frame_rate", "-f mpegvideo "));
+            Assert.Equal("h264,320,240,30000/1001", Probe(Path.Combine(_dir, "hd_recode.mpg"), "stream=codec_name,width,height,r_frame_rate", "-f h264 "));
         }
     }
 }

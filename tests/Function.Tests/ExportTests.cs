@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -19,13 +18,8 @@ namespace TORBENIX.Tests
 
         private static string Tool(string program, string args)
         {
-            var info = new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process p = Process.Start(info))
-            {
-                string output = p.StandardOutput.ReadToEnd().Trim();
-                p.WaitForExit();
-                return string.Join(",", output.Split(new[] { '\n', ',' }, System.StringSplitOptions.RemoveEmptyEntries));
-            }
+            string output = IntakeTests.Run(program, args).Trim();
+            return string.Join(",", output.Split(new[] { '\n', ',' }, System.StringSplitOptions.RemoveEmptyEntries));
         }
 
         private static string Probe(string file, string entries, string format = "")

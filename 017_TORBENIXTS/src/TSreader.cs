@@ -217,9 +217,9 @@ namespace TORBENIX.TS
             {
                 if (_position < 0 || _position + 188 > m_fileSize) return null;
                 if (_position < tpBufferAdr || _position + _stride >= tpBufferAdr + _bufferFill && !tpBufferEOF) ReadFile();
-                at = (int) (_position - tpBufferAdr);
-                if (tpBuffer[at] == 0x47 && (_position + _stride + 188 > m_fileSize || tpBuffer[at + _stride] == 0x47)) break;
+                if (IsPacketStart(_position)) break;
             }
+            at = (int) (_position - tpBufferAdr);
             var tp = new byte[188];
             Buffer.BlockCopy(tpBuffer, at, tp, 0, 188);
             _lastTpPosition = _position;

@@ -65,7 +65,8 @@ namespace TORBENIX.Basics {
 
     /// <summary>
     /// Crops a centred rectangle. Portrait images keep their full width with height = width * ar;
-    /// landscape images keep their full height with width = height / ar. For example, 1000x500 with
+    /// landscape images keep their full height with width = height / ar. When that exceeds the image,
+    /// the other dimension is kept in full instead. For example, 1000x500 with
     /// ar 0.5 gives 1000x500.
     /// </summary>
     public static ImageSource CropImage(BitmapImage image, Double ar, Size targetSize) {
@@ -77,6 +78,15 @@ namespace TORBENIX.Basics {
       } else {
         h = image.PixelHeight;
         w = (Int32)(h / ar);
+      }
+
+      if (h > image.PixelHeight) {
+        h = image.PixelHeight;
+        w = (Int32)(h / ar);
+      }
+      if (w > image.PixelWidth) {
+        w = image.PixelWidth;
+        h = (Int32)(w * ar);
       }
 
       CroppedBitmap croppedImage = new CroppedBitmap(image, new Int32Rect((image.PixelWidth - w) / 2, (image.PixelHeight - h) / 2, w, h));

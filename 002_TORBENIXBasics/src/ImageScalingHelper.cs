@@ -43,16 +43,16 @@ namespace TORBENIX.Basics {
             float pixWidth = (float)image.Width / (float)UnitConversion.PixelsPerMillimeter;
             float pixHeight = (float)image.Height / (float)UnitConversion.PixelsPerMillimeter;
             StringBuilder sb = new StringBuilder();
-            sb.Append(imageFormat == ImageFormat.Bmp ? "BMP" :
-                imageFormat == ImageFormat.Emf ? "EMF" :
-                imageFormat == ImageFormat.Exif ? "EXIF" :
-                imageFormat == ImageFormat.Gif ? "GIF" :
-                imageFormat == ImageFormat.Icon ? "ICON" :
-                imageFormat == ImageFormat.Jpeg ? "JPEG" :
-                imageFormat == ImageFormat.MemoryBmp ? "MEMORYBMP" :
-                imageFormat == ImageFormat.Png ? "PNG" :
-                imageFormat == ImageFormat.Tiff ? "TIFF" :
-                imageFormat == ImageFormat.Wmf ? "WMF" :
+            sb.Append(imageFormat.Equals(ImageFormat.Bmp) ? "BMP" :
+                imageFormat.Equals(ImageFormat.Emf) ? "EMF" :
+                imageFormat.Equals(ImageFormat.Exif) ? "EXIF" :
+                imageFormat.Equals(ImageFormat.Gif) ? "GIF" :
+                imageFormat.Equals(ImageFormat.Icon) ? "ICON" :
+                imageFormat.Equals(ImageFormat.Jpeg) ? "JPEG" :
+                imageFormat.Equals(ImageFormat.MemoryBmp) ? "MEMORYBMP" :
+                imageFormat.Equals(ImageFormat.Png) ? "PNG" :
+                imageFormat.Equals(ImageFormat.Tiff) ? "TIFF" :
+                imageFormat.Equals(ImageFormat.Wmf) ? "WMF" :
                 "UNKNOWN");
             sb.Append(" ");
             // The format string uses "-" for zero and leaves the negative section empty.
@@ -105,7 +105,7 @@ namespace TORBENIX.Basics {
             Bitmap bmNew = new Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb);
 
             using (Graphics g = Graphics.FromImage(bmNew)) {
-                g.DrawImageUnscaled(source, 0, 0);
+                g.DrawImage(source, 0, 0, source.Width, source.Height);
             }
             return bmNew;
         }
@@ -115,7 +115,7 @@ namespace TORBENIX.Basics {
             Bitmap bmNew = new Bitmap(source.Width, source.Height);
 
             using (Graphics g = Graphics.FromImage(bmNew)) {
-                g.DrawImageUnscaled(source, 0, 0);
+                g.DrawImage(source, 0, 0, source.Width, source.Height);
             }
             return bmNew;
         }
@@ -158,7 +158,7 @@ namespace TORBENIX.Basics {
         }
 
         public static System.Windows.Media.Imaging.BitmapSource PlaceImageInRectangleWpf(System.Drawing.Image image, double sourceAspect, System.Windows.Size size, bool letterboxed, bool dontGrow, System.Windows.Media.Color backColor) {
-	   Bitmap bmp = (Bitmap)PlaceImageInRectangle(image, sourceAspect, new Size((int)size.Width, (int)size.Height), letterboxed, dontGrow, Color.Empty); 
+	   Bitmap bmp = (Bitmap)PlaceImageInRectangle(image, sourceAspect, new Size((int)size.Width, (int)size.Height), letterboxed, dontGrow, Color.FromArgb(backColor.A, backColor.R, backColor.G, backColor.B)); 
 	   return DrawingBitmap2WPFBitmapSource(bmp);
 	}
 
@@ -263,14 +263,14 @@ namespace TORBENIX.Basics {
             Rectangle result;
             if (sourceSize.Width == 0 || sourceSize.Height == 0) return new Rectangle(new Point(0, 0), sourceSize);
             if (sourceAspect == 0.0)
-                sourceAspect = sourceSize.Width / sourceSize.Height;
+                sourceAspect = (double)sourceSize.Width / sourceSize.Height;
 
             Size borders = new Size(0, 0);
 
             if (letterboxed) {
-                borders = AdaptProportionalSizeLetterboxed(size, new Size(sourceSize.Width, sourceSize.Height), dontGrow);
+                borders = AdaptProportionalSizeLetterboxed(size, new Size((int)Math.Round(sourceSize.Height * sourceAspect), sourceSize.Height), dontGrow);
             } else {
-                borders = AdaptProportionalSizePanScan(size, new Size(sourceSize.Width, sourceSize.Height), dontGrow);
+                borders = AdaptProportionalSizePanScan(size, new Size((int)Math.Round(sourceSize.Height * sourceAspect), sourceSize.Height), dontGrow);
             }
 
             // Centring offsets become negative when the scaled image is larger than size
@@ -284,9 +284,10 @@ namespace TORBENIX.Basics {
         /// </summary>
         private static Size AdaptProportionalSizeLetterboxed(Size szMax, Size szReal, bool dontGrow) {
             bool isBoundingBoxWider = (float)szReal.Width / szReal.Height > (float)szMax.Width / szMax.Height;
-            bool adaptWidth = (isBoundingBoxWider) ? (dontGrow == false || szReal.Width > szMax.Width) : (dontGrow && szReal.Width < szMax.Width);
-            // the dontGrow logic seems strange but has been checked with several boundary cases
-            if (adaptWidth || dontGrow) {
+            bool adaptWidth = isBoundingBoxWider;
+            // with dontGrow an image that already fits keeps its own size
+            if (dontGrow && szReal.Width <= szMax.Width && szReal.Height <= szMax.Height) return szReal;
+            if (adaptWidth) {
                 szReal.Height = (int)Math.Round(szMax.Width * szReal.Height / (float)szReal.Width);
                 szReal.Width = szMax.Width;
             } else {

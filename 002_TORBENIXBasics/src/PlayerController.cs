@@ -128,7 +128,7 @@ namespace TORBENIX.Basics
 		void StartPlayer()
 		{
 			// When separate processes are off, no player is started at all.
-			if (ProjectStore.StartPlayerInSeperateProcess)
+			if (ProjectStore.StartPlayerInSeperateProcess && !PlayerMssing)
 			{
 				// Kill first instance of player.
 				Stop();

@@ -40,7 +40,6 @@ namespace TORBENIX.Gui._1Projects
                 Session.Instance.GetMainWindow().UcRecordings.RefreshGui();
                 Session.Instance.GetGuiUControl().ChangeUControl(GuiUControl.UCNav.REC);
                 Session.Instance.GetMainWindow().Cursor = prev;
-                Session.Instance.GetMainWindow().UcProjects.projectListBox.IsEnabled = true;
             } else {
                 Session.Instance.GetMainWindow().timedProjectNameIsExistingLbl.BeginTimedToggle();
             }

@@ -37,7 +37,7 @@ namespace TORBENIX.Conversion
 			// Taken from the header of the first packet, which is also added below so its payload
 			// counts.
 			_size = tpPes.PesHeader.GetPacketSize();
-			_timestampEnd = tpPes.Timestamp;
+			TimestampStart = tpPes.Timestamp;
 
 			AddTp(tpPes);
 		}

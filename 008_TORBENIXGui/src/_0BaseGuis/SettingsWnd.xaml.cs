@@ -373,7 +373,9 @@ namespace TORBENIX.Gui._0BaseGuis
             CB_UseLongFilename.IsChecked        = Stuff.GetRegistryDataBool(VC.CvKey, VC.RegistryRecKey, VC.RegistryFilenameUseLongDescription);
             // The stored value is clamped to the slider range 50 to 200. For example, 0 becomes 50
             // and 300 becomes 200.
-            SL_AnalysisIntensity.Value          = Math.Max(50, Math.Min(200, Stuff.GetRegistryData(VC.CvKey, VC.RegistryRecKey, VC.RegistryRecAnalyseIntensity)));
+            int analysisIntensity;
+            int.TryParse(Stuff.GetRegistryData(VC.CvKey, VC.RegistryRecKey, VC.RegistryRecAnalyseIntensity), out analysisIntensity);
+            SL_AnalysisIntensity.Value          = Math.Max(50, Math.Min(200, analysisIntensity));
 
             Stuff.SetIndexOrDefault(CB_ConvertAdToCut, Stuff.GetRegistryData(VC.CvKey, VC.RegistryCuttingKey, VC.RegistryConvertAdToCutKey));
             Stuff.SetIndexOrDefault(CB_ConvertErrToCut, Stuff.GetRegistryData(VC.CvKey, VC.RegistryCuttingKey, VC.RegistryConvertErrToCutKey));
@@ -387,6 +389,7 @@ namespace TORBENIX.Gui._0BaseGuis
                 CB_LayerOpt.IsChecked = true;
             else
                 CB_LayerOpt.IsChecked = false;
+            CB_BdDefectMngmt.IsChecked = Stuff.GetRegistryDataBool(VC.CvKey, VC.RegistryAuthoringKey, VC.RegistryBdMng);
 
             Stuff.SetSelectedCbItem(CoBo_SdBookType, Stuff.GetRegistryData(VC.CvKey, VC.RegistryAuthoringKey, VC.RegistryAuthoringSdCompat));
 		    Stuff.SetSelectedCbItem(CoBo_HdBookType, Stuff.GetRegistryData(VC.CvKey, VC.RegistryAuthoringKey, VC.RegistryAuthoringHdCompat));
@@ -1079,8 +1082,8 @@ namespace TORBENIX.Gui._0BaseGuis
         }
 
         /// <summary>
-        /// Moves the chosen row to the top of the table. The row is removed before InsertAt because
-        /// InsertAt rejects a row that still belongs to the table. The user list shows the whole
+        /// Moves the chosen row to the top of the table. A copy of the row is inserted after the
+        /// original is removed, because a removed row loses its data. The user list shows the whole
         /// table unsorted, so the moved row is always index 0 there, which is what the selection
         /// below relies on. The device's Udn goes into the first empty slot in the order reader,
         /// writer, device base. If all three are set, no slot changes.
@@ -1092,8 +1095,11 @@ namespace TORBENIX.Gui._0BaseGuis
 
             DataRowView dr = LB_deviceList.SelectedItem as DataRowView;
 
+            string udnKey = dr["UdnKey"].ToString();
+            DataRow movedRow = _devicesTable.NewRow();
+            movedRow.ItemArray = dr.Row.ItemArray;
             _devicesTable.Rows.Remove(dr.Row);
-            _devicesTable.Rows.InsertAt(dr.Row,0);
+            _devicesTable.Rows.InsertAt(movedRow,0);
             
             FilterData(_lastSearch);
             RefreshBindingUserDevices();
@@ -1101,11 +1107,11 @@ namespace TORBENIX.Gui._0BaseGuis
             LB_userDeviceList.Focus();
 
             if(string.IsNullOrEmpty(HddVideoReader.Udn))
-                HddVideoReader.Udn = dr["UdnKey"].ToString();
+                HddVideoReader.Udn = udnKey;
             else if(string.IsNullOrEmpty(HddVideoWriter.Udn))
-                HddVideoWriter.Udn = dr["UdnKey"].ToString();
+                HddVideoWriter.Udn = udnKey;
             else if(string.IsNullOrEmpty(VideoDeviceBase.Udn))
-                VideoDeviceBase.Udn = dr["UdnKey"].ToString();
+                VideoDeviceBase.Udn = udnKey;
 
         }
 

@@ -424,7 +424,7 @@ namespace TORBENIX.Gui._0BaseGuis
 		private void FilterDeviceList()
 		{
 			// The placeholder text counts as an empty search.
-			FilterData(TB_search.Text == GuiConst.Cache.P_search ? "" : TB_search.Text.Replace(" ", "*"));
+			FilterData(TB_search.Text == GuiConst.Cache.P_search ? "" : TB_search.Text);
 		}
 
 		private void ReBuildDeviceList()
@@ -490,6 +490,7 @@ namespace TORBENIX.Gui._0BaseGuis
 				LB_deviceList.SetValue(PlaceholderHandler.PlaceholderProperty, infoNoDataTvCard);
 			}
 
+			_lastSearch = null; //new DataView needs the current search applied again
 			FilterDeviceList();
 			searchOverlay.Visibility = Visibility.Hidden;
 		}
@@ -877,14 +878,14 @@ namespace TORBENIX.Gui._0BaseGuis
 
 		private void CalcFreeSpaceForFolders()
 		{
-			// Each text box must hold a rooted path. Path.GetPathRoot returns an empty string for
-			// a relative path, and the DriveInfo constructor then throws ArgumentException.
+			// Each path is made absolute first, because Path.GetPathRoot returns an empty string
+			// for a relative path, which the DriveInfo constructor rejects.
 			// Reading the sizes of a drive that is not ready throws IOException.
-			DriveInfo projectDi = new DriveInfo(Path.GetPathRoot(TB_projectPath.Text));
-			DriveInfo tempDi = new DriveInfo(Path.GetPathRoot(TB_tempPath.Text));
-			DriveInfo outputDi = new DriveInfo(Path.GetPathRoot(TB_outputPath.Text));
-			DriveInfo tempDiAuth = new DriveInfo(Path.GetPathRoot(TB_tempAuthPath.Text));
-			DriveInfo authDi = new DriveInfo(Path.GetPathRoot(TB_authPath.Text));
+			DriveInfo projectDi = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(TB_projectPath.Text)));
+			DriveInfo tempDi = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(TB_tempPath.Text)));
+			DriveInfo outputDi = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(TB_outputPath.Text)));
+			DriveInfo tempDiAuth = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(TB_tempAuthPath.Text)));
+			DriveInfo authDi = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(TB_authPath.Text)));
 
 			// Each line reads "free / total" for the drive that holds the folder. Two folders on
 			// the same drive show the same figures.

@@ -186,6 +186,7 @@ namespace TORBENIX.Function
         form.MaximizeBox = true;
         form.Text = "TORBENIX TSR Event watch window";
         form.ShowDialog();
+        form.Dispose();
       }
       else
         Logger.Instance.Error("No TSR capture activated!");

@@ -147,6 +147,7 @@ namespace TORBENIX.Function
           _canceled = true;
           return false;
         }
+        _exportedTsFiles.Add(destfilenameBase + tsName);
       }
       return true;
     }
@@ -195,7 +196,7 @@ namespace TORBENIX.Function
                 return;
               }
 
-              if (ChecksForFatExport(path) == 0)
+              if (ChecksForFatExport(path) <= 0)
               {
                 Logger.Instance.Error("Recording failed, only export to partition 1 supported!");
                 return;

@@ -112,14 +112,15 @@ namespace TORBENIX.Function
 
         List<ErrorArea> errors = errorHints.GenerateErrorAreas(track.PlayTimeFirst, track.PlayTimeLast);
 
-        // Only start times are moved by PlayTimeFirst − PlayTimeBegin. End times keep their
-        // original base.
+        // Start and end times are moved by PlayTimeFirst − PlayTimeBegin.
         foreach (ErrorArea area in errors)
+        {
           area.StartTime += (long)(track.PlayTimeFirst - track.PlayTimeBegin);
+          area.EndTime += (long)(track.PlayTimeFirst - track.PlayTimeBegin);
+        }
 
 
         TimeCodeList timeLineList = new TimeCodeList(track.CutList);
-        foreach (TimeCode timeCode in timeLineList)
           foreach (ErrorArea errOrg in errors)
           {
             // Only areas overlapping the original play range get a comment, a colour and rebasing
@@ -150,6 +151,7 @@ namespace TORBENIX.Function
         lastArea = timeLineList.PlaytimeAreaCount(0, UInt32.MaxValue);
         if (Settings.ErrorScanMinErrorLength != 0)
         {
+          lastChanceErrors.Clear();
           lastChanceErrors.AddRange(errors);
         }
 
@@ -165,7 +167,7 @@ namespace TORBENIX.Function
           errSearchLastSec = localErrSearchLastSec;
 
         track.ErrorHints = errorHints;
-        // A copy, so that a later pass adding to lastChanceErrors does not double the stored areas.
+        // A copy, so that a later pass refilling lastChanceErrors leaves the stored areas as they are.
         track.ErrorAreaList = new List<ErrorArea>(lastChanceErrors);
 
 

@@ -169,6 +169,7 @@ namespace CyraDor.View
             windows.Remove(this);
 
             NotificationCenter.Default.RemoveListener(this);
+            AppViewModel.Current.TransmissionCenter.History.RecordRemoved -= History_RecordRemoved;
         }
 
         #endregion

@@ -108,11 +108,14 @@ namespace CyraDor.View.Widget
                     return;
                 }
 
-                // Accepted text takes whatever effects the drag source allows.
-                dragInfo.Effects = e.AllowedEffects;
+                // Accepted text takes only the copy effect, if the drag source allows it.
+                dragInfo.Effects = e.AllowedEffects & DragDropEffects.Copy;
                 dragInfo.Text = str;
 
-                ExpandAllDeviceNode();
+                if (dragInfo.Effects != DragDropEffects.None)
+                {
+                    ExpandAllDeviceNode();
+                }
             }
             else if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -174,9 +177,11 @@ namespace CyraDor.View.Widget
                     return;
                 }
 
-                ExpandAllDeviceNode();
-
-                dragInfo.Effects = e.AllowedEffects;
+                dragInfo.Effects = e.AllowedEffects & DragDropEffects.Copy;
+                if (dragInfo.Effects != DragDropEffects.None)
+                {
+                    ExpandAllDeviceNode();
+                }
             }
             else
             {

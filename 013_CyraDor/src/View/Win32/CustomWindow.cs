@@ -90,6 +90,8 @@ namespace CyraDor.View.Win32
 
         private IntPtr m_hwnd;
         private WndProc m_wnd_proc_delegate;
+        // Shared by every instance, so a registered class never outlives its procedure.
+        private static readonly WndProc s_wnd_proc_delegate = CustomWndProc;
 
         public CustomWindow(string class_name)
         {
@@ -99,7 +101,7 @@ namespace CyraDor.View.Win32
             if (class_name == string.Empty) { throw new Exception("class_name is empty"); }
             #endregion
             //must be kept alive to avoid getting GCed
-            m_wnd_proc_delegate = CustomWndProc;
+            m_wnd_proc_delegate = s_wnd_proc_delegate;
             #region Register Window class
             WNDCLASS wind_class = new WNDCLASS();
             wind_class.lpszClassName = class_name;

@@ -57,6 +57,7 @@ namespace TORBENIX.Projects
             reader.ReadStartElement("Values");
             this._valueList = (List<TValue>)this.xser_valueList.Deserialize(reader);
             reader.ReadEndElement();
+            reader.ReadEndElement();
             for (int i = 0; i < this._valueList.Count; i++)
             {
                 this.Add(this._keyList[i], this._valueList[i]);

@@ -111,13 +111,25 @@ namespace TORBENIX.Projects.DiskMenus
         }
 
         /// <summary>
-        /// Font settings are auto-properties and do not release the cached image when changed.
+        /// Font settings release the cached image when changed.
         /// </summary>
-        public Int32 FontStyle{get;set;}
+        public Int32 FontStyle
+        {
+            get { return _fontStyle; }
+            set { _fontStyle = value; FreeImages(); }
+        }
 
-        public String FontFamily{ get;set; }
+        public String FontFamily
+        {
+            get { return _fontFamily; }
+            set { _fontFamily = value; FreeImages(); }
+        }
 
-        public float FontSize { get; set; }
+        public float FontSize
+        {
+            get { return _fontSize; }
+            set { _fontSize = value; FreeImages(); }
+        }
 
         [CustomDisplayName("ATT_CDN_BACKGROUND_COLOR")]
         [CustomDescription("ATT_CD_BACKGROUND_COLOR")]
@@ -213,6 +225,9 @@ namespace TORBENIX.Projects.DiskMenus
         WriteableBitmap _renderedImage;
 
         String _text;
+        Int32 _fontStyle;
+        String _fontFamily;
+        float _fontSize;
         Color _textColor;
         Color _backColor;
         Boolean _invertHightlight;
@@ -244,17 +259,17 @@ namespace TORBENIX.Projects.DiskMenus
             // here as it would be through the property setters.
             _text = reader.ReadElementContentAsString();
             _textColor = ColorExtension.GetColorFromHex(reader.ReadElementContentAsString());
-            FontStyle = reader.ReadElementContentAsInt();
+            _fontStyle = reader.ReadElementContentAsInt();
 
-            FontFamily = reader.ReadElementContentAsString();
+            _fontFamily = reader.ReadElementContentAsString();
             // FontSize is written and parsed with the current culture, so a file saved where the
             // decimal separator is a comma may not parse the same way elsewhere.
-            FontSize = float.Parse(reader.ReadElementContentAsString());
+            _fontSize = float.Parse(reader.ReadElementContentAsString());
 
             _backColor = ColorExtension.GetColorFromHex(reader.ReadElementContentAsString());
-            _invertHightlight = reader.ReadElementContentAsBoolean();
-            _shadow = reader.ReadElementContentAsBoolean();
-            _onlyHighlight = reader.ReadElementContentAsBoolean();
+            _invertHightlight = bool.Parse(reader.ReadElementContentAsString());
+            _shadow = bool.Parse(reader.ReadElementContentAsString());
+            _onlyHighlight = bool.Parse(reader.ReadElementContentAsString());
 
             // Enum.Parse takes the name text written by ToString in WriteXml, so renaming a
             // StringAlignment member would break loading.
@@ -263,8 +278,8 @@ namespace TORBENIX.Projects.DiskMenus
 
             _outlineColor = ColorExtension.GetColorFromHex(reader.ReadElementContentAsString());
             _shadowColor = ColorExtension.GetColorFromHex(reader.ReadElementContentAsString());
-            _outline = reader.ReadElementContentAsBoolean();
-            _back = reader.ReadElementContentAsBoolean();
+            _outline = bool.Parse(reader.ReadElementContentAsString());
+            _back = bool.Parse(reader.ReadElementContentAsString());
 
         }
 

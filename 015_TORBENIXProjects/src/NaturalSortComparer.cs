@@ -41,18 +41,15 @@ namespace TORBENIX.Projects
                 yParts = this.table[y];
             }
             int index = 0;
-            // When one part list is a prefix of the other, the side that runs out first returns 1
-            // and the other -1.
+            // When one part list is a prefix of the other, the side that runs out first sorts first
+            // (in ascending order); equal part lists compare as 0.
             while (xParts[index] == yParts[index])
             {
                 index++;
-                if (xParts.Length == index)
+                if (xParts.Length == index || yParts.Length == index)
                 {
-                    return 1;
-                }
-                if (yParts.Length == index)
-                {
-                    return -1;
+                    int lengthOrder = xParts.Length.CompareTo(yParts.Length);
+                    return this.isAscending ? lengthOrder : -lengthOrder;
                 }
             }
             if (this.isAscending)

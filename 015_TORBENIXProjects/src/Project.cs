@@ -199,9 +199,9 @@ namespace TORBENIX.Projects
 				{
 					this._videoTracks = value;
 				}
-				// Renumbering only happens when no track is still marked -1, so a list with
-				// unassigned indices keeps its values until something else numbers it.
-				if (!this._videoTracks.Any((VideoTrack v) => v.UiVideoIndex == -1))
+				// Renumbering only happens when a track is still marked -1, so a list whose
+				// indices are all assigned keeps its values.
+				if (this._videoTracks != null && this._videoTracks.Any((VideoTrack v) => v.UiVideoIndex == -1))
 				{
 					this._videoTracks.SetNewVideoIndices();
 				}
@@ -533,19 +533,19 @@ namespace TORBENIX.Projects
 						foreach (VideoTrack current in project.VideoTracks)
 						{
 							// Times are read for tracks that have none yet, skipping audio tracks
-							// and 3D recordings. This dereferences Recording, so a null Recording
-							// throws.
-							if (current.RecTimeStart == TimeSpan.MinValue && current.RecTimeEnd == TimeSpan.MinValue && !this.Recording.Is3DRecording && !current.UseAsAudioTrack)
+							// and 3D recordings. A null Recording counts as not 3D.
+							if (current.RecTimeStart == TimeSpan.MinValue && current.RecTimeEnd == TimeSpan.MinValue && (this.Recording == null || !this.Recording.Is3DRecording) && !current.UseAsAudioTrack)
 							{
 								current.GetTrackRecTimes();
 							}
-							// If a track throws, the empty catch keeps the tracks cloned so far
-							// and drops the rest.
+							// If a track throws, the catch logs the error, keeps the tracks cloned
+							// so far and drops the rest.
 							videoTrackList.Add((VideoTrack)current.Clone2());
 						}
 					}
-					catch
+					catch (Exception e)
 					{
+						Logger.ErrorLog(e);
 					}
 					project.VideoTracks = videoTrackList.Copy<VideoTrack>();
 					project.VideoTracks.SetNewVideoIndices();

@@ -126,7 +126,7 @@ namespace TORBENIX.Projects
                                 {
                                     break;
                                 }
-                                projectName = nameParts[0].ToLower();
+                                projectName = projectName.ToLower();
                             }
                             catch (Exception ex)
                             {
@@ -486,7 +486,7 @@ namespace TORBENIX.Projects
 
         /// <summary>
         /// Empty names, or no current project, skip the whole save. A new name deletes any existing
-        /// folder of that name first. Every exception is swallowed, leaving only the timing log.
+        /// folder of that name first. Every exception is logged and then swallowed.
         /// </summary>
         public static void SaveAs(string projectName)
         {
@@ -580,8 +580,9 @@ namespace TORBENIX.Projects
                                         Basics.Helper.CopyFiles(new DirectoryInfo(Path.GetDirectoryName(current3.FilePath)), new DirectoryInfo(Path.Combine(ProjectManager.PROJECTS, ProjectManager.Current.Name.ToLower())), current3.GuiRecordingName + ".*");
                                     }
                                 }
-                                catch
+                                catch (Exception e)
                                 {
+                                    Logger.ErrorLog(e);
                                 }
                             }
                             Logger.DebugLog("ASAP Save:  VideoTracks end");
@@ -600,8 +601,9 @@ namespace TORBENIX.Projects
                     Projects.ProjectManager.Current.TempDiskName = null;
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Logger.ErrorLog(e);
             }
             Logger.Log("SaveAs ===== Project saved in " + stopwatch.ElapsedMilliseconds + "ms =====");
         }

@@ -149,6 +149,7 @@ namespace TORBENIX.Projects
             }
             catch
             {
+                throw;
             }
         }
 
@@ -262,11 +263,11 @@ namespace TORBENIX.Projects
             // FPS and aspect ratio, each followed by one space.
             return string.Concat( //
                                  "<DeviceDescription><Extensions>[",
-                                 this.Genre,
+                                 string.Join(",", this.Genre ?? new List<string>()),
                                  "][",
-                                 this.Actors,
+                                 string.Join(",", this.Actors ?? new List<string>()),
                                  "][",
-                                 this.Directors,
+                                 string.Join(",", this.Directors ?? new List<string>()),
                                  "][",
                                  this.Fsk, "]</Extensions> ",
                                  this.VideoFormat.Resolution.Y.ToString(CultureInfo.InvariantCulture.NumberFormat),

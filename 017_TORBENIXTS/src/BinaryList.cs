@@ -95,7 +95,7 @@ namespace TORBENIX.TS
 				var num13 = num11 | num12;
 				// A new payload start on a non-zero PID ends the copy unless following PES are
 				// ignored.
-				if (!ignoreFollowingPes && (array2[1] & 64) != 0)
+				if (num3 != 0L && !ignoreFollowingPes && (array2[1] & 64) != 0)
 				{
 					if (num13 != 0)
 					{

@@ -190,5 +190,24 @@ namespace TORBENIX.Tests
             ProjectManager.SortRecordings(tracks);
             Assert.Equal(new[] { "show 1", "show 9", "show 10" }, tracks.Select(t => t.Name));
         }
+
+        [Fact]
+        public void Project_NameWithDotStaysListedAndReopensNumbered()
+        {
+            Settings.DataFolder = TestUtil.NewTempDir();
+            ProjectManager.GetProjectList(true);
+            ProjectManager.New("trip.2024", Project.ProjectType.File);
+            string ts = Path.Combine(ProjectManager.MEDIA, "beach.ts");
+            WriteTs(ts, 10);
+            ProjectManager.AddVideoTracks(new[] { ts });
+            ProjectManager.Save();
+
+            Assert.Equal(new[] { "trip.2024" }, ProjectManager.GetProjectList(true).Select(p => p.Name));
+            Assert.True(Directory.Exists(Path.Combine(ProjectManager.PROJECTS, "trip.2024")));
+            ProjectManager.Close();
+            ProjectManager.Load("trip.2024");
+            Assert.Equal(0, ProjectManager.Current.VideoTracks.Single().UiVideoIndex);
+            ProjectManager.Close();
+        }
     }
 }

@@ -99,6 +99,8 @@ namespace Basics.Tests
             Assert.Equal("de", LanguageManager.FindByShortName("deu").Code);
             Assert.Equal("de", LanguageManager.FindByShortName("GER").Code);
             Assert.Null(LanguageManager.FindByShortName("qqq"));
+            Assert.Equal("cs", LanguageManager.FindByShortName("ces").Code);
+            Assert.Equal("jv", LanguageManager.FindByShortName("jav").Code);
             Assert.Null(LanguageManager.FindByCode("UND"));
         }
     }

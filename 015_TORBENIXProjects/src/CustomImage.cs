@@ -74,7 +74,9 @@ namespace TORBENIX.Projects
         public void ReadXml(XmlReader reader)
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(string));
+            reader.ReadStartElement();
             string text = (string)xmlSerializer.Deserialize(reader);
+            reader.ReadEndElement();
             if (!string.IsNullOrEmpty(text))
             {
                 byte[] data = Convert.FromBase64String(text);

@@ -209,5 +209,32 @@ namespace TORBENIX.Tests
             Assert.Equal(0, ProjectManager.Current.VideoTracks.Single().UiVideoIndex);
             ProjectManager.Close();
         }
+
+        [Fact]
+        public void RecordingMetadata_MembersAfterImageSequenceLoad()
+        {
+            Settings.DataFolder = TestUtil.NewTempDir();
+            // Cover and image sequence are written before the title, as FillData sets them.
+            RecordingMetadata metadata = new RecordingMetadata { Cover = new CustomImage(), Title = "News", Actors = new List<string> { "Ann", "Bob" } };
+            metadata.ImageSequence = new CustomDictionary<long, CustomImage> { { 7, new CustomImage() } };
+            metadata.SaveXML("seq");
+            RecordingMetadata read = RecordingMetadata.ReadXML("seq");
+            Assert.Equal(new[] { 7L }, read.ImageSequence.Keys);
+            Assert.Equal("News", read.Title);
+            Assert.Equal(new[] { "Ann", "Bob" }, read.Actors);
+            Assert.Contains("[][Ann,Bob][]", read.BuildDeviceDescriptionAddon());
+        }
+
+        [Fact]
+        public void Recordings_NaturalSortPrefixAndSpaces()
+        {
+            NaturalSortComparer<string> comparer = new NaturalSortComparer<string>();
+            List<string> names = new List<string> { "rec1", "rec" };
+            names.Sort(comparer);
+            Assert.Equal(new[] { "rec", "rec1" }, names);
+            Assert.Equal(0, comparer.Compare("show 1", "show1"));
+            names.Sort(new NaturalSortComparer<string>(false));
+            Assert.Equal(new[] { "rec1", "rec" }, names);
+        }
     }
 }

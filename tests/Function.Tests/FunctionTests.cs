@@ -184,6 +184,17 @@ namespace TORBENIX.Tests
         }
 
         [Fact]
+        public void ErrorScan_CutStartingLater_AreaKeepsItsSecond()
+        {
+            VideoTrack track = Select(TsFile.Make(100, Sd, 50), "rec.ts", Kept(50, 208));
+            track.CutList[0].EndTime = new Timestamp(3960L);
+            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionErrorScan"));
+            ErrorArea area = Assert.Single(track.ErrorAreaList);
+            Assert.Equal(2000, area.StartTime.TotalMSeconds);
+            Assert.Equal(3000, area.EndTime.TotalMSeconds);
+        }
+
+        [Fact]
         public void FormatScan_FindsTheFormatChange()
         {
             VideoTrack track = Select(TsFile.Make(100, f => f < 50 ? new[] { 720, 576 } : new[] { 1280, 720 }));

@@ -8,7 +8,7 @@ namespace TORBENIX.Gui
 {
     /// <summary>
     /// The studio's session: the screens reach the open project, the project list, the main
-    /// window and the navigation host through Session.Instance. Project work goes to 015's
+    /// window and the navigation host through Session.Instance. Project work goes to Projects'
     /// ProjectManager. The program's start creates it before the main window.
     /// </summary>
     public class Session

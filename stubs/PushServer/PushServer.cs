@@ -1,4 +1,4 @@
-// Stand-in for the vendor's push server used by 014 MDPush (the server itself can't be had). Written from the
+// Stand-in for the vendor's push server used by MDPush (the server itself can't be had). Written from the
 // client's calls: on 127.0.0.1 it answers the 3DES-encrypted JSON calls (REGISTERDEVICE, AUTHORIZE,
 // RELEASEAUTHORIZE, RENAMEDEVICE, FEEDBACK, FILEINFO, DEVICELIST, PUSH), keeps the push sockets (BIND <session>,
 // then frames of a 4-byte little-endian length and UTF-8 JSON) and a file store keyed by content MD5, all in memory.

@@ -1,4 +1,4 @@
-// Stand-in for OpenSource.UPnP.UPnPDevice (UPnP.dll), written from the callers in 014 MDPush and 006:
+// Stand-in for OpenSource.UPnP.UPnPDevice (UPnP.dll), written from the callers in MDPush and TORBENIX.Gui:
 // a root device that serves its description and its services' actions over HTTP and announces itself by
 // SSDP on the loopback interface; devices found by UPnPSmartControlPoint are remote proxies of the same class.
 using System;

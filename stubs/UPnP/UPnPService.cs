@@ -1,5 +1,5 @@
-// Stand-in for OpenSource.UPnP.UPnPService and UPnPArgument (UPnP.dll), written from the callers in 014 MDPush
-// and 006: a local service runs its actions on the instance object by reflection; a service of a device found
+// Stand-in for OpenSource.UPnP.UPnPService and UPnPArgument (UPnP.dll), written from the callers in MDPush
+// and TORBENIX.Gui: a local service runs its actions on the instance object by reflection; a service of a device found
 // by UPnPSmartControlPoint posts the action to that device's control URL and reads the answer back.
 using System;
 using System.Globalization;

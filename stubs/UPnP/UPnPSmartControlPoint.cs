@@ -1,4 +1,4 @@
-// Stand-in for OpenSource.UPnP.UPnPSmartControlPoint (UPnP.dll), written from the callers in 014 MDPush and 006:
+// Stand-in for OpenSource.UPnP.UPnPSmartControlPoint (UPnP.dll), written from the callers in MDPush and TORBENIX.Gui:
 // finds root devices by SSDP (M-SEARCH and NOTIFY on 239.255.255.250:1900 over the loopback interface; the devices
 // of this process are handed over directly, so that finding them does not rest on multicast), reads their
 // descriptions and reports them through OnAddedDevice / OnRemovedDevice.

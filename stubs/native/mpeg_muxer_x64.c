@@ -3,7 +3,7 @@
  * Plain stand-in: DoMux writes output_file from video_file and the audio files, interleaved in
  * blocks as they are (no container format), and appends what it did and its progress (percent) to
  * the log file. Returns 0, or a negative value when an input can't be read or the output written.
- * 007 declares DoMux with (audio_fileN, audio_typeN) pairs; 011 (FunctionRecode) declares it with
+ * TORBENIX.Conversion declares DoMux with (audio_fileN, audio_typeN) pairs; TORBENIX.Function (FunctionRecode) declares it with
  * an audio_langN after each audio_typeN, which TORBENIX.Function.dll.config maps to DoMuxWithLanguages.
  * Built to libmpeg_muxer_x64.so, which Mono loads for "mpeg_muxer_x64.dll". */
 #include <stdio.h>

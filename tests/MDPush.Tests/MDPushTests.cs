@@ -11,7 +11,7 @@ using Xunit;
 namespace TORBENIX.Tests
 {
     /// <summary>
-    /// The jobs of 014 MDPush, through MDPushClient against the push server stand-in (stubs/PushServer) on
+    /// The jobs of MDPush, through MDPushClient against the push server stand-in (stubs/PushServer) on
     /// 127.0.0.1. Client A is the program's DefaultClient; client B is a second device of the same user, told
     /// apart by signing in under the server's other name (localhost), which keeps its own cached device id.
     /// </summary>

@@ -213,7 +213,7 @@ namespace TORBENIX.Gui
         }
 
         /// <summary>
-        /// Takes the project (its ProjectBase from GetB) out of use: the open one is closed. The
+        /// Takes the project (its ProjectBase from GetProjectBase) out of use: the open one is closed. The
         /// caller then moves its folder away with ProjectBase.DeleteTo.
         /// </summary>
         public object DeleteProject(object projectB)

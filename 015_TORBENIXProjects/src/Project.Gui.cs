@@ -70,13 +70,13 @@ namespace TORBENIX.Projects
   {
     public string FilePath { get; private set; }
     public string DirectoryPath { get; private set; }
-    public ProjectBaseParameter p { get; private set; }
+    public ProjectBaseParameter Parameter { get; private set; }
 
     public ProjectBase(string filePath, string directoryPath, string outputkind)
     {
       FilePath = filePath;
       DirectoryPath = directoryPath;
-      p = new ProjectBaseParameter { outputkind = outputkind };
+      Parameter = new ProjectBaseParameter { outputkind = outputkind };
     }
 
     /// <summary>
@@ -224,12 +224,12 @@ namespace TORBENIX.Projects
       return new ProjectParameter { _id = idx + 1 };
     }
 
-    public ProjectBase GetB()
+    public ProjectBase GetProjectBase()
     {
       return new ProjectBase(GetDirectoryPath(), ProjectManager.PROJECTS, Type == ProjectType.File ? "filefolder" : Type.ToString().ToLower());
     }
 
-    public ProjectCopy GetC()
+    public ProjectCopy GetProjectCopy()
     {
       return new ProjectCopy(this);
     }
@@ -341,7 +341,7 @@ namespace TORBENIX.Projects
     }
 
     /// <summary>The open project, or an empty one when none is open.</summary>
-    public Project GetP()
+    public Project GetProject()
     {
       return ProjectManager.Current ?? new Project();
     }

@@ -108,12 +108,12 @@ namespace TORBENIX.Tests
             File.WriteAllText(Path.Combine(open.GetDirectoryPath(), "notes.txt"), "n");
 
             string prevPath = open.GetDirectoryPath();
-            string copyPath = open.CopyProjectDirTo(new DirectoryInfo(open.GetB().FilePath).Parent.FullName);
+            string copyPath = open.CopyProjectDirTo(new DirectoryInfo(open.GetProjectBase().FilePath).Parent.FullName);
             Assert.Equal(Path.Combine(ProjectManager.PROJECTS, "trip_copy"), copyPath);
             ProjectManager.Close();
             ProjectManager.Load(functions.ProjectNameOfFolder(copyPath));
             Project copy = ProjectManager.Current;
-            copy.GetC().CloneProjectDirectory(prevPath);
+            copy.GetProjectCopy().CloneProjectDirectory(prevPath);
 
             Assert.Equal("trip_copy", copy.Name);
             Assert.Equal(2, copy.clipCount);
@@ -133,7 +133,7 @@ namespace TORBENIX.Tests
             string path = trip.GetDirectoryPath();
 
             string trash = (string)new ApplicationBase().getRealTrashbin();
-            ((ProjectBase)functions.DeleteProject(trip.GetB())).DeleteTo(trash);
+            ((ProjectBase)functions.DeleteProject(trip.GetProjectBase())).DeleteTo(trash);
 
             Assert.Null(ProjectManager.Current);
             Assert.False(Directory.Exists(path));

@@ -46,14 +46,14 @@ namespace TORBENIX.Gui._1Projects
             string prevPath = Session.Instance.GetProject().GetDirectoryPath();
             // Copied while the project is still open.
             string copyPath = Session.Instance.GetProject().CopyProjectDirTo(
-                new System.IO.DirectoryInfo(((ProjectBase)Session.Instance.GetProject().GetB()).FilePath).Parent.FullName
+                new System.IO.DirectoryInfo(((ProjectBase)Session.Instance.GetProject().GetProjectBase()).FilePath).Parent.FullName
             );
             Session.Instance.Close();
             Session.Instance.OpenProject(copyPath);
             Session.Instance.GetMainWindow().UcProjects.projectListBox.RefreshProjectList();
             Session.Instance.Main.UcProjects.projectListBox.OpenProject(Session.Instance.GetProject().name);
             Session.Instance.Main.UcRecordings.RefreshGui();
-            Session.Instance.GetProject().GetC().CloneProjectDirectory(prevPath);
+            Session.Instance.GetProject().GetProjectCopy().CloneProjectDirectory(prevPath);
             Session.Instance.GetProject().WriteCalllistsToDiskAndMemory();
         }
 

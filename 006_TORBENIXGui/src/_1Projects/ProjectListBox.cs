@@ -164,7 +164,7 @@ namespace TORBENIX.Gui._1Projects
                 Session.Instance.GetMainWindow().Cursor = System.Windows.Input.Cursors.Arrow;
                 
                 // delete the folder
-                ((ProjectBase)Session.Instance.getProjectsFunctions().DeleteProject(((Project)((ListBoxItem)this.ListBox.SelectedItem).Content).GetB()))
+                ((ProjectBase)Session.Instance.getProjectsFunctions().DeleteProject(((Project)((ListBoxItem)this.ListBox.SelectedItem).Content).GetProjectBase()))
                     .DeleteTo(Session.Instance.getApplicationBase().getRealTrashbin());
 
                 // update list

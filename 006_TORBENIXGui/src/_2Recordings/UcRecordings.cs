@@ -96,7 +96,7 @@ namespace TORBENIX.Gui._2Recordings
             }
 
             // "isAnalysed"
-            if (vTrack != null && waiting.Count > 0 && (vTrack.GetP().GetB().p.outputkind == "filefolder" || vTrack.GetP().GetB().p.outputkind == "filefolderaoi") && !vTrack.isAnalysed)
+            if (vTrack != null && waiting.Count > 0 && (vTrack.GetProject().GetProjectBase().Parameter.outputkind == "filefolder" || vTrack.GetProject().GetProjectBase().Parameter.outputkind == "filefolderaoi") && !vTrack.isAnalysed)
             {
                 (new System.Threading.Thread(this.WaitForAnalyseAndReload)).Start();
             }

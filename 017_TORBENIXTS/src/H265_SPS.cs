@@ -1,4 +1,3 @@
-using c;
 using TORBENIX.Basics;
 
 namespace TORBENIX.TS

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace c
+namespace TORBENIX.TS
 {
 	internal class ItemRegistry
 	{

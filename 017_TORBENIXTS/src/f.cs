@@ -1,4 +1,4 @@
-namespace c
+namespace TORBENIX.TS
 {
 	/// <summary>
 	/// Element type of ItemRegistry.Items (an obfuscated name); nothing creates or reads items.

@@ -1,13 +1,13 @@
-namespace c
+namespace TORBENIX.TS
 {
 	internal class BitReaderHelpers
 	{
-		public static long ReadUInt32(TORBENIX.TS.BitStreamer streamer)
+		public static long ReadUInt32(BitStreamer streamer)
 		{
 			return streamer.ReadBits(32);
 		}
 
-		public static long ReadTenBitValue(TORBENIX.TS.BitStreamer streamer)
+		public static long ReadTenBitValue(BitStreamer streamer)
 		{
 			var num = streamer.ReadBits(1);
 			int num2;
@@ -27,7 +27,7 @@ namespace c
 			return (long)((ulong) 3 & (ulong)~num) * 256L + streamer.ReadBits(8);
 		}
 
-		public static bool ReadFlag(TORBENIX.TS.BitStreamer streamer)
+		public static bool ReadFlag(BitStreamer streamer)
 		{
 			bool result;
 			result = streamer.ReadFlag();

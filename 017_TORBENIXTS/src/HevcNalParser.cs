@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using TORBENIX.Projects;
 
-namespace c
+namespace TORBENIX.TS
 {
 	internal class HevcNalParser
 	{
-		public static Dictionary<int, TORBENIX.TS.H265_SPS> SpsTable = new Dictionary<int, TORBENIX.TS.H265_SPS>();
-		public static Dictionary<int, TORBENIX.TS.H265_PPS> PpsTable = new Dictionary<int, TORBENIX.TS.H265_PPS>();
+		public static Dictionary<int, H265_SPS> SpsTable = new Dictionary<int, H265_SPS>();
+		public static Dictionary<int, H265_PPS> PpsTable = new Dictionary<int, H265_PPS>();
 		public bool IsH265;
 		public int Width;
 		public int Height;
@@ -19,12 +19,12 @@ namespace c
 		public int NalType;
 		public bool HasPps;
 		public int SliceType;
-		public TORBENIX.TS.FrameType CurrentFrameType;
+		public FrameType CurrentFrameType;
 		public bool IsIrap;
 		public int TemporalId;
-		public TORBENIX.TS.FrameType LastFrameType;
+		public FrameType LastFrameType;
 		private string _description;
-		private TORBENIX.TS.BitStreamer _streamer;
+		private BitStreamer _streamer;
 		private int _dataLength;
 		private int _start;
 		private int _position;
@@ -41,7 +41,7 @@ namespace c
 		public HevcNalParser(byte[] data, int dataLen, int start, bool throwEx = true)
 		{
 			Ar = AspectRatio.AspectRatio_1_1;
-			CurrentFrameType = TORBENIX.TS.FrameType.NoFrame;
+			CurrentFrameType = FrameType.NoFrame;
 			_description = "";
 			Parse(data, start, dataLen, throwEx);
 		}

@@ -143,7 +143,7 @@ namespace TORBENIX.TS
 
 		public BinaryList()
 		{
-			_capacity = 10485760;
+			_capacity = StartSize;
 			_isLarge = true;
 			_flushCount = -1;
 			_list = new List<byte>(_capacity);
@@ -155,7 +155,7 @@ namespace TORBENIX.TS
 			{
 				throw new ApplicationException("Parameter for small list must be -1!");
 			}
-			_capacity = 5120;
+			_capacity = StarSizeSmall;
 			_isLarge = false;
 			_flushCount = -1;
 			_list = new List<byte>(_capacity);
@@ -200,7 +200,7 @@ namespace TORBENIX.TS
 		{
 			_list.Clear();
 			_list = null;
-			_list = (!_isLarge ? new List<byte>(5120) : new List<byte>(10485760));
+			_list = (!_isLarge ? new List<byte>(StarSizeSmall) : new List<byte>(StartSize));
 		}
 
 		/// <summary>

@@ -103,8 +103,7 @@ namespace TORBENIX.TS
 					}
 				}
 
-				var tpos = num8;
-				var transportPacket = new TransportPacket(array2, tpos);
+				var transportPacket = new TransportPacket(array2, num8);
 				if (transportPacket.GetEndPositionOfPes() / 188L > num6)
 				{
 					break;

@@ -29,9 +29,7 @@ namespace TORBENIX.TS
 
 		public static bool ReadFlag(BitStreamer streamer)
 		{
-			bool result;
-			result = streamer.ReadFlag();
-			return result;
+			return streamer.ReadFlag();
 		}
 	}
 }

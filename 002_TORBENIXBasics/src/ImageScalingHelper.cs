@@ -40,8 +40,8 @@ namespace TORBENIX.Basics {
         public static string GetImageDescription(System.Drawing.Image image) {
             ImageFormat imageFormat = image.RawFormat;
             Int64 imageSize = image.GetCompressedImageFileSize(image.RawFormat);
-            float pixWidth = (float)image.Width / (float)UnitConversion.PixelsPerMillimeter;
-            float pixHeight = (float)image.Height / (float)UnitConversion.PixelsPerMillimeter;
+            float pixWidth = image.Width / (float)UnitConversion.PixelsPerMillimeter;
+            float pixHeight = image.Height / (float)UnitConversion.PixelsPerMillimeter;
             StringBuilder sb = new StringBuilder();
             sb.Append(imageFormat.Equals(ImageFormat.Bmp) ? "BMP" :
                 imageFormat.Equals(ImageFormat.Emf) ? "EMF" :

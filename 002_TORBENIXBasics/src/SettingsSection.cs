@@ -130,7 +130,7 @@ namespace TORBENIX.Basics
         /// The index is stored separately from the on/off flag, so switching clean-up off keeps the
         /// chosen index for when it is switched on again.
         /// </summary>
-        [ConfigurationProperty(nameof(ProjectFolderAutoCleanUpIndex), DefaultValue = (int)0)]
+        [ConfigurationProperty(nameof(ProjectFolderAutoCleanUpIndex), DefaultValue = 0)]
         public int ProjectFolderAutoCleanUpIndex { get => (int)this[nameof(ProjectFolderAutoCleanUpIndex)]; set => this[nameof(ProjectFolderAutoCleanUpIndex)] = value; }
 
         [ConfigurationProperty("AllowLongFilename", DefaultValue = false)]

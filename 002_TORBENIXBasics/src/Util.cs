@@ -622,7 +622,7 @@ namespace TORBENIX.Basics
 
             for (int i = 0; i < bytes.Length; i++)
             {
-                if (pattern[0] == bytes[i] || (use0xFF && bytes[i] == (byte)0xFF))
+                if (pattern[0] == bytes[i] || (use0xFF && bytes[i] == 0xFF))
                 {
                     bool matchAll = true;
 
@@ -631,7 +631,7 @@ namespace TORBENIX.Basics
                         if (bytes.Length <= i + j)
                             return -1;
 
-                        if (use0xFF && bytes[i + j] == (byte)0xFF)
+                        if (use0xFF && bytes[i + j] == 0xFF)
                             continue;
 
                         if (pattern[j] != bytes[i + j])
@@ -675,7 +675,7 @@ namespace TORBENIX.Basics
 
             for (int i = 0; i < bytes.Length; i++)
             {
-                if (pattern[0] == bytes[i] || (use0xFF && bytes[i] == (byte)0xFF))
+                if (pattern[0] == bytes[i] || (use0xFF && bytes[i] == 0xFF))
                 {
                     bool matchAll = true;
 
@@ -684,7 +684,7 @@ namespace TORBENIX.Basics
                         if (bytes.Length <= i + j)
                             return count;
 
-                        if (use0xFF && bytes[i + j] == (byte)0xFF)
+                        if (use0xFF && bytes[i + j] == 0xFF)
                             continue;
 
                         if (pattern[j] != bytes[i + j])
@@ -1508,7 +1508,7 @@ namespace TORBENIX.Basics
 
             // Calculate CRC-32
             for (uint intCounter = 0; intCounter <= (textBytes.Length - 1); intCounter++)
-                crc32[intCounter] = (UpdateCRC32((byte)(textBytes[intCounter]))) ^ 0xFFFFFFFF;
+                crc32[intCounter] = (UpdateCRC32(textBytes[intCounter])) ^ 0xFFFFFFFF;
 
             return crc32[textBytes.Length - 1];
         }
@@ -1533,7 +1533,7 @@ namespace TORBENIX.Basics
 
                     bytesRead += fs.Read(textBytes, bytesRead, blockSize);
                     for (; intCounter <= (textBytes.Length - 1); intCounter++)
-                        crc32 = (UpdateCRC32((byte)(textBytes[intCounter]))) ^ crc32;
+                        crc32 = (UpdateCRC32(textBytes[intCounter])) ^ crc32;
                 }
             }
 

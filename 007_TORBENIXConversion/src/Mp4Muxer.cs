@@ -356,7 +356,7 @@ namespace TORBENIX.Conversion
 				long fCount = videoTrack2.FrameCount;
 				// Starts from the first file's length and subtracts each later file that is not a
 				// Humax marker name. The loop stops after three marker names (n3 > 2).
-				long avgVBitRate = (long)filenames[0].TryGetAssemblyFileLength();
+				long avgVBitRate = filenames[0].TryGetAssemblyFileLength();
 
 				int n3 = 0;
 				for (int i = 1; (i < filenames.Count) && (n3 <= 2); i++)
@@ -366,7 +366,7 @@ namespace TORBENIX.Conversion
 						!file.Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameHDTV.Replace("_control.hdtv", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase) : Lists.MarkerListHumaxHEVC.FileNameHDTV.Replace("_control.hdtv", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase) &&
 						!file.Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameSD    : Lists.MarkerListHumaxHEVC.FileNameSD,     StringComparison.InvariantCultureIgnoreCase) &&
 						!file.Equals(trackType.TrackType == HumaxMarker.AVCS ? Lists.MarkerListHumaxAVCS.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase) : Lists.MarkerListHumaxHEVC.FileNameSD.Replace("_control.sd", @"\PR00000.MP4", StringComparison.InvariantCultureIgnoreCase), StringComparison.InvariantCultureIgnoreCase))
-						avgVBitRate -= (long)file.TryGetAssemblyFileLength();
+						avgVBitRate -= file.TryGetAssemblyFileLength();
 					else
 						n3++;
 				}

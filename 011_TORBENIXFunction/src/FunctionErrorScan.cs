@@ -115,8 +115,8 @@ namespace TORBENIX.Function
         // Start and end times are moved by PlayTimeFirst − PlayTimeBegin.
         foreach (ErrorArea area in errors)
         {
-          area.StartTime += (long)(track.PlayTimeFirst - track.PlayTimeBegin);
-          area.EndTime += (long)(track.PlayTimeFirst - track.PlayTimeBegin);
+          area.StartTime += track.PlayTimeFirst - track.PlayTimeBegin;
+          area.EndTime += track.PlayTimeFirst - track.PlayTimeBegin;
         }
 
 
@@ -157,7 +157,7 @@ namespace TORBENIX.Function
 
         // The next threshold is the shortest cut area minus the minimum length, but never below
         // that minimum. With a minimum of 5 and a shortest area of 20, it becomes 15.
-        var localErrSearchLastSec = (int)Math.Max(Settings.ErrorScanMinErrorLength,
+        var localErrSearchLastSec = Math.Max(Settings.ErrorScanMinErrorLength,
           timeLineList.PlaytimeAreaMinLength(Helper.DecideWhichCutAreaUse(Settings.ErrorScanMinErrorLength), lastArea) - Settings.ErrorScanMinErrorLength);
         // A repeated threshold ends the loop before this pass's hints and areas are stored on the
         // track.

@@ -61,7 +61,7 @@ namespace MDPush
         {
             get
             {
-                return (MDPushClient)MDPushClient.DefaultClient;
+                return MDPushClient.DefaultClient;
             }
         }
 

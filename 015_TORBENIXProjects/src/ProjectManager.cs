@@ -1203,7 +1203,7 @@ namespace TORBENIX.Projects
                                 videoTrack.RecordingMetadata.InDb = null;
                             }
                             // Progress as a percentage; the 2nd of 4 tracks gives 50.
-                            double progress = (double)(i + 1) / (double)tracks.Count * 100.0;
+                            double progress = (double)(i + 1) / tracks.Count * 100.0;
                             VideoTrack mergedTrack = videoTrack.MergeWithOtherTrack(tracks, mergeJobProtocol, ref elapsedMilliseconds, ref sourceDuration, ref resultCount, ref minFileSize);
                             for (ushort rank = 1; rank <= videoTrack.AudioSegments.GroupMaxRank(); rank += 1)
                             {
@@ -1237,12 +1237,12 @@ namespace TORBENIX.Projects
                     // duration guards the divisions.
                     if (Environment.GetCommandLineArgs().Contains("pdb") && sourceDuration > 0L)
                     {
-                        double msPerDuration = 1.0 * (double)elapsedMilliseconds / (double)sourceDuration;
-                        double minutesPerMinute = (double)elapsedMilliseconds / 1000.0 / (double)sourceDuration * 60.0;
-                        double minutes = (double)elapsedMilliseconds / 1000.0 / 60.0;
+                        double msPerDuration = 1.0 * elapsedMilliseconds / sourceDuration;
+                        double minutesPerMinute = elapsedMilliseconds / 1000.0 / sourceDuration * 60.0;
+                        double minutes = elapsedMilliseconds / 1000.0 / 60.0;
                         // Rounds the minutes up: 90000 ms is 1.5, which is logged as 2.5, one more
                         // than the part before the point.
-                        if ((double)elapsedMilliseconds / 1000.0 / 60.0 > (double)((int)minutes))
+                        if (elapsedMilliseconds / 1000.0 / 60.0 > (int)minutes)
                         {
                             minutes += 1.0;
                         }
@@ -1252,7 +1252,7 @@ namespace TORBENIX.Projects
                         Logger.Log("    Source Track  Duration: " + sourceDuration);
                         Logger.Log("    Resulting Track  Count: " + resultCount);
                         Logger.Log("    Overall Merging Duration: " + elapsedMilliseconds + "ms");
-                        Logger.Log("    Overall Merging Duration: " + (double)elapsedMilliseconds / 1000.0 + "s");
+                        Logger.Log("    Overall Merging Duration: " + elapsedMilliseconds / 1000.0 + "s");
                         Logger.Log("    Overall Merging Duration: " + minutes + "min");
                         Logger.Log("    Overall ms Merging Duration per Track Duration: " + msPerDuration + "");
                         Logger.Log("    Overall Merging Duration per Track Duration: " + minutesPerMinute + "min/min");

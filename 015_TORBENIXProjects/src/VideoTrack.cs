@@ -1009,7 +1009,7 @@ namespace TORBENIX.Projects
                     if (!(this.OtherTracks[i] is OtherTrack))
                         continue;
 
-                    OtherTrack other = (OtherTrack)this.OtherTracks[i];
+                    OtherTrack other = this.OtherTracks[i];
                     copy.OtherTracks.Add(other);
                 }
                 #endregion

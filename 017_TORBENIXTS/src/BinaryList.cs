@@ -228,7 +228,7 @@ namespace TORBENIX.TS
 				byte result;
 				// Reading past the end returns 0 instead of throwing; writing past the end does
 				// throw.
-				if (index >= (long)this._list.Count)
+				if (index >= this._list.Count)
 				{
 					result = 0;
 				}
@@ -236,7 +236,7 @@ namespace TORBENIX.TS
 				{
 					result = this._list[(int)index];
 				}
-				return (byte)result;
+				return result;
 			}
 			set
 			{

@@ -134,7 +134,7 @@ namespace TORBENIX.TS
 				throw new ApplicationException("Only values of 0 and 1 are allowed!");
 			}
 			// Grows the array by 1/_bitCounter of its length. Example: 800 entries become 900.
-			if (Length < (long) _bitCounter*(_positionInBits + 1L))
+			if (Length < _bitCounter*(_positionInBits + 1L))
 			{
 				Debug.WriteLine("Extending list by 1/{0}", new object[] {_bitCounter});
 
@@ -198,7 +198,7 @@ namespace TORBENIX.TS
 				var result = _isBinaryListStreamer
 				             	? _binList[_positionInBits/8]
 				             	: _currentFragment[_positionInBits];
-				return (byte) result;
+				return result;
 			}
 			set
 			{

@@ -116,10 +116,10 @@ namespace TORBENIX.TS
                         Width = (int) (Width*16/(Height*PreviewAR));
                         break;
                     case 2:
-                        Width = (int) (Width*4/(Height*3));
+                        Width = Width*4/(Height*3);
                         break;
                     case 3:
-                        Width = (int) (Width*16/(Height*9));
+                        Width = Width*16/(Height*9);
                         break;
                 }
             }
@@ -180,10 +180,10 @@ namespace TORBENIX.TS
                         Width = (int) (Width*16/(Height*PreviewAR));
                         break;
                     case 2:
-                        Width = (int) (Width*4/(Height*3));
+                        Width = Width*4/(Height*3);
                         break;
                     case 3:
-                        Width = (int) (Width*16/(Height*9));
+                        Width = Width*16/(Height*9);
                         break;
                 }
             }

@@ -67,7 +67,7 @@ namespace TORBENIX.TS
 		public static KeyValuePair<int, long> GetFirstPmt(TSreader reader, long position)
 		{
 			// Position is a packet index, counted from the reader's first packet.
-			var num = reader.BeginPosition + position * (long) reader.PacketSize;
+			var num = reader.BeginPosition + position * reader.PacketSize;
 
 			var tpos = -1L;
 

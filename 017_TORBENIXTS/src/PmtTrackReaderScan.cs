@@ -47,7 +47,7 @@ namespace TORBENIX.TS
 					model.StreamPIDs[stream.Key] = GetTrackType(stream.Value);
 					if (stream.Value.descriptor is LanguageDescriptor)
 					{
-						model.StreamLang[stream.Key] = ((LanguageDescriptor) stream.Value.descriptor).Language;
+						model.StreamLang[stream.Key] = stream.Value.descriptor.Language;
 					}
 				}
 				_tracks[pmt.Program_number] = model;

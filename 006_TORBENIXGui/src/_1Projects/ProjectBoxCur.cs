@@ -46,7 +46,7 @@ namespace TORBENIX.Gui._1Projects
             string prevPath = Session.Instance.GetProject().GetDirectoryPath();
             // Copied while the project is still open.
             string copyPath = Session.Instance.GetProject().CopyProjectDirTo(
-                new System.IO.DirectoryInfo(((ProjectBase)Session.Instance.GetProject().GetProjectBase()).FilePath).Parent.FullName
+                new System.IO.DirectoryInfo(Session.Instance.GetProject().GetProjectBase().FilePath).Parent.FullName
             );
             Session.Instance.Close();
             Session.Instance.OpenProject(copyPath);

@@ -54,7 +54,7 @@ namespace TORBENIX.Gui._2Recordings
                 return;
             }
 
-            App.Ext.VideoController.CallbackAutoChapters((double)min, 0);
+            App.Ext.VideoController.CallbackAutoChapters(min, 0);
             this.Close();
         }
 

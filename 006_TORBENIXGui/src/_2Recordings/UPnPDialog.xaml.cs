@@ -184,7 +184,7 @@ namespace TORBENIX.Gui._2Recordings
             if (CB_ServerNames.Items.Count > 0 && CB_ServerNames.SelectedItem != null)
             {
                 var item = (OpenDialogUpnpDevListItem)CB_ServerNames.SelectedItem;
-                OpenDialogUpnpDevListItem c = (OpenDialogUpnpDevListItem)item;
+                OpenDialogUpnpDevListItem c = item;
                 UPnPDevice dev = (UPnPDevice)c.Tag;
                 usedUdn = dev.UniqueDeviceName;
 

@@ -188,7 +188,7 @@ namespace CyraDor.ViewModel
 
             // Invoke blocks until the UI thread has cleared the list, so the following Save writes
             // an empty array.
-            Application.Current.Dispatcher.Invoke((Action)(() =>{  Records.Clear();  }));
+            Application.Current.Dispatcher.Invoke(() =>{  Records.Clear();  });
 
             this.Save();
         }

@@ -84,7 +84,7 @@ namespace MDPush.UPNP
                         {
                             // Caps the last chunk so no more than the range is sent, e.g. 100
                             // bytes left with a 4096-byte read sends 100.
-                            readCount = (int)Math.Min((long)readCount, length);
+                            readCount = (int)Math.Min(readCount, length);
                             p.outputStream.BaseStream.Write(buffers, 0, readCount);
 
                             length -= readCount;

@@ -58,7 +58,7 @@ namespace StartApplication
                 BitmapCreateOptions.None, BitmapCacheOption.Default);
 
             //Get the primary icon in the IconBitmapDecoder
-            this.Icon = (ImageSource)ibd.Frames[0];
+            this.Icon = ibd.Frames[0];
 
             // Any UI culture name containing "de" keeps the German texts from the XAML; all others
             // get English.

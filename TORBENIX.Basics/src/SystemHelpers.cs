@@ -16,6 +16,11 @@ namespace TORBENIX.Basics
 
 		[DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.Bool)]
+		internal static extern bool GetDiskFreeSpace(string lpRootPathName, out uint lpSectorsPerCluster,
+			out uint lpBytesPerSector, out uint lpNumberOfFreeClusters, out uint lpTotalNumberOfClusters);
+
+		[DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+		[return: MarshalAs(UnmanagedType.Bool)]
 		internal static extern bool DeleteFile(string lpFileName);
 	}
 

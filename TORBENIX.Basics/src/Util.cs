@@ -404,14 +404,15 @@ namespace TORBENIX.Basics
             bool missingFolder = false;
             foreach (string strPath in outputFolders)
             {
-                if (strPath == String.Empty && MessageBox.Show(GuiLabels.MainWindow_OutputFolderNotSet, GuiLabels.MainWindow_Title, MessageBoxButton.OK, MessageBoxImage.Warning) != MessageBoxResult.OK)
+                // The boxes only inform (OK is their one button): a folder that is not set or not there is missing.
+                if (strPath == String.Empty && MessageBox.Show(GuiLabels.MainWindow_OutputFolderNotSet, GuiLabels.MainWindow_Title, MessageBoxButton.OK, MessageBoxImage.Warning) == MessageBoxResult.OK)
                     missingFolder = true;
 
                 if (!Directory.Exists(strPath) && strPath != String.Empty)
                 {
                     var result = MessageBox.Show(GuiLabels.MainWindow_OutputFolderIsMissing + ": " + strPath, GuiLabels.MainWindow_Title,
                                                  MessageBoxButton.OK, MessageBoxImage.Warning);
-                    if (result != MessageBoxResult.OK)
+                    if (result == MessageBoxResult.OK)
                     {
                         missingFolder = true;
                     }
@@ -1002,9 +1003,9 @@ namespace TORBENIX.Basics
             if (_diskClusterSize.ContainsKey(diskRoot))
                 return _diskClusterSize[diskRoot];
 
-            ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"" + diskRoot + ":\"");
-            disk.Get();
-            var clusterSize = long.Parse(disk["Size"].ToString()) / long.Parse(disk["FreeSpace"].ToString());
+            uint sectorsPerCluster, bytesPerSector, freeClusters, totalClusters;
+            UnsafeMethods.GetDiskFreeSpace(diskRoot + ":\\", out sectorsPerCluster, out bytesPerSector, out freeClusters, out totalClusters);
+            var clusterSize = (long)sectorsPerCluster * bytesPerSector;
 
             _diskClusterSize[diskRoot] = clusterSize;
             return clusterSize;
@@ -1523,6 +1524,8 @@ namespace TORBENIX.Basics
             var bytesRead = 0;
 
             var crc32 = 0xffffffff;
+            // Fill CRC-32 Lookup Table
+            FillCRC32Lookup();
             using (var fs = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 var textBytes = new byte[fs.Length];
@@ -1532,12 +1535,12 @@ namespace TORBENIX.Basics
                         blockSize = (int)fs.Length - bytesRead;
 
                     bytesRead += fs.Read(textBytes, bytesRead, blockSize);
-                    for (; intCounter <= (textBytes.Length - 1); intCounter++)
+                    for (; intCounter < bytesRead; intCounter++)
                         crc32 = (UpdateCRC32(textBytes[intCounter])) ^ crc32;
                 }
             }
 
-            return Convert.ToInt32(crc32);
+            return unchecked((int)crc32);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

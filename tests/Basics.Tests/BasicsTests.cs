@@ -126,6 +126,24 @@ namespace Basics.Tests
             // each call starts a new checksum
             Assert.Equal(0xCBF43926u, Util.GetStringCRC32("123456789"));
         }
+
+        [Fact]
+        public void FileCrc32TakesAnyValueAndTheWholeFile()
+        {
+            string dir = TestUtil.NewTempDir();
+            string one = Path.Combine(dir, "a");
+            File.WriteAllText(one, "a");
+            // one byte: its CRC-32, above int's range
+            Assert.Equal(unchecked((int)0xE8B7BE43), Util.GetFileCRC32(one));
+            // a change after the first block read (256 KB) changes the checksum
+            string big = Path.Combine(dir, "big");
+            var data = new byte[300000];
+            File.WriteAllBytes(big, data);
+            int before = Util.GetFileCRC32(big);
+            data[data.Length - 1] = 1;
+            File.WriteAllBytes(big, data);
+            Assert.NotEqual(before, Util.GetFileCRC32(big));
+        }
     }
 
     public class UtilTests

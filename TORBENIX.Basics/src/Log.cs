@@ -277,6 +277,10 @@ namespace TORBENIX.Basics
 
 			set
 			{
+				// Make sure Setup is called.
+				if (!DummyMode)
+					Setup();
+
 				// Close all currently open writers and destroy the old appender.
 				_appender.Close();
 
@@ -437,6 +441,9 @@ namespace TORBENIX.Basics
 			}
 			catch (Exception ex)
 			{
+				// A logger without the file keeps later calls working and ends the retries.
+				if (_domain != null)
+					_logger = ((Hierarchy)_domain).GetLogger("MceTorbenixActionLogger");
 				ErrorTracker.SetError(ex);
 				TorbenixMessageBox.Show(ex.Message);
 			}

@@ -60,47 +60,55 @@ namespace TORBENIX.TS
 			sps_max_sub_layers_minus1 = (int)streamer.ReadBits(3);
 			sps_temporal_id_nesting_flag = streamer.ReadFlag();
 
-			sps_seq_parameter_set_id = (int)streamer.ReadBits(4);
-			// Only one bit is read, so chroma_format_idc is 0 or 1 and the value-3 branch below
-			// never runs.
-			chroma_format_idc = (int)streamer.ReadBits(1);
+			// profile_tier_level: the general profile (88 bits) and level (8 bits), then the two
+			// present flags of each sub-layer, padding to eight, and the sub-layers' profiles and levels.
+			streamer.ReadBits(96);
+			var subLayerFlags = new long[sps_max_sub_layers_minus1];
+			for (var i = 0; i < sps_max_sub_layers_minus1; i++)
+				subLayerFlags[i] = streamer.ReadBits(2);
+			if (sps_max_sub_layers_minus1 > 0)
+				streamer.ReadBits(2 * (8 - sps_max_sub_layers_minus1));
+			for (var i = 0; i < sps_max_sub_layers_minus1; i++)
+				streamer.ReadBits(((subLayerFlags[i] & 2) != 0 ? 88 : 0) + ((subLayerFlags[i] & 1) != 0 ? 8 : 0));
+
+			// From here the numbers are Exp-Golomb codes (ue(v)).
+			sps_seq_parameter_set_id = (int)ParsingH264.GetNextExpGolomb(streamer);
+			chroma_format_idc = (int)ParsingH264.GetNextExpGolomb(streamer);
 
 			if (chroma_format_idc == 3)
 			{
 				separate_colour_plane_flag = streamer.ReadFlag();
 			}
-			// Fields are read as fixed 32-bit values, so the bit position depends on this exact
-			// order; reordering any read shifts every later field.
-			pic_width_in_luma_samples = streamer.ReadBits(32);
-			pic_height_in_luma_samples = streamer.ReadBits(32);
+			pic_width_in_luma_samples = ParsingH264.GetNextExpGolomb(streamer);
+			pic_height_in_luma_samples = ParsingH264.GetNextExpGolomb(streamer);
 			conformance_window_flag = streamer.ReadFlag();
 
 			if (conformance_window_flag)
 			{
-				conf_win_left_offset = streamer.ReadBits(32);
-				conf_win_right_offset = streamer.ReadBits(32);
-				conf_win_top_offset = streamer.ReadBits(32);
-				conf_win_bottom_offset = streamer.ReadBits(32);
+				conf_win_left_offset = ParsingH264.GetNextExpGolomb(streamer);
+				conf_win_right_offset = ParsingH264.GetNextExpGolomb(streamer);
+				conf_win_top_offset = ParsingH264.GetNextExpGolomb(streamer);
+				conf_win_bottom_offset = ParsingH264.GetNextExpGolomb(streamer);
 			}
 
-			bit_depth_luma_minus8 = streamer.ReadBits(32);
-			bit_depth_chroma_minus8 = streamer.ReadBits(32);
-			log2_max_pic_order_cnt_lsb_minus4 = streamer.ReadBits(32);
+			bit_depth_luma_minus8 = ParsingH264.GetNextExpGolomb(streamer);
+			bit_depth_chroma_minus8 = ParsingH264.GetNextExpGolomb(streamer);
+			log2_max_pic_order_cnt_lsb_minus4 = ParsingH264.GetNextExpGolomb(streamer);
 
 			sps_sub_layer_ordering_info_present_flag = streamer.ReadFlag();
 
-			// With the flag set only one entry (i = 0) is read; without it,
-			// sps_max_sub_layers_minus1 + 1 entries.
-			var num = sps_sub_layer_ordering_info_present_flag ? 0 : sps_max_sub_layers_minus1;
+			// With the flag set sps_max_sub_layers_minus1 + 1 entries are read; without it, only
+			// one (the highest sub-layer's).
+			var num = sps_sub_layer_ordering_info_present_flag ? sps_max_sub_layers_minus1 : 0;
 
 			for (var i = 0; i <= num; i++)
 			{
-				streamer.ReadBits(32);
-				streamer.ReadBits(32);
-				streamer.ReadBits(32);
+				ParsingH264.GetNextExpGolomb(streamer);
+				ParsingH264.GetNextExpGolomb(streamer);
+				ParsingH264.GetNextExpGolomb(streamer);
 			}
-			log2_min_luma_coding_block_size_minus3 = streamer.ReadBits(32);
-			log2_diff_max_min_luma_coding_block_size = streamer.ReadBits(32);
+			log2_min_luma_coding_block_size_minus3 = ParsingH264.GetNextExpGolomb(streamer);
+			log2_diff_max_min_luma_coding_block_size = ParsingH264.GetNextExpGolomb(streamer);
 
 			vui_parameters_present_flag = streamer.ReadFlag();
 

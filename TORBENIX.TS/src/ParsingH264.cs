@@ -205,7 +205,7 @@ namespace TORBENIX.TS
 
                 pic_order_cnt_type = sPic_order_cnt_type = GetNextExpGolomb(bitStreamer);
 
-                if (sPic_order_cnt_type == 2)
+                if (sPic_order_cnt_type == 1)
                 {
                     delta_pic_order_always_zero_flag = sDelta_pic_order_always_zero_flag = (short) bitStreamer.ReadBits(1);
 
@@ -513,7 +513,7 @@ namespace TORBENIX.TS
                 first_mb_in_slice = GetNextExpGolomb(bitStreamer);
                 slice_type = GetNextExpGolomb(bitStreamer);
                 pic_parameter_set_id = GetNextExpGolomb(bitStreamer);
-                frame_num = GetNextExpGolomb(bitStreamer);
+                frame_num = bitStreamer.ReadBits((int) (Seq_parameter_set_rbsp.sLog2_max_frame_num_minus4 + 4));
 
 
                 if (Seq_parameter_set_rbsp.sFrame_mbs_only_flag == 0)

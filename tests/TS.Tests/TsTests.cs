@@ -193,5 +193,50 @@ namespace TORBENIX.Tests
             Assert.Equal(1, ParsingH264.pic_parameter_set_rbsp.sPic_order_present_flag);
             Assert.Equal(1, ParsingH264.pic_parameter_set_rbsp.sRedundant_pic_cnt_present_flag);
         }
+
+        [Fact]
+        public void ParsingH264_ReadsPocType1SpsAndSliceFrameNum()
+        {
+            var sps = new BitStreamer(64);
+            sps.WirteBits(66, 8); sps.WirteBits(0, 8); sps.WirteBits(30, 8);
+            Ue(sps, 0); Ue(sps, 1); Ue(sps, 1);                              // id, log2_max_frame_num-4 = 1, poc type 1
+            sps.WirteBits(0, 1); Ue(sps, 1); Ue(sps, 2); Ue(sps, 1); Ue(sps, 3); // its flag, offsets 1 and -1, one ref frame offset 2
+            Ue(sps, 1); sps.WirteBits(0, 1); Ue(sps, 44); Ue(sps, 35);      // ref frames, gaps, 45 x 36 macroblocks
+            sps.WirteBits(1, 1); sps.WirteBits(1, 1); sps.WirteBits(0, 1); sps.WirteBits(0, 1);
+            sps.Position = 0;
+            var seq = new ParsingH264.Seq_parameter_set_rbsp(sps);
+            Assert.Equal(44, seq.Pic_width_in_mbs_minus1);
+            Assert.Equal(35, seq.Pic_height_in_map_units_minus1);
+
+            // first_mb_in_slice, slice_type, pps id, then frame_num in log2_max_frame_num (5) bits
+            var slice = new BitStreamer(16);
+            Ue(slice, 0); Ue(slice, 7); Ue(slice, 0); slice.WirteBits(3, 5);
+            slice.Position = 0;
+            Assert.Equal(3, new ParsingH264.Slice_header(slice, 1).Frame_num);
+        }
+
+        [Fact]
+        public void H265Sps_ReadsSizeAndChromaAfterProfileTierLevel()
+        {
+            var sps = new BitStreamer(64);
+            sps.WirteBits(0, 4); sps.WirteBits(1, 3); sps.WirteBits(1, 1);  // vps id, two sub-layers, temporal id nesting
+            sps.WirteBits(0x21600000, 32); sps.WirteBits(0, 32); sps.WirteBits(0x5d, 32); // general profile and level
+            sps.WirteBits(3, 2); sps.WirteBits(0, 14);                      // sub-layer profile and level present, padding
+            sps.WirteBits(0x21600000, 32); sps.WirteBits(0, 32); sps.WirteBits(0x5a, 32); // the sub-layer's
+            Ue(sps, 0); Ue(sps, 3); sps.WirteBits(1, 1);                    // sps id, chroma 4:4:4, separate colour planes
+            Ue(sps, 1920); Ue(sps, 1080); sps.WirteBits(0, 1);              // size, no conformance window
+            Ue(sps, 2); Ue(sps, 2); Ue(sps, 4);                             // bit depths, poc lsb
+            sps.WirteBits(1, 1); Ue(sps, 4); Ue(sps, 1); Ue(sps, 0); Ue(sps, 5); Ue(sps, 2); Ue(sps, 0); // ordering of both sub-layers
+            Ue(sps, 0); Ue(sps, 3);                                         // coding block sizes
+            sps.Position = 0;
+            var parsed = new H265_SPS(sps, true);
+            Assert.Equal(0, parsed.sps_seq_parameter_set_id);
+            Assert.Equal(3, parsed.chroma_format_idc);
+            Assert.True(parsed.separate_colour_plane_flag);
+            Assert.Equal(1920, parsed.pic_width_in_luma_samples);
+            Assert.Equal(1080, parsed.pic_height_in_luma_samples);
+            Assert.Equal(2, parsed.bit_depth_luma_minus8);
+            Assert.Equal(3, parsed.log2_diff_max_min_luma_coding_block_size);
+        }
     }
 }

@@ -204,10 +204,8 @@ namespace CyraDor.ViewModel
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
 
             // If there are 210 records, 10 are removed from the end. Each removal calls Save
-            // again, but by then the count is at or below MAXCOUNT, so the nested call trims
-            // nothing.
-            var needRemoveNum = Records.Count - MAXCOUNT;
-            for (int i = 0; i < needRemoveNum; i++)
+            // again, which trims the rest, so the loop ends as soon as MAXCOUNT are left.
+            while (Records.Count > MAXCOUNT)
             {
                 var record = Records[Records.Count - 1];
 

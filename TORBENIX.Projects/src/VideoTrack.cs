@@ -1124,7 +1124,7 @@ namespace TORBENIX.Projects
             {
                 // Chapters that map onto this value are treated as falling inside a removed part
                 // and are dropped below.
-                Timestamp chapterDiff = this.CalcToNettoTimes(this.FirstPts);
+                Timestamp chapterDiff = this.CalcToNettoTimes((Timestamp)this.FirstPts.Clone());
                 // When FirstPts is zero, netto conversion of it could come out negative, so
                 // FirstPts itself is used as the marker.
                 if (this.FirstPts.Seconds == 0.0) // if chapterDiff is FirstPts, Timestamp is likely to negativ
@@ -1135,7 +1135,7 @@ namespace TORBENIX.Projects
                 for (int i = 0; i < this.ChapterList.Count; i++)
                 {
                     Timestamp time = this.ChapterList[i].StartTime;
-                    Timestamp newTime = this.CalcToNettoTimes(time);
+                    Timestamp newTime = this.CalcToNettoTimes((Timestamp)time.Clone());
 
                     Logger.DebugLog("chapter " + i.ToString().PadLeft(3) + " (in) : " + time.ToString());
                     Logger.DebugLog("chapter " + i.ToString().PadLeft(3) + " (out): " + newTime.ToString());
@@ -1228,10 +1228,11 @@ namespace TORBENIX.Projects
         #region public Timestamp CalcToBruttoTimes(Timestamp time)
         /// <summary>
         /// Maps a time on the cut-down timeline (netto) to the source timeline (brutto). Cut
-        /// lengths are added up until the time falls inside the running total, and then the start
-        /// of that cut is added. Example: cuts [10s,20s] and [30s,50s] give netto 15s → 15 + 30 =
-        /// 45s. A time past every cut is offset by the last cut's StartClean. The passed Timestamp
-        /// is changed and returned, and with no cuts it is returned as given.
+        /// lengths are added up until the time falls inside the running total, and then its part
+        /// in that cut is added to the cut's start. Example: cuts [10s,20s] and [30s,50s] give
+        /// netto 15s → 30 + (15 - 10) = 35s. A time past every cut is offset by the last cut's
+        /// StartClean. The passed Timestamp is changed and returned, and with no cuts it is
+        /// returned as given.
         /// </summary>
         public Timestamp CalcToBruttoTimes(Timestamp time)
         {
@@ -1246,8 +1247,8 @@ namespace TORBENIX.Projects
 
                     if (time.Ticks < tmpTicksCut)
                     {
-                        time.Ticks += this.CutList[i].StartTime.Ticks;
-                        time.Seconds += this.CutList[i].StartTime.Seconds;
+                        time.Ticks += this.CutList[i].EndTime.Ticks - tmpTicksCut;
+                        time.Seconds += this.CutList[i].EndTime.Seconds - tmpSecCut;
                         return time;
                     }
                 }

@@ -142,6 +142,12 @@ namespace TORBENIX.Tests
             cuts.Add(new CutArea { Start = 30000, End = 50000 });
             track.CutList = cuts;
             Assert.Equal(35000, track.CalcToNettoTimes(new Timestamp(45.0)).TotalMSeconds);
+            // Brutto time: 15 s lies 5 s into the second cut, at 35 s.
+            Assert.Equal(35000, track.CalcToBruttoTimes(new Timestamp(15.0)).TotalMSeconds);
+            // Cleaning up the cut points leaves the track's first PTS as it is.
+            track.FirstPts = new Timestamp(45.0);
+            track.CleanUpCutPoints();
+            Assert.Equal(45000, track.FirstPts.TotalMSeconds);
             ProjectManager.Close();
         }
 

@@ -63,7 +63,7 @@ namespace TORBENIX.Function
           byte[] header = br.ReadBytes(0xc0 + 4 + 7 + 2 + 2 + 2 + 4 + 4 + 2 + 4 + 4 + 4 + 4 + 4);
           br.BaseStreamSkip(header.Length + 0xbc);
           // With ErrorScanOnlyCutRange, reading stops at the last play time. Only then are error
-          // areas built below.
+          // areas built below; without it, once the whole file is read.
           if (br.Timecode >= track.PlayTimeLast && Settings.ErrorScanOnlyCutRange)
           {
             endTimeFound = true;
@@ -101,9 +101,9 @@ namespace TORBENIX.Function
         }
 
         br.Close();
-        // If the end time was never reached, no areas are generated and the retry loop ends with
-        // the track's error lists unchanged.
-        if (!endTimeFound)
+        // With ErrorScanOnlyCutRange, if the end time was never reached, no areas are generated and
+        // the retry loop ends with the track's error lists unchanged. Without it the whole file was read.
+        if (!endTimeFound && Settings.ErrorScanOnlyCutRange)
         {
           // Exit while loop
           break;

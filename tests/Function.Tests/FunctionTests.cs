@@ -175,12 +175,24 @@ namespace TORBENIX.Tests
         [Fact]
         public void ErrorScan_FindsTheContinuityError()
         {
-            VideoTrack track = Select(TsFile.Make(100, Sd, 50), "rec.ts", Kept(0, 208));
-            track.CutList[0].EndTime = new Timestamp(3960L);
-            Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionErrorScan"));
-            ErrorArea area = Assert.Single(track.ErrorAreaList);
-            Assert.Equal(2000, area.StartTime.TotalMSeconds); // frame 50 at 25 fps
-            Assert.Single(track.ErrorHints);
+            // reading up to the cut's end, and reading the whole file
+            foreach (bool onlyCutRange in new[] { true, false })
+            {
+                Settings.ErrorScanOnlyCutRange = onlyCutRange;
+                try
+                {
+                    VideoTrack track = Select(TsFile.Make(100, Sd, 50), "rec.ts", Kept(0, 208));
+                    track.CutList[0].EndTime = new Timestamp(3960L);
+                    Assert.Equal(TorbenixProcessStatus.Done, Run("FunctionErrorScan"));
+                    ErrorArea area = Assert.Single(track.ErrorAreaList);
+                    Assert.Equal(2000, area.StartTime.TotalMSeconds); // frame 50 at 25 fps
+                    Assert.Single(track.ErrorHints);
+                }
+                finally
+                {
+                    Settings.ErrorScanOnlyCutRange = true;
+                }
+            }
         }
 
         [Fact]

@@ -171,8 +171,9 @@ namespace TORBENIX.Conversion
 						{
 							index = "Error: ";
 							end = line.IndexOf(index);
+							// No further marker: the rest of the line is the warning below.
 							if (end < 0)
-								end = line.Length;
+								end = beg;
 						}
 					}
 

@@ -194,8 +194,8 @@ namespace TORBENIX.Gui._1Projects
             }
         }
         /// <summary>
-        /// UI access goes through Dispatcher.Invoke. Exceptions from opening are ignored, and the
-        /// cursor is reset either way.
+        /// UI access goes through Dispatcher.Invoke. An exception from opening is logged and the
+        /// list is refreshed, which enables it again; the cursor is reset either way.
         /// </summary>
         private void OpenProjectInThread(object projectName)
         {
@@ -224,7 +224,8 @@ namespace TORBENIX.Gui._1Projects
             }
             catch (Exception ee)
             {
-                // nop
+                Log.Error("OpenProject", ee);
+                this.Dispatcher.Invoke(new ThreadStart(this.RefreshProjectList));
             }
             this.Dispatcher.Invoke(new ThreadStart(delegate()
             {

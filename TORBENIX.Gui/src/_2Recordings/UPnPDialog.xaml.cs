@@ -562,7 +562,7 @@ namespace TORBENIX.Gui._2Recordings
                     child.IsExpanded = false;
                     child.Meta = item;
                     child.Device = previousTargetID;
-                    child.PlaybackVisibility = (item.url == "" || item.size == 0 || !title.EndsWith("mp4")) ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+                    child.PlaybackVisibility = (item.url == "" || item.size == 0 || !item.title.EndsWith("mp4")) ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
 
                     if (!container && item.size != 0)
                     {

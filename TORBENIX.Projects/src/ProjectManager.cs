@@ -622,9 +622,15 @@ namespace TORBENIX.Projects
             ProjectManager.SaveAs(ProjectManager.Current != null ? ProjectManager.Current.Name : "");
         }
 
+        /// <summary>
+        /// Saves a copy under the autosave name; the open project keeps its own name.
+        /// </summary>
         public static void AutoSave()
         {
+            string name = ProjectManager.Current != null ? ProjectManager.Current.Name : null;
             ProjectManager.SaveAs(ProjectManager.AutosaveName);
+            if (ProjectManager.Current != null)
+                ProjectManager.Current.Name = name;
         }
 
         /// <summary>

@@ -95,6 +95,11 @@ namespace TORBENIX.Tests
             ProjectManager.Current.AddClip(other);
             Assert.Equal(10 * 188, new FileInfo(Path.Combine(ProjectManager.MEDIA, "concert.ts")).Length);
             Assert.Equal(20 * 188, ProjectManager.Current.VideoTracks.Last().FileSize);
+
+            // An autosave writes a copy; the open project keeps its name for the next save.
+            ProjectManager.AutoSave();
+            Assert.Equal("trip", ProjectManager.Current.Name);
+            Assert.True(File.Exists(Path.Combine(ProjectManager.PROJECTS, ProjectManager.AutosaveName, ProjectManager.AutosaveName + ".json")));
         }
 
         [Fact]

@@ -70,12 +70,14 @@ namespace TORBENIX.TS
                             m_feld[6 + offset] = 0x80;
                             m_feld[8 + offset] = 0x05;
 
-                            m_feld[9 + offset] = (byte) (0x20 | (((pts >> 32) & 0x07) << 1) | 0x1);
+                            // The reference PTS in 90 kHz (27 MHz / 300).
+                            pts = PCR_PTS.ConvertDateTimeTo27Hz(ReferencePts.GetTime()) / 300;
+                            m_feld[9 + offset] = (byte) (0x20 | (((pts >> 30) & 0x07) << 1) | 0x1);
 
                             m_feld[10 + offset] = (byte) (((pts >> 22) & 0xff));
 
                             m_feld[11 + offset] = (byte) (((
-                                                               (pts >> 15) & 0xff)
+                                                               (pts >> 14) & 0xfe)
                                                                | 0)
                                                           | 0x01);
 

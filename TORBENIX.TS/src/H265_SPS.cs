@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using TORBENIX.Basics;
 
 namespace TORBENIX.TS
@@ -110,6 +112,69 @@ namespace TORBENIX.TS
 			log2_min_luma_coding_block_size_minus3 = ParsingH264.GetNextExpGolomb(streamer);
 			log2_diff_max_min_luma_coding_block_size = ParsingH264.GetNextExpGolomb(streamer);
 
+			// Transform block sizes and hierarchy depths, the scaling list, AMP and SAO flags, PCM.
+			for (var i = 0; i < 4; i++)
+				ParsingH264.GetNextExpGolomb(streamer);
+			// Scaling list data: per size and matrix a predicted delta, or the coefficients (with a DC
+			// one from 16x16 up) as se(v).
+			if (streamer.ReadFlag() && streamer.ReadFlag())
+				for (var sizeId = 0; sizeId < 4; sizeId++)
+					for (var matrixId = 0; matrixId < 6; matrixId += sizeId == 3 ? 3 : 1)
+						if (!streamer.ReadFlag())
+							ParsingH264.GetNextExpGolomb(streamer);
+						else
+							for (var k = sizeId > 1 ? -1 : 0; k < System.Math.Min(64, 1 << (4 + (sizeId << 1))); k++)
+								ParsingH264.GetNextSignedExpGolomb(streamer);
+			streamer.ReadBits(2);
+			if (streamer.ReadFlag())
+			{
+				streamer.ReadBits(8);
+				ParsingH264.GetNextExpGolomb(streamer);
+				ParsingH264.GetNextExpGolomb(streamer);
+				streamer.ReadFlag();
+			}
+
+			// Short-term reference picture sets, each as its delta POCs: negative ones nearest first,
+			// then positive ones. A set predicted from the one before it takes that set's deltas
+			// plus deltaRps, and deltaRps itself, wherever its flags say so.
+			var sets = new List<long>[ParsingH264.GetNextExpGolomb(streamer)];
+			for (var i = 0; i < sets.Length; i++)
+			{
+				var deltas = new List<long>();
+				if (i != 0 && streamer.ReadFlag())
+				{
+					var deltaRps = (streamer.ReadFlag() ? -1 : 1) * (ParsingH264.GetNextExpGolomb(streamer) + 1);
+					for (var j = 0; j <= sets[i - 1].Count; j++)
+					{
+						var dPoc = (j < sets[i - 1].Count ? sets[i - 1][j] : 0) + deltaRps;
+						if ((streamer.ReadFlag() || streamer.ReadFlag()) && dPoc != 0)
+							deltas.Add(dPoc);
+					}
+				}
+				else
+				{
+					var negative = ParsingH264.GetNextExpGolomb(streamer);
+					var positive = ParsingH264.GetNextExpGolomb(streamer);
+					for (long j = 0, poc = 0; j < negative + positive; j++)
+					{
+						poc = (j == negative ? 0 : poc) + (j < negative ? -1 : 1) * (ParsingH264.GetNextExpGolomb(streamer) + 1);
+						streamer.ReadFlag();
+						deltas.Add(poc);
+					}
+				}
+				sets[i] = deltas.Where(d => d < 0).OrderByDescending(d => d).Concat(deltas.Where(d => d > 0).OrderBy(d => d)).ToList();
+			}
+
+			// Long-term reference pictures (POC lsb and a flag each), temporal MVP and strong intra
+			// smoothing.
+			if (streamer.ReadFlag())
+			{
+				var longTermPics = ParsingH264.GetNextExpGolomb(streamer);
+				for (var i = 0; i < longTermPics; i++)
+					streamer.ReadBits((int)log2_max_pic_order_cnt_lsb_minus4 + 4 + 1);
+			}
+			streamer.ReadBits(2);
+
 			vui_parameters_present_flag = streamer.ReadFlag();
 
 			if (!vui_parameters_present_flag)
@@ -124,19 +189,24 @@ namespace TORBENIX.TS
 
 		private void ParseVui(H265_SPS sps, int maxSubLayersMinus1, long picWidth, BitStreamer streamer)
 		{
+			// Aspect ratio (an explicit width and height follow Extended_SAR) and overscan.
+			if (streamer.ReadFlag() && streamer.ReadBits(8) == Extended_SAR)
+				streamer.ReadBits(32);
+			if (streamer.ReadFlag())
+				streamer.ReadFlag();
+
 			vui_video_signal_type_present_flag = streamer.ReadFlag();
 
 			if (vui_video_signal_type_present_flag)
 			{
-				// 27 bits are read into vui_video_format; the three reads that follow only skip
-				// bits.
-				vui_video_format = streamer.ReadBits(27);
-				streamer.ReadBits(3);
+				// video_format (3 bits), the full range flag, and the colour description
+				// (primaries, transfer and matrix, 8 bits each) when its flag is set.
+				vui_video_format = streamer.ReadBits(3);
 				streamer.ReadBits(1);
 
 				if (streamer.ReadFlag())
 				{
-					streamer.ReadBits(32);
+					streamer.ReadBits(24);
 				}
 
 				if (streamer.ReadFlag())

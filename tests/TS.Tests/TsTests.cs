@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using TORBENIX.Basics;
 using TORBENIX.Basics.Formats;
 using TORBENIX.Projects;
 using TORBENIX.TS;
@@ -140,6 +142,21 @@ namespace TORBENIX.Tests
             Assert.Equal(1000, header.DTS.TotalMSeconds);
 
             Assert.False(new PES(new byte[20], 0, null).IsPES);
+
+            // A header of a relaxed PID gets the reference PTS (5 h, over 2^30 ticks of 90 kHz).
+            var packets = new byte[376];
+            packets[7] = 5;
+            new byte[] { 0, 0, 1, 0, 0, 1, 0xE0 }.CopyTo(packets, 192);
+            PES.PesRelax.Add(new PesRelaxList("relaxed", new List<long> { 5 }));
+            try
+            {
+                new PES(packets, 192, new Timestamp(5 * 3600 * 1000L));
+            }
+            finally
+            {
+                PES.PesRelax.Clear();
+            }
+            Assert.Equal(5 * 3600 * 90000L, PCR_PTS.GetPTS_DTS(packets, 201));
         }
 
         [Fact]
@@ -218,7 +235,7 @@ namespace TORBENIX.Tests
         [Fact]
         public void H265Sps_ReadsSizeAndChromaAfterProfileTierLevel()
         {
-            var sps = new BitStreamer(64);
+            var sps = new BitStreamer(128);
             sps.WirteBits(0, 4); sps.WirteBits(1, 3); sps.WirteBits(1, 1);  // vps id, two sub-layers, temporal id nesting
             sps.WirteBits(0x21600000, 32); sps.WirteBits(0, 32); sps.WirteBits(0x5d, 32); // general profile and level
             sps.WirteBits(3, 2); sps.WirteBits(0, 14);                      // sub-layer profile and level present, padding
@@ -228,6 +245,18 @@ namespace TORBENIX.Tests
             Ue(sps, 2); Ue(sps, 2); Ue(sps, 4);                             // bit depths, poc lsb
             sps.WirteBits(1, 1); Ue(sps, 4); Ue(sps, 1); Ue(sps, 0); Ue(sps, 5); Ue(sps, 2); Ue(sps, 0); // ordering of both sub-layers
             Ue(sps, 0); Ue(sps, 3);                                         // coding block sizes
+            Ue(sps, 0); Ue(sps, 3); Ue(sps, 1); Ue(sps, 1);                 // transform sizes and depths
+            sps.WirteBits(3, 2);                                            // scaling list, coded: the first
+            for (int matrix = 0; matrix < 20; matrix++)                     // 16x16 matrix has DC and 64 zeros
+                if (matrix == 12) { sps.WirteBits(1, 1); for (int c = 0; c < 65; c++) Ue(sps, 0); }
+                else { sps.WirteBits(0, 1); Ue(sps, 0); }
+            sps.WirteBits(3, 2); sps.WirteBits(1, 1); sps.WirteBits(0x77, 8); Ue(sps, 0); Ue(sps, 1); sps.WirteBits(0, 1); // AMP, SAO, PCM
+            Ue(sps, 3); Ue(sps, 2); Ue(sps, 1); Ue(sps, 0); sps.WirteBits(1, 1); Ue(sps, 1); sps.WirteBits(1, 1); Ue(sps, 1); sps.WirteBits(1, 1); // {-1, -3, 2}
+            sps.WirteBits(1, 1); sps.WirteBits(0, 1); Ue(sps, 0); sps.WirteBits(0x19, 5); // +1 gives {-2, 1}: 0 dropped, 3 unused
+            sps.WirteBits(1, 1); sps.WirteBits(1, 1); Ue(sps, 0); sps.WirteBits(7, 3);    // -1 gives {-3, -1}: 0 dropped
+            sps.WirteBits(1, 1); Ue(sps, 1); sps.WirteBits(0x1ff, 9); sps.WirteBits(3, 2); // one long-term picture, MVP, smoothing
+            sps.WirteBits(1, 1); sps.WirteBits(1, 1); sps.WirteBits(255, 8); sps.WirteBits(0, 32); // VUI: SAR 255 with its size
+            sps.WirteBits(2, 2); sps.WirteBits(1, 1); sps.WirteBits(5, 3); sps.WirteBits(1, 2); sps.WirteBits(0x010101, 24); // overscan, video format 5
             sps.Position = 0;
             var parsed = new H265_SPS(sps, true);
             Assert.Equal(0, parsed.sps_seq_parameter_set_id);
@@ -237,6 +266,8 @@ namespace TORBENIX.Tests
             Assert.Equal(1080, parsed.pic_height_in_luma_samples);
             Assert.Equal(2, parsed.bit_depth_luma_minus8);
             Assert.Equal(3, parsed.log2_diff_max_min_luma_coding_block_size);
+            Assert.True(parsed.vui_parameters_present_flag);
+            Assert.Equal(5, parsed.vui_video_format);
         }
     }
 }

@@ -196,6 +196,13 @@ namespace TORBENIX.Basics
                             source.CopyTo(output);
                 }
             };
+            // A missing source or an output that cannot be written ends the merge; it is logged
+            // as a failure, not left as a finished merge.
+            worker.RunWorkerCompleted += (sender, e) =>
+            {
+                if (e.Error != null)
+                    Log.Write(Log.Level.Error, "Bin-Merge failed: {0} ({1})", destFile, e.Error.Message);
+            };
             worker.RunWorkerAsync();
         }
         #endregion
@@ -1265,7 +1272,9 @@ namespace TORBENIX.Basics
             try
             {
                 string host = Util.ExtractDomainNameFromURL(UserSetting.GetInstance().ContentServerMain);
-                ms = (int)ping.Send(host, MyAppConfig.GetInstance().PingTimeoutMsec).RoundtripTime;
+                // A timeout or an unreachable host gives -1, as an exception does.
+                PingReply reply = ping.Send(host, MyAppConfig.GetInstance().PingTimeoutMsec);
+                ms = reply.Status == IPStatus.Success ? (int)reply.RoundtripTime : -1;
                 Log.Write(Log.Level.Chatty, "Ping ms: {0}", ms);
                 return ms;
             }

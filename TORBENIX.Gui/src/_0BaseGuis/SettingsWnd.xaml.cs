@@ -93,6 +93,7 @@ namespace TORBENIX.Gui._0BaseGuis
             _devicesTable.Columns.Add("LogoImage", typeof(String));
             _devicesTable.Columns.Add("ModelName", typeof(String));
             _devicesTable.Columns.Add("Palette", typeof(String));
+            _devicesTable.Columns.Add("Manufacturer", typeof(String));
 
             _lastSearch = "";
             TB_search.Text = "";
@@ -123,10 +124,10 @@ namespace TORBENIX.Gui._0BaseGuis
                     if (searchResult.Count() == 0)
                         continue;
 
-                    // Columns in order: UdnKey, LogoImage, ModelName and Palette. The ModelName
-                    // column receives the model number, and the logo path is the resource folder
-                    // plus the model name.
-                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Router");
+                    // Columns in order: UdnKey, LogoImage, ModelName, Palette and Manufacturer. The
+                    // ModelName column receives the model number, and the logo path is the resource
+                    // folder plus the model name.
+                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Router", d.Manufacturer);
 
                     // Each manufacturer is added only once. A later device from the same
                     // manufacturer keeps the logo of the first one.
@@ -136,7 +137,7 @@ namespace TORBENIX.Gui._0BaseGuis
                 }
                 else if(d.DeviceType == MediaServerDeviceV1.USN_MEDIA_SERVER_DEVICE)
                 {
-                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Streaming");
+                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Streaming", d.Manufacturer);
 
                     string s = _manufacturerTable.Select("ManufacturerName = '" + EscapeFilterValue(d.Manufacturer) + "'").Select(x => x["LogoImage"].ToString()).FirstOrDefault();
                     if (s == null)
@@ -144,7 +145,7 @@ namespace TORBENIX.Gui._0BaseGuis
                 }
                 else if(d.DeviceType == TvControlDeviceV1.USN_TV_CONTROL_DEVICE)
                 {
-                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Tv");
+                    _devicesTable.Rows.Add(d.UDN, upnpPath+d.ModelName, d.ModelNumber, "Tv", d.Manufacturer);
 
                     string s = _manufacturerTable.Select("ManufacturerName = '" + EscapeFilterValue(d.Manufacturer) + "'").Select(x => x["LogoImage"].ToString()).FirstOrDefault();
                     if (s == null)
@@ -795,7 +796,7 @@ namespace TORBENIX.Gui._0BaseGuis
         }
 
         /// <summary>
-        /// Shows only devices whose Palette equals the second column (ManufacturerName) of the
+        /// Shows only devices whose Manufacturer equals the second column (ManufacturerName) of the
         /// selected manufacturer entry. Without a selection, or before the device table exists, the
         /// list is left as it was.
         /// </summary>
@@ -805,7 +806,7 @@ namespace TORBENIX.Gui._0BaseGuis
                 return;
 
             DataView dv = new DataView(_devicesTable);
-            dv.RowFilter = "Palette = '" + EscapeFilterValue(((DataRowView)CB_deviceType.SelectedItem)[1].ToString()) + "'";
+            dv.RowFilter = "Manufacturer = '" + EscapeFilterValue(((DataRowView)CB_deviceType.SelectedItem)[1].ToString()) + "'";
 
             LB_deviceList.ItemsSource = null;
             LB_deviceList.ItemsSource = dv.Cast<DataRowView>();

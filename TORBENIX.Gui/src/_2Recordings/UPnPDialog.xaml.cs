@@ -101,10 +101,10 @@ namespace TORBENIX.Gui._2Recordings
 
             if (App.Ext.Settings != null)
             {
-                // Falls back to "Desktop" when the setting is absent.
                 dlFolder = (String)App.Ext.Settings.Search(SettingsCmdRec.UpnpDownloadFolder);
-                if (dlFolder == null) { dlFolder = "Desktop"; }
             }
+            // Falls back to "Desktop" when the setting or the settings are absent.
+            if (dlFolder == null) { dlFolder = "Desktop"; }
 
             testMode = false;
 
